@@ -1,0 +1,87 @@
+namespace SelneTro.Bridge.Models
+{
+    /// <summary>
+    /// 项目操作
+    /// </summary>
+    public enum ProjectOperStatus
+    {
+        /// <summary>
+        /// Values come from declaration order starting at 0, so a new member inserted in the middle
+        /// shifts every later value. Any code that stores or sends these as integers would then
+        /// read the wrong operation. Members such as MedisTrim and AfterMedisTrim appear to be
+        /// separate steps with distinct values, so they must not be merged.
+        /// </summary>
+        AfterCreateProject = 0,
+        MedisAdd,
+        MedisDelete,
+        AfterMedisReverse,
+        AfterBatchMaterialAdd,
+        AfterMedisTrim,
+        AfterMedisSplit,
+        MedisEffectChange,
+        AfterMotionEffectDelete,
+        MedisMotionChange,
+        AfterMedisSpeedChange,
+        AfterMedisCropEdit,
+        AfterMedisBscChange,
+        AfterMedisBscApplyAll,
+        MedisBscAudioChange,
+        AfterPicBscChange,
+        AfterPicBscApplyAll,
+        AfterMedisAudioEdit,
+        AfterMedisRotationChange,
+        MedisTrim,
+        AfterMedisFullTrim,
+        MedisMove,
+        AfterMedisMove,
+        AnimationAdd,
+        AnimationDelete,
+        TrackAdd,
+        AfterTrackAdd,
+        AfterTrackDeleteEmpty,
+        TrackDelete,
+        AfterAnimationTextMove,
+        UpdateTextAnimationBeginEndTime,
+        AfterTextAnimationTrim,
+        SplitTextAnimation,
+        AfterTextAnimationMove,
+        TextAdd,
+        TextDelete,
+        TransitionAdd,
+        TransitionDelete,
+        RefreshTextAnimation,
+        AudioAdd,
+        AudioDelete,
+        AudioTrim,
+        AfterAudioTrim,
+        AfterAudioSplit,
+        AfterBatchMaterialDelete,
+        AfterBatchSplit,
+        AfterTransitionMove,
+        AudioMove,
+        AfterAudioMove,
+        AfterTransitionApplyAll,
+        AfterMediaEffectApplyAll,
+        AfterEditAnimation,
+        AfterEditText,
+        TransitionEdit,
+        AfterTransitionEdit,
+        AfterApplyAllTransitionEdit,
+        AudioEdit,
+        AfterAudioEdit,
+        AudioSpeed,
+        AfterAudioSpeed,
+        AlterTextAnimationTrack,
+        UpdateMediaPanel,
+        FindLostOnlineResources,
+        AfterRestoreProject,
+        CleanStoryTimeline,
+        AfterFullSplit,
+        SetSelection,
+        UpdateSeekFrame,
+        UpdateTotalSeekFrame,
+        AfterChangeAspectRatio,
+        MaterialSelectCounter,
+        VisualEffectChange
+    }
+}

@@ -1,17 +1,27 @@
+using SelneTro.Bridge.FlowController;
 using SelneTro.Bridge.Models;
 using SelneTro.Bridge.Routes;
 using SelneTro.Bridge.SingleFlow.Message;
 using SelneTro.DependencyInjection;
 using SelneTro.LogFactory.ITF;
 using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
 
 namespace SelneTro.Bridge.MergeFlow
 {
-    internal class WebResourceManagerController : BaseMergeController
+    [RouteAttribute(Name = "WebResource")]
+    internal class WebResourceManagerController : BaseController
     {
         private MessageController _messageController;
+        private Dictionary<string, Func<RequestEntity, ResponseEntity>> _dicApi = new Dictionary<string, Func<RequestEntity, ResponseEntity>>();
 
-        public override void InitApi()
+        public WebResourceManagerController()
+        {
+            InitApi();
+        }
+
+        public void InitApi()
         {
             // The message controller is built in InitApi, not the constructor, so GetMessage needs
             // InitApi to have run first.
@@ -21,6 +31,7 @@ namespace SelneTro.Bridge.MergeFlow
         }
 
 
+        [RouteAttribute(Name = "GetMessage")]
         public ResponseEntity GetMessage(RequestEntity requestEntity)
         {
 

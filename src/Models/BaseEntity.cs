@@ -287,6 +287,8 @@ namespace SelneTro.Bridge.Models
         /// Target position, counted in frames.
         /// </summary>
         public int Frame { get; set; }
+        public bool ForcRefresh { get; set; }
+        public Action Complete { get; set; }
     }
 
     /// <summary>

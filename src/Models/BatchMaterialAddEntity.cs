@@ -1,6 +1,4 @@
 using SelneTro.Models;
-using SelneTro.Models.Constant;
-using SelneTro.Models.Enums;
 using SelneTro.Models.Interfaces;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model;

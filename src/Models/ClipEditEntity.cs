@@ -224,6 +224,7 @@ namespace SelneTro.Bridge.Models
         /// Settings after the edit.
         /// </summary>
         public TransitionPropertiesModel DesEditProperties { get; set; }
+        public TransitionPropertiesModel DestEditProperties { get; set; }
     }
 
 

@@ -1,7 +1,6 @@
 using System;
 
 using SelneTro.Models;
-using SelneTro.Models.Model.ProjectProfile;
 using SelneTro.Models.Model.RatioModel;
 using SelneTro.RatioService;
 

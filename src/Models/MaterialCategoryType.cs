@@ -40,6 +40,12 @@ namespace SelneTro.Bridge.Models
         /// <summary>
         /// 音频效果
         /// </summary>
-        Audio
+        Audio,
+        None,
+        LocalMedia,
+        Music,
+        Microphone,
+        Filter,
+        BubbleText
     }
 }

@@ -42,6 +42,8 @@ namespace SelneTro.Bridge.Models
         /// 倍数
         /// </summary>
         public double Speed { get; set; }
+        public string ID { get; set; }
+        public string TrackId { get; set; }
     }
 
     /// <summary>

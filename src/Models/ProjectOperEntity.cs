@@ -1,4 +1,3 @@
-using SelneTro.Models.Enums;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model;
 using SelneTro.Models.Model.RatioModel;

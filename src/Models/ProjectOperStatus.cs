@@ -82,6 +82,23 @@ namespace SelneTro.Bridge.Models
         UpdateTotalSeekFrame,
         AfterChangeAspectRatio,
         MaterialSelectCounter,
-        VisualEffectChange
+        VisualEffectChange,
+        AfterAddAudio,
+        AfterUnAddAudio,
+        AfterTimelineDataChange,
+        AfterTimelineDurationChanged,
+        ForcRefresh,
+        UpdateTotalTimeAndForcRefresh,
+        MaterialAdd,
+        MaterialDelete,
+        RefreshThumbnail,
+        RefreshTimeLine,
+        RefreshTimeLineAutometic,
+        ResumeAndSeek,
+        SeekAndPause,
+        ProjectResSelect,
+        ProjectTimeLineChange,
+        ProjectTimeLineReStore,
+        SetAspectRatio
     }
 }

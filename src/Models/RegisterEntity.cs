@@ -148,4 +148,11 @@ namespace SelneTro.Bridge.Models
         /// </summary>
         public Action<bool> CalBackAction { get; set; }
     }
+
+    public class CheckingOperateRequestEntity
+    {
+        public long TotalFrame { get; set; }
+
+        public Action UpgradeAction { get; set; }
+    }
 }

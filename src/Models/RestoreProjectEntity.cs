@@ -1,4 +1,3 @@
-using SelneTro.Models.Constant;
 using System.Collections.Generic;
 
 namespace SelneTro.Bridge.Models

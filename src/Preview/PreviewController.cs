@@ -2,9 +2,11 @@ using SelneTro.Communication;
 using SelneTro.DependencyInjection;
 using SelneTro.GAService.ITF;
 using SelneTro.GAService.Models;
+using SelneTro.Models;
 using SelneTro.Models.Model;
 using SelneTro.Models.Model.EnumType;
 using SelneTro.PreviewService;
+using SelneTro.PreviewService.Models;
 using System;
 using System.Drawing;
 using System.Windows;
@@ -193,6 +195,31 @@ namespace SelneTro.Bridge.Preview
         public void RemovePreviewEvent(string source)
         {
             _previewManager.RemovePreviewEvent(source);
+        }
+
+        public void Seek(SeekModel seekModel)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool Screenshot(object info)
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool TakePalyerViewImage(object info)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void PreviewMaterial(MaterialModel material)
+        {
+            throw new NotImplementedException();
+        }
+
+        public int GetCppCurrentFrame()
+        {
+            throw new NotImplementedException();
         }
 
         public void Dispose()

@@ -1,8 +1,6 @@
 using SelneTro.Communication;
-using SelneTro.Models.CppDto.System;
-using SelneTro.OperationFlow.AppStart;
+using SelneTro.Bridge.SingleFlow.AppStart;
 using SelneTro.DependencyInjection;
-using SelneTro.Utils;
 using System;
 
 namespace SelneTro.Bridge.FlowController.Common

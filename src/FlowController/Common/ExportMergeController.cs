@@ -2,8 +2,8 @@ using SelneTro.Communication;
 using SelneTro.Models;
 using SelneTro.Models.Model.Export;
 using SelneTro.Models.Model.RatioModel;
-using SelneTro.Models.OperationFlow;
-using SelneTro.OperationFlow.Export;
+using SelneTro.Bridge.Models;
+using SelneTro.Bridge.SingleFlow.Export;
 using System;
 
 namespace SelneTro.Bridge.FlowController.Common

@@ -1,7 +1,7 @@
 using SelneTro.Bridge.FlowController.SimpleTrack;
 using SelneTro.Bridge.Preview;
 using SelneTro.Models.Model.EnumType;
-using SelneTro.Models.OperationFlow;
+using SelneTro.Bridge.Models;
 using SelneTro.PreviewService.Models;
 using System;
 using System.Collections.Generic;
@@ -612,7 +612,7 @@ namespace SelneTro.Bridge.FlowController.Common
             {
                 return;
             }
-            playerPreview.UpdateTotalFrame(seekFrame,tag);
+            playerPreview.UpdateTotalFrame(seekFrame);
         }
 
         /// <summary>暂停播放</summary>

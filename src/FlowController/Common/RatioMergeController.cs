@@ -2,8 +2,8 @@ using SelneTro.DependencyInjection;
 using SelneTro.LogFactory.ITF;
 using SelneTro.Models;
 using SelneTro.Models.Model.RatioModel;
-using SelneTro.Models.OperationFlow;
-using SelneTro.OperationFlow.Ratio;
+using SelneTro.Bridge.Models;
+using SelneTro.Bridge.SingleFlow.Ratio;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Threading;
@@ -102,7 +102,7 @@ namespace SelneTro.Bridge.FlowController.Common
         /// Adapter from integer System.Drawing.Size to the double-based System.Windows.Size the
         /// controller expects. For example, 1920x1080 becomes 1920.0x1080.0 with no rounding.
         /// </summary>
-        public Size ConvertSize(System.Drawing.Size srcRect, System.Drawing.Size ratioRect)
+        public Size ConvertSize(Size srcRect, Size ratioRect)
         {
             var ret = this._RatioController.ConvertSize(new Size(srcRect.Width, srcRect.Height), new Size(ratioRect.Width, ratioRect.Height));
             return ret;

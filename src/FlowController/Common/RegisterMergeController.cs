@@ -1,6 +1,6 @@
 using SelneTro.Models;
-using SelneTro.Models.OperationFlow;
-using SelneTro.OperationFlow.Register;
+using SelneTro.Bridge.Models;
+using SelneTro.Bridge.SingleFlow.Register;
 
 namespace SelneTro.Bridge.FlowController.Common
 {

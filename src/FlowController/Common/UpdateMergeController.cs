@@ -1,8 +1,8 @@
 using SelneTro.DependencyInjection;
 using SelneTro.LogFactory.ITF;
 using SelneTro.Models;
-using SelneTro.Models.OperationFlow;
-using SelneTro.OperationFlow.Update;
+using SelneTro.Bridge.Models;
+using SelneTro.Bridge.SingleFlow.Update;
 using System;
 
 namespace SelneTro.Bridge.FlowController.Common

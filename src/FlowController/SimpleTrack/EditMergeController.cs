@@ -1,6 +1,6 @@
-using SelneTro.OperationFlow.SimpleTrack.Edit;
-using SelneTro.OperationFlow.SimpleTrack.Preview;
-using SelneTro.Models.OperationFlow;
+using SelneTro.Bridge.SingleFlow.Edit;
+using SelneTro.Bridge.Preview;
+using SelneTro.Bridge.Models;
 using SelneTro.Models.Model.EnumType;
 using System.Linq;
 using SelneTro.Bridge.FlowController.Common;

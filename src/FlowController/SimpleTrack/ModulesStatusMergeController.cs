@@ -1,8 +1,8 @@
 using SelneTro.Bridge.FlowController.Common;
 using SelneTro.Models.Interfaces;
 using SelneTro.Models.Model.EnumType;
-using SelneTro.Models.OperationFlow;
-using SelneTro.OperationFlow.SimpleTrack.ModulesStatus;
+using SelneTro.Bridge.Models;
+using SelneTro.Bridge.SingleFlow.ModulesStatus;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-using SelneTro.OperationFlow.SimpleTrack.ProjectManage;
+using SelneTro.Bridge.SingleFlow.ProjectManage;
 
 namespace SelneTro.Bridge.FlowController.SimpleTrack
 {

@@ -9,14 +9,14 @@ using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model.EnumType;
 using SelneTro.Models.Model.ProjectManagementModel;
 using SelneTro.Models.Model.RatioModel;
-using SelneTro.Models.OperationFlow;
-using SelneTro.OperationFlow.SimpleTrack.Project;
-using SelneTro.OperationFlow.SimpleTrack.Project.Animation;
-using SelneTro.OperationFlow.SimpleTrack.Project.Audio;
-using SelneTro.OperationFlow.SimpleTrack.Project.AspectRatio;
-using SelneTro.OperationFlow.SimpleTrack.Project.Media;
-using SelneTro.OperationFlow.SimpleTrack.Project.Text;
-using SelneTro.OperationFlow.SimpleTrack.Project.Track;
+using SelneTro.Bridge.Models;
+using SelneTro.Bridge.SingleFlow.Project;
+using SelneTro.Bridge.SingleFlow.Project.Animation;
+using SelneTro.Bridge.SingleFlow.Project.Audio;
+using SelneTro.Bridge.SingleFlow.Project.AspectRatio;
+using SelneTro.Bridge.SingleFlow.Project.Media;
+using SelneTro.Bridge.SingleFlow.Project.Text;
+using SelneTro.Bridge.SingleFlow.Project.Track;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -226,7 +226,7 @@ namespace SelneTro.Bridge.FlowController.SimpleTrack
                     // _OperationLogs are ignored. This call comes after the clear and the two
                     // notifications above, so the timeline rebuild starts from an empty native
                     // project with the ruler and ratio already set.
-                    _restoreProjectController.RestoreProject(projectModel._OperationLogs.FirstOrDefault());
+                    _restoreProjectController.RestoreProject(projectModel._OperationLogs.FirstOrDefault(), projectModel.Version);
                 }
                 else 
                 {

@@ -1,7 +1,4 @@
 using SelneTro.Common.ErrorEn;
-using SelneTro.Communication.Module.fromweb;
-using SelneTro.Communication.Module.toweb;
-using SelneTro.Models.SimpleTrack;
 
 namespace SelneTro.Bridge.FlowController.SimpleTrack
 {
@@ -23,7 +20,7 @@ namespace SelneTro.Bridge.FlowController.SimpleTrack
             responseEntity.Code = (int)ErrorCode.Succeed;
             // The controller is disposed as soon as the data is read, so GetRecentlyData must
             // return something that stays usable after disposal.
-            using (OperationFlow.SimpleTrack.ProjectManage.RecentlyProjectController recently = new OperationFlow.SimpleTrack.ProjectManage.RecentlyProjectController())
+            using (SingleFlow.ProjectManage.RecentlyProjectController recently = new SingleFlow.ProjectManage.RecentlyProjectController())
             {
                 responseEntity.Data = recently.GetRecentlyData();
             }

@@ -227,5 +227,31 @@ namespace SelneTro.Bridge.SingleFlow.AppStart
         {
             return _environmentController.CheckOpenGLVersion(entity);
         }
+
+        /// <summary>
+        /// 启动指定端口的c++服务
+        /// </summary>
+        public void StartService(Communication.EPort port)
+        {
+            _DataController.GetService<IPCContainer>().Start(port);
+        }
+
+        /// <summary>
+        /// 停止指定端口的c++服务
+        /// </summary>
+        public void StopService(Communication.EPort port)
+        {
+            _DataController.GetService<IPCContainer>().Stop(port);
+        }
+
+        /// <summary>
+        /// 退出：停止所有c++进程并释放资源
+        /// </summary>
+        public void Exit()
+        {
+            _DataController.GetService<IPCContainer>()?.StopAll();
+            Dispose();
+            _DataController.GetService<ILog>()?.Log(LogType.INF, "application exit.");
+        }
     }
 }

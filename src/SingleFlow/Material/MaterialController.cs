@@ -314,6 +314,15 @@ namespace SelneTro.Bridge.SingleFlow.Material
             return item.ToLower().Contains(searchContent.ToLower());
         }
 
+        protected string QueryContent { get; set; }
+
+        protected string CategoryName { get; set; }
+
+        public virtual void LoadMaterialResource(DownloadEventHandleModel model)
+        {
+            throw new NotImplementedException();
+        }
+
         public void Dispose()
         {
         }

@@ -4,7 +4,6 @@ using SelneTro.LogFactory;
 using SelneTro.LogFactory.ITF;
 using SelneTro.Models.DTO.WebMessageService;
 using SelneTro.WebMessageService;
-using SelneTro.WebMessageService.Impl;
 using System;
 
 namespace SelneTro.Bridge.SingleFlow.Message

@@ -1,4 +1,4 @@
-using SelneTro.Bridge.MergeFlow;
+using SelneTro.Bridge.FlowController.Common;
 using SelneTro.Bridge.Models;
 using System;
 
@@ -49,6 +49,15 @@ namespace SelneTro.Bridge.SingleFlow.ModulesStatus
             _modulesStatusEvent?.Invoke(entity);
         }
 
+        public void ShowPreviewEdit(Func<SelneTro.Models.Model.EnumType.PlayStatus> getPlayStatus)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void ShowPreviewPlayer()
+        {
+            throw new NotImplementedException();
+        }
 
         public void Dispose()
         {

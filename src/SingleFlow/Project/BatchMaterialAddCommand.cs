@@ -12,7 +12,6 @@ using SelneTro.Models;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model;
 using SelneTro.ProjectService.TrackOper.Logic.Track;
-using SelneTro.Tool;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,5 @@
 using SelneTro.Bridge.Models;
 using SelneTro.Bridge.SingleFlow.Project.PlaceholderMedia;
-using SelneTro.Bridge.SingleFlow.Project.TextAnimation;
 using SelneTro.Communication;
 using SelneTro.Models;
 using SelneTro.Models.JsonModels;

@@ -216,5 +216,16 @@ namespace SelneTro.Bridge.SingleFlow.Project
         {
 
         }
+
+        private System.Func<Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> _notifyTrackEvent;
+
+        public ProjectFileController(System.Func<Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> notifyTrackEvent) : this((Action<Bridge.Models.ProjectOperEntity>)null)
+        {
+            _notifyTrackEvent = notifyTrackEvent;
+        }
+
+        public object GetProjectInfo() => throw new NotImplementedException();
+
+        public SelneTro.Models.JsonModels.AddClipContent GetClipContent(string id) => throw new NotImplementedException();
     }
 }

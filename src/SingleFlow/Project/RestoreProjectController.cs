@@ -16,7 +16,6 @@ using SelneTro.Infrastructure.Interfaces;
 using SelneTro.LogFactory.ITF;
 using SelneTro.Models;
 using SelneTro.Models.JsonModels;
-using SelneTro.Models.Model.Enums;
 using SelneTro.Models.Model.EnumType;
 using SelneTro.Models.Model.ProjectManagementModel;
 using SelneTro.Models.PropertyEffects;

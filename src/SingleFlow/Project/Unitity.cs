@@ -11,12 +11,10 @@ using SelneTro.ProjectService.TrackOper.Logic.Animation;
 using SelneTro.ProjectService.TrackOper.Logic.Transition;
 using SelneTro.Models.Model.EnumType;
 using SelneTro.ProjectService.TrackOper.Logic.Audio;
-using SelneTro.ProjectService.TrackOper.Logic.Element;
 using SelneTro.ProjectService.Helper;
 using SelneTro.Infrastructure.Helpers;
 using System.Windows;
 using SelneTro.Models.Model.PropertyEditModel;
-using SelneTro.ProjectService.TrackOper.Logic.Basical;
 using SelneTro.DependencyInjection;
 
 namespace SelneTro.Bridge.SingleFlow.Project
@@ -539,5 +537,17 @@ namespace SelneTro.Bridge.SingleFlow.Project
                 return logic.AudioCanMove(audioClipContent, destTime, out beginTime, out endTime);
             }
         }
+
+        public static bool CheckMainTrackCanMoveToAttachTrack(string id, int time, string desTrackId) => throw new NotImplementedException();
+
+        public static Bridge.Models.BaseCommand MaterialAddFromMaterial(Bridge.Models.ProfessionalEntity.Project.MaterialsAddEntity materialsAddEntity, System.Func<Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> notifyTrackEvent) => throw new NotImplementedException();
+
+        public static Bridge.Models.BaseCommand BatchSplit(Bridge.Models.ProfessionalEntity.ClipAnimation.BatchSplitClipEntity batchSplitEntity, System.Func<Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> notifyTrackEvent) => throw new NotImplementedException();
+
+        public static bool CanShowSplit(int trackId) => throw new NotImplementedException();
+
+        public static Bridge.Models.BaseCommand BatchDelete(List<Bridge.Models.ProfessionalEntity.ClipAnimation.DeleteClipEntity> deleteClips, int currentFrameIndex, System.Func<Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> notifyTrackEvent) => throw new NotImplementedException();
+
+        public static bool CanSpeed(string id, string trackId, double speed) => throw new NotImplementedException();
     }
 }

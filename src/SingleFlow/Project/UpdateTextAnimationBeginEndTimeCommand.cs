@@ -3,7 +3,6 @@ using SelneTro.Models;
 using SelneTro.Models.JsonModels;
 using SelneTro.ProjectService.TrackOper.Logic.Animation;
 using SelneTro.ProjectService.TrackOper.Logic.Audio;
-using SelneTro.ProjectService.TrackOper.Logic.Element;
 using SelneTro.ProjectService.TrackOper.Logic.Text;
 using SelneTro.Communication;
 

@@ -6,7 +6,6 @@ using SelneTro.DependencyInjection;
 using SelneTro.Infrastructure.Interfaces;
 using SelneTro.LogFactory.ITF;
 using SelneTro.Models.Model.ProjectManagementModel;
-using SelneTro.ProjectService.ITF;
 using System;
 using System.IO;
 using System.Windows;

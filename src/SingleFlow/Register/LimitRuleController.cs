@@ -1,5 +1,4 @@
 using SelneTro.Bridge.Models;
-using SelneTro.Common.Utls.ConfigUtils;
 using SelneTro.DependencyInjection;
 using SelneTro.LogFactory;
 using SelneTro.LogFactory.ITF;
@@ -76,6 +75,11 @@ namespace SelneTro.Bridge.SingleFlow.Register
                     }
                 }
             }
+        }
+
+        public void CheckingOperate(long totalFrame, Action upgradeAction)
+        {
+            throw new NotImplementedException();
         }
 
         public void CheckingExportComplete()

@@ -1,5 +1,4 @@
 using SelneTro.LogFactory.ITF;
-using SelneTro.Models.WebConfig;
 using SelneTro.UpdateService;
 using System;
 using System.Collections.Generic;

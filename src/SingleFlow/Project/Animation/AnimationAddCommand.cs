@@ -1,6 +1,5 @@
 using SelneTro.Bridge.Models;
 using SelneTro.Common;
-using SelneTro.Common.Log;
 using SelneTro.Communication;
 using SelneTro.Models;
 using SelneTro.Models.JsonModels;

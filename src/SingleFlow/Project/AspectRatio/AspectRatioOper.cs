@@ -25,5 +25,7 @@ namespace SelneTro.Bridge.SingleFlow.Project.AspectRatio
             return aspectCommand;
         }
 
+
+        public static BaseCommand SetAspectRatio(AspectRatioModel aspectRatio, System.Func<Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> notifyTrackEvent) => throw new NotImplementedException();
     }
 }

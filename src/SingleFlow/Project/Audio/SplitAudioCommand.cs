@@ -3,7 +3,6 @@ using SelneTro.Communication;
 using SelneTro.Infrastructure.Helpers;
 using SelneTro.ProjectService.Helper;
 using SelneTro.ProjectService.TrackOper.Logic.Audio;
-using SelneTro.ProjectService.XmlProject;
 using SelneTro.Models.JsonModels;
 using System;
 using System.Collections.Generic;

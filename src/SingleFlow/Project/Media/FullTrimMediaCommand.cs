@@ -1,34 +1,22 @@
 using System;
 using System.Collections.Generic;
-using SelneTro.Bridge.LogicTransponder.Medias;
-using SelneTro.Bridge.Helpers;
-using SelneTro.Bridge.JsonHelpers;
 using SelneTro.Bridge.Models;
 using SelneTro.Bridge.SingleFlow.Project.Text;
-using SelneTro.Models.Input;
 using SelneTro.Communication;
 using SelneTro.Infrastructure.Helpers;
 using SelneTro.Models;
 using SelneTro.Models.JsonModels;
-using SelneTro.Models.Media;
 using SelneTro.Models.Model;
 using SelneTro.Models.Model.PropertyEditModel;
 using SelneTro.ProjectService.TrackOper.Logic.Media;
-using SelneTro.ProjectService.TrackOper.Logic.Project;
 using SelneTro.ProjectService.TrackOper.Logic.Track;
 using SelneTro.ProjectService.TrackOper.Logic.Transition;
 using SelneTro.Models.Model.EnumType;
 using SelneTro.Bridge.SingleFlow.Project.Animation;
 using SelneTro.Bridge.SingleFlow.Project.PlaceholderMedia;
-using SelneTro.ProjectService.TrackOper.Logic.Placeholder;
 using SelneTro.GAService.Models;
 using Newtonsoft.Json.Linq;
-using SelneTro.Models.Project;
-using SelneTro.Models.Model.Animation;
-using SelneTro.Models.Message;
-using SelneTro.Bridge.LogicTransponder.Animations;
 using SelneTro.ProjectService.TrackOper.Logic.Text;
-using SelneTro.Bridge.SingleFlow.Project.TextStylePreset;
 
 namespace SelneTro.Bridge.SingleFlow.Project.Media
 {

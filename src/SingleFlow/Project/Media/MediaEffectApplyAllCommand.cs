@@ -1,16 +1,12 @@
 using SelneTro.Bridge.SingleFlow.Project.Media.Filters;
-using SelneTro.Bridge.Helpers;
-using SelneTro.Bridge.JsonHelpers;
 using SelneTro.Bridge.Models;
 using SelneTro.Bridge.SingleFlow.ReflectCommand;
 using SelneTro.Communication;
 using SelneTro.GAService.Models;
 using SelneTro.Infrastructure.Helpers;
 using SelneTro.Models;
-using SelneTro.Models.Input;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model;
-using SelneTro.Models.Project;
 using SelneTro.ProjectService.TrackOper.Logic.Media;
 using System;
 using System.Collections.Generic;

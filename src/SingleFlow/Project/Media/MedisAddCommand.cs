@@ -1,13 +1,9 @@
-using SelneTro.Bridge.InvokeFFmpeg.Export;
 using SelneTro.Bridge.Models;
 using SelneTro.Communication;
 using SelneTro.Models;
-using SelneTro.Models.EnumType;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.PropertyEffects;
-using SelneTro.ProjectService.OperLog;
 using SelneTro.ProjectService.TrackOper.Logic.Media;
-using SelneTro.ProjectService.TrackOper.Logic.StatusBar;
 using SelneTro.ProjectService.TrackOper.Logic.Track;
 using System;
 using System.Collections.Generic;

@@ -1,18 +1,11 @@
 using SelneTro.Bridge.Models;
-using SelneTro.Bridge.Notification;
-using SelneTro.Bridge.SingleFlow.Media.Adjustment;
-using SelneTro.Bridge.SingleFlow.Media.Crop;
-using SelneTro.Bridge.SingleFlow.Media.Effects;
 using SelneTro.Bridge.SingleFlow.Project.Media.Apply;
 using SelneTro.Bridge.SingleFlow.Project.Media.Effects;
 using SelneTro.Bridge.SingleFlow.Project.Media.Filters;
-using SelneTro.Bridge.SingleFlow.Project.Media.MedisGroup.Split;
-using SelneTro.Bridge.SingleFlow.Project.Media.Transition.Add;
 using SelneTro.Models;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model.Crop;
 using SelneTro.Models.Model.EnumType;
-using SelneTro.Models.Model.PlugInModel;
 using SelneTro.Models.Model.PropertyEditModel;
 using System;
 using System.Collections.Generic;
@@ -498,5 +491,23 @@ namespace SelneTro.Bridge.SingleFlow.Project.Media
             }
             return new EffectDeleteCommand(clipContent, afterExecCmd);
         }
+
+        public static BaseCommand SetMedisLocationScale(AddClipContent clipContent, ResizeEditPropertiesModel srcPropertiesModel, ResizeEditPropertiesModel changePropertiesModel, System.Func<Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> notifyTrackEvent, int currentFrameIndex) => throw new NotImplementedException();
+
+        public static BaseCommand MediaTrim(string id, string trackId, int trimLeft, int trimRight, System.Func<Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> notifyTrackEvent) => throw new NotImplementedException();
+
+        public static BaseCommand MedisCropEdit(global::SelneTro.OperationFlow.ProfessionalTrack.PropertyEdit.PropertyEditCacheController.CropEditEntity cropEditEntity, int currentFrameIndex, System.Func<Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> notifyTrackEvent) => throw new NotImplementedException();
+
+        public static BaseCommand MediaMove(string id, string trackId, int time, string desTrackId, System.Func<Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> notifyTrackEvent) => throw new NotImplementedException();
+
+        public static BaseCommand SetMediaSpeedReverse(string id, string trackId, double speed, bool reverse, System.Func<Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> notifyTrackEvent) => throw new NotImplementedException();
+
+        public static BaseCommand SetMediaSpeed(string id, string trackId, double speed, System.Func<Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> notifyTrackEvent) => throw new NotImplementedException();
+
+        public static BaseCommand SetMediaReverse(string id, string trackId, System.Func<Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> notifyTrackEvent) => throw new NotImplementedException();
+
+        public static BaseCommand SetMediaMute(string id, string trackId, bool mute, System.Func<Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> notifyTrackEvent) => throw new NotImplementedException();
+
+        public static BaseCommand SetClipAudioProperties(AddClipContent clipContent, AudioEditPropertiesModel srcPropertiesModel, AudioEditPropertiesModel changePropertiesModel, System.Func<Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> notifyTrackEvent) => throw new NotImplementedException();
     }
 }

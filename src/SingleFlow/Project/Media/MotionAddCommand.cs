@@ -1,16 +1,12 @@
 using SelneTro.Bridge.Models;
 using SelneTro.Communication;
-using SelneTro.Common.Helper;
 using SelneTro.Models;
 using SelneTro.Models.JsonModels;
 using SelneTro.ProjectService.TrackOper.Logic.Filter;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SelneTro.DataCache.DependencyInjection;
-using SelneTro.DataCache.Repositories.IRep;
 using SelneTro.DependencyInjection;
-using SelneTro.Models.Data;
 
 namespace SelneTro.Bridge.SingleFlow.Project.Media
 {

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Material.Common;
 using SelneTro.Communication;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models;

@@ -2,15 +2,11 @@ namespace SelneTro.Bridge.SingleFlow.Project.PlaceholderMedia
 {
     using SelneTro.Bridge.Models;
     using SelneTro.Communication;
-    using SelneTro.Infrastructure.Helpers.User;
     using System;
-    using SelneTro.Logs;
     using SelneTro.ProjectService.TrackOper.Logic.Media;
     using SelneTro.ProjectService;
     using SelneTro.Models.JsonModels;
-    using SelneTro.Models.Model.ProjectTrack;
     using SelneTro.Models;
-    using SelneTro.Models.Model.Permission;
     using SelneTro.Infrastructure.Helpers;
 
     internal class DeletePlaceholderMediaCommand : BaseCommand

@@ -3,7 +3,6 @@ namespace SelneTro.Bridge.SingleFlow.Project.PlaceholderMedia
     using System;
     using SelneTro.Bridge.Models;
     using SelneTro.Infrastructure.Helpers;
-    using SelneTro.Logs;
     using SelneTro.ProjectService.TrackOper.Logic.Media;
 
     /// <summary>

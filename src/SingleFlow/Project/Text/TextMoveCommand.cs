@@ -2,18 +2,13 @@ namespace SelneTro.Bridge.SingleFlow.Project.Text
 {
     using SelneTro.Bridge.Models;
     using SelneTro.Communication;
-    using SelneTro.Logs;
     using SelneTro.Models.JsonModels;
-    using SelneTro.Models.JsonModels.Sub;
     using SelneTro.ProjectService.TrackOper.Logic.Animation;
     using SelneTro.ProjectService.TrackOper.Logic.Track;
     using SelneTro.Models;
-    using SelneTro.Models.Model.ProjectTrack;
     using SelneTro.ProjectService;
     using SelneTro.ProjectService.TrackOper.Logic.Media;
     using SelneTro.ProjectService.TrackOper.Logic.Text;
-    using SelneTro.Update.Core;
-    using SelneTro.UserOperateInfo.DAL;
     using System;
     using System.Collections.Generic;
     using System.Linq;

@@ -4,13 +4,9 @@ namespace SelneTro.Bridge.SingleFlow.Project.Text
     using SelneTro.Communication;
     using SelneTro.Models.JsonModels;
     using System;
-    using SelneTro.Logs;
     using SelneTro.ProjectService.TrackOper.Logic.Animation;
     using SelneTro.ProjectService.TrackOper.Logic.Text;
-    using SelneTro.Listener;
-    using SelneTro.UserOperateInfo.DAL;
     using SelneTro.Models;
-    using SelneTro.Models.Model.ProjectTrack;
     using SelneTro.ProjectService;
 
     /// <summary>

@@ -4,7 +4,6 @@ namespace SelneTro.Bridge.SingleFlow.Project.Text
     using SelneTro.Communication;
     using SelneTro.Models.JsonModels;
     using System;
-    using SelneTro.Logs;
     using SelneTro.ProjectService.TrackOper.Logic.Text;
     using SelneTro.ProjectService;
 

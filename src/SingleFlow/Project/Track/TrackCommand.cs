@@ -265,5 +265,15 @@ namespace SelneTro.Bridge.SingleFlow.Project.Track
 
             return new TrackDeleteEmptyCommand(afterExecCmd);
         }
+
+        public static BaseCommand AddMediaTrack(System.Func<Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> notifyTrackEvent) => throw new NotImplementedException();
+
+        public static BaseCommand AddAudioTrack(System.Func<Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> notifyTrackEvent) => throw new NotImplementedException();
+
+        public static BaseCommand DeleteEmptyTrack(string[] trackIds, System.Func<Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> notifyTrackEvent) => throw new NotImplementedException();
+
+        public static BaseCommand DeleteSelectedTrack(string trackId, System.Func<Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> notifyTrackEvent) => throw new NotImplementedException();
+
+        public static BaseCommand LockTrack(int currentFrameIndex, string trackId, bool isLocked, System.Func<Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> notifyTrackEvent) => throw new NotImplementedException();
     }
 }

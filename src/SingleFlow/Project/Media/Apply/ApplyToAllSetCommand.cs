@@ -1,15 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SelneTro.Bll.Manager.Project;
-using SelneTro.Bll.Manager.WebMessage;
 using SelneTro.Bll.Services;
 using SelneTro.Bridge.Models;
 using SelneTro.Communication;
 using SelneTro.Infrastructure;
 using SelneTro.Models;
 using SelneTro.Models.JsonModels;
-using SelneTro.Models.Message;
 using SelneTro.Models.Model;
 using SelneTro.Models.Model.PropertyEditModel;
 using SelneTro.ProjectService.TrackOper.Logic.Media;

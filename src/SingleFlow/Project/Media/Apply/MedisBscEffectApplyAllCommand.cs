@@ -2,8 +2,6 @@ using SelneTro.Bridge.Models;
 using SelneTro.Communication;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model.PropertyEditModel;
-using SelneTro.ProjectXmlService.Helper;
-using SelneTro.Utility;
 using System;
 using System.Collections.Generic;
 using SelneTro.ProjectService.TrackOper.Logic.Media;

@@ -5,8 +5,6 @@ using SelneTro.Communication;
 using SelneTro.Models;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model.PropertyEditModel;
-using SelneTro.ProjectXmlService.Helper;
-using SelneTro.Utility;
 using System;
 using System.Linq;
 using SelneTro.ProjectService.Helper;
@@ -22,8 +20,8 @@ namespace SelneTro.Bridge.SingleFlow.Project.Media.Apply
     class MedisBscEffectCommand : BaseCommand
     {
         private AddClipContent _stClipContent = null;
-        private EffectStruct _srcEffect = null;
-        private EffectStruct _changeEffect = null;
+        private EffectStruct _srcEffect; // fault mended: was "= null", which a struct (EffectStruct) cannot take
+        private EffectStruct _changeEffect; // fault mended: was "= null", which a struct (EffectStruct) cannot take
         private FilterAddCommand _effectAddCommand = null;
         private FilterDeleteCommand _effectDeleteCommand = null;
         private MotionAddCommand _motionAddCommand = null;

@@ -1,8 +1,4 @@
 using SelneTro.Bll.Services;
-using SelneTro.Bridge.CppMessage;
-using SelneTro.Bridge.CppMessage.CppToCSharp;
-using SelneTro.Bridge.CppMessage.CSharpToCpp;
-using SelneTro.Bridge.Device;
 using SelneTro.Bridge.Models;
 using SelneTro.Bridge.SingleFlow.Project.Animation;
 using SelneTro.Common;
@@ -15,8 +11,6 @@ using SelneTro.Models.Model.PropertyEditModel;
 using SelneTro.ProjectService.TrackOper.Logic.Media;
 using SelneTro.ProjectService.TrackOper.Logic.Track;
 using SelneTro.ProjectService.TrackOper.Logic.Transition;
-using SelneTro.ProjectService.TrackOper.Model;
-using SelneTro.ProjectService.TrackOper.Model.Command;
 using System;
 using System.Collections.Generic;
 using System.Linq;

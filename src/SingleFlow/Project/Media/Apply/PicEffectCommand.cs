@@ -1,7 +1,3 @@
-using SelneTro.Bridge.CppMessage;
-using SelneTro.Bridge.CppMessage.CppToCSharp;
-using SelneTro.Bridge.CppMessage.CSharpToCpp;
-using SelneTro.Bridge.Device;
 using SelneTro.Bridge.Models;
 using SelneTro.Bridge.SingleFlow.Project.Animation;
 using SelneTro.Common;
@@ -11,8 +7,6 @@ using SelneTro.LogFactory;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model.PropertyEditModel;
 using SelneTro.ProjectService.TrackOper.Logic.Track;
-using SelneTro.ProjectService.TrackOper.Model;
-using SelneTro.ProjectService.TrackOper.Model.Command;
 using System;
 using System.Collections.Generic;
 using System.Windows;

@@ -1,11 +1,9 @@
-using SelneTro.Bll.Manager.Project;
 using SelneTro.Bll.Services;
 
 using SelneTro.Infrastructure;
 
 using SelneTro.Models;
 using SelneTro.Models.JsonModels;
-using SelneTro.Models.Message;
 
 using SelneTro.ProjectService.TrackOper.Logic.Effect;
 using SelneTro.Communication;
@@ -13,10 +11,7 @@ using SelneTro.Communication;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SelneTro.Bll.Manager.WebMessage;
 using SelneTro.Bridge.Models;
-using SelneTro.Models.AdvertService;
-using SelneTro.Models.AdvertService.EffectSubFilter;
 using SelneTro.Models.Model.PropertyEditModel;
 
 namespace SelneTro.Bridge.SingleFlow.Project.Media.Effects

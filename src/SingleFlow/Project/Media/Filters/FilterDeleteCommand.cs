@@ -4,7 +4,6 @@ using SelneTro.Infrastructure;
 using SelneTro.Models;
 using SelneTro.Models.JsonModels;
 using SelneTro.ProjectService;
-using SelneTro.ProjectService.CPPInterface;
 using SelneTro.ProjectService.TrackOper.Logic;
 using SelneTro.ProjectService.TrackOper.Logic.Filter;
 using System;

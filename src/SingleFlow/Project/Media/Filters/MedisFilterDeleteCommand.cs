@@ -1,8 +1,6 @@
 using SelneTro.Bridge.Models;
-using SelneTro.Infrastructure.Helper;
 using SelneTro.Models;
 using SelneTro.Models.JsonModels;
-using SelneTro.ProjectService.CPPInterface;
 using System;
 
 namespace SelneTro.Bridge.SingleFlow.Project.Media.Filters

@@ -1,0 +1,8 @@
+namespace SelneTro.Common.ErrorEn
+{
+    public enum ErrorCode
+    {
+        Failed = 0,
+        Succeed = 1
+    }
+}

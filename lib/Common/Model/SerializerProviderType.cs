@@ -1,0 +1,7 @@
+namespace SelneTro.Common.Model
+{
+    public enum SerializerProviderType
+    {
+        XmlSplitFileSerilizer
+    }
+}

@@ -1,0 +1,64 @@
+using System;
+using System.Configuration;
+using System.Diagnostics;
+using System.IO;
+using System.Runtime.InteropServices;
+using System.Security.Cryptography;
+using System.Text;
+
+namespace SelneTro.Common.Utls
+{
+    public static class MD5Utl
+    {
+        /// <summary>Lower-case hex MD5 of the file; empty when the file does not exist.</summary>
+        public static string GetFileMd5(string path)
+        {
+            if (!File.Exists(path))
+                return string.Empty;
+            using (var md5 = MD5.Create())
+            using (var stream = File.OpenRead(path))
+                return BitConverter.ToString(md5.ComputeHash(stream)).Replace("-", "").ToLowerInvariant();
+        }
+    }
+
+    public static class ProccessUtil
+    {
+        [DllImport("kernel32.dll", SetLastError = true)]
+        private static extern bool TerminateProcess(IntPtr process, uint exitCode);
+
+        /// <summary>Ends the process whose handle (Process.Handle) is given.</summary>
+        public static void KillProccess(int processHandle)
+        {
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+                throw new PlatformNotSupportedException("Process handles can only be terminated on Windows.");
+            if (!TerminateProcess(new IntPtr(processHandle), 1))
+                throw new System.ComponentModel.Win32Exception(Marshal.GetLastWin32Error());
+        }
+    }
+
+    public static class FTPUtl
+    {
+        /// <summary>DES-CBC decryption of a base64 text; key and IV are the 8 characters of setting DesKey.</summary>
+        public static string DesDecrypt(string encrypted)
+        {
+            byte[] key = Encoding.UTF8.GetBytes(ConfigurationManager.AppSettings["DesKey"] ?? string.Empty);
+            if (key.Length != 8)
+                throw new ConfigurationErrorsException("Setting DesKey must hold 8 characters.");
+            using (var des = DES.Create())
+            using (ICryptoTransform decryptor = des.CreateDecryptor(key, key))
+            {
+                byte[] data = Convert.FromBase64String(encrypted);
+                return Encoding.UTF8.GetString(decryptor.TransformFinalBlock(data, 0, data.Length));
+            }
+        }
+    }
+
+    public static class ImageSourceUtil
+    {
+        public static void DeleteThumImagePathFile(string thumImagePath)
+        {
+            if (File.Exists(thumImagePath))
+                File.Delete(thumImagePath);
+        }
+    }
+}

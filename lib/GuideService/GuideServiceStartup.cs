@@ -1,0 +1,6 @@
+using SelneTro.GuideService.Interfaces;
+
+namespace SelneTro.GuideService
+{
+    public class GuideServiceStartup : IGuideService { }
+}

@@ -1,0 +1,4 @@
+namespace SelneTro.GuideService.Interfaces
+{
+    public interface IGuideService { }
+}

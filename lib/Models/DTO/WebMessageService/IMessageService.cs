@@ -1,0 +1,7 @@
+namespace SelneTro.Models.DTO.WebMessageService
+{
+    public interface IMessageService
+    {
+        string GetMessage();
+    }
+}

@@ -1,0 +1,55 @@
+using System;
+
+namespace SelneTro.Models
+{
+    public class MaterialModel
+    {
+        public string ID { get; set; }
+        public MaterialType _Type { get; set; }
+        public string DisplayName { get; set; }
+        public string FileName { get; set; }
+        public string SourceFileAddress { get; set; }
+        public string PreviewPath { get; set; }
+        public string ThumImagePath { get; set; }
+        public string PlayUrl { get; set; }
+        public string FullScreenUrl { get; set; }
+        public string Category { get; set; }
+        public string CategoryPathName { get; set; }
+        public string TextType { get; set; }
+        public DateTime CreatedDate { get; set; }
+        public TimeSpan Duration { get; set; }
+        public double Fps { get; set; }
+        public int In { get; set; }
+        public int FpsLength { get; set; }
+        public int SortIndex { get; set; }
+        public bool IsDownload { get; set; }
+        public bool IsNotFound { get; set; }
+        public bool IsSelected { get; set; }
+        public bool IsSystem { get; set; }
+        public bool NoneEffect { get; set; }
+    }
+
+    public static class MaterialModelExtensions
+    {
+        public static int ConvertToFrame(this TimeSpan duration, double fps) => (int)Math.Round(duration.TotalSeconds * fps, MidpointRounding.AwayFromZero);
+    }
+
+    // Several spellings are used by callers; each is its own value.
+    public enum MaterialType
+    {
+        Video, video, Media, Current, Image, Pictures, Music, PCM,
+        Text, TEXT, text, subtitle, Title, VideoTitle, Text_Attachment, Font, BubbleText,
+        Animation, TEXTANIMATE, STAMPANIMATE, StickerAnimation, STICKER, ScrawlPicture, Expression, element, document,
+        Motion, Move,
+        Effect, EffectVideo, VisualEffect, VisualFilter, Filter, filter,
+        Transition, transition, Trasition,
+        MT_Video, MT_Text, MT_Animation
+    }
+
+    // Values of MaterialModel.Category.
+    public static class MediaType
+    {
+        public const string Videos = "Videos";
+        public const string Pictures = "Pictures";
+    }
+}

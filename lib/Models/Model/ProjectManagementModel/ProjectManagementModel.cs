@@ -1,0 +1,33 @@
+using System;
+using System.Collections.Generic;
+using SelneTro.GAService.Models;
+using SelneTro.Models.Model.RatioModel;
+
+namespace SelneTro.Models.Model.ProjectManagementModel
+{
+    public class ProjectManagementModel
+    {
+        public ProjectManagementModel()
+        {
+        }
+
+        public ProjectManagementModel(AspectRatioModel aspectRatio)
+        {
+            AspectRatio = aspectRatio;
+        }
+
+        public string Id { get; set; }
+        public string Version { get; set; }
+        public string SavePath { get; set; }
+        public AspectRatioModel AspectRatio { get; set; }
+        public List<MaterialModel> MaterialModelList { get; set; }
+        public IList<OperationLog> _OperationLogs { get; set; } = new List<OperationLog>();
+    }
+
+    public class RecentProjectModel
+    {
+        public string DisplayImg { get; set; }
+
+        public void VerifyCanUse() => throw new NotImplementedException();
+    }
+}

@@ -1,0 +1,6 @@
+namespace SelneTro.Models.Model.RatioModel
+{
+    public class AspectRatioModel
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace SelneTro.ProjectService.Storage.Repostories
+{
+    public interface ISecurityRole
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace SelneTro.Bridge.Models.ProfessionalEntity.Filter
+{
+    public class FilterApplyToAllEntity
+    {
+    }
+
+    public class FilterApplyToSelectedEntity
+    {
+    }
+}

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using SelneTro.Bll.Services;
 using SelneTro.Bridge.SingleFlow.AppStart;
 using SelneTro.Common.Utls;
 using SelneTro.Communication;
@@ -8,6 +9,7 @@ using SelneTro.Communication.ITF;
 using SelneTro.DependencyInjection;
 using SelneTro.LogFactory.ITF;
 using SelneTro.LogFactory.Impl.Log4Net;
+using SelneTro.Permission;
 using Xunit;
 
 namespace SelneTro.Tests
@@ -61,6 +63,27 @@ namespace SelneTro.Tests
 
             string copy = Path.Combine(PathUtils.PasCheckCachePath, "SelneTro.PasCheck.exe.config");
             Assert.Equal(MD5Utl.GetFileMd5(source), MD5Utl.GetFileMd5(copy));
+        }
+
+        [Fact]
+        public void InitRunEnvironment_shows_ads_on_the_first_run_only()
+        {
+            File.Delete(Path.Combine(PathUtils.CachePath, "FirstRun.mark"));
+            UserPreferencesService.ShowAD = false;
+            new EnvironmentController().CheckSoftwareRunNumber();
+            Assert.True(UserPreferencesService.ShowAD);
+
+            UserPreferencesService.ShowAD = false;
+            new EnvironmentController().CheckSoftwareRunNumber();
+            Assert.False(UserPreferencesService.ShowAD);
+        }
+
+        [Fact]
+        public void CheckOnlineResult_is_empty_for_a_copy_without_a_licence()
+        {
+            File.Delete(Path.Combine(PathUtils.PasCheckCachePath, "SelneTro.PasCheck.exe.key"));
+            new ProductRegisterCommand(new Log4NetImpl(PathUtils.LogPath)).CheckingOnline(out string result);
+            Assert.Equal(string.Empty, result);
         }
     }
 }

@@ -1,3 +1,4 @@
+// Stand-in for the ad service: there is no ad server, so no ad messages are loaded.
 using SelneTro.Bll.Interfaces;
 using SelneTro.LogFactory;
 using SelneTro.LogFactory.ITF;

@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using SelneTro.Common.Utls;
 using SelneTro.ElementsManager.Impl;
 using SelneTro.LogFactory.ITF;
 
@@ -43,7 +45,17 @@ namespace SelneTro.Permission
         public bool Activate(string licenseCode, out string msg) => throw new NotImplementedException();
         public bool ActiveOffline(string licenseCode, string activationCode, out string msg) => throw new NotImplementedException();
         public string GetEncryptedLicenseInformation(string licenseCode) => throw new NotImplementedException();
-        public void CheckingOnline(out string result) => throw new NotImplementedException();
+        /// <summary>
+        /// Asks the licence server about the activated licence; a copy without the activation key that a
+        /// registration leaves in the PasCheck cache has no licence to ask about, and the result stays empty.
+        /// </summary>
+        public void CheckingOnline(out string result)
+        {
+            result = string.Empty;
+            if (!File.Exists(Path.Combine(PathUtils.PasCheckCachePath, "SelneTro.PasCheck.exe.key")))
+                return;
+            throw new NotImplementedException();
+        }
     }
 
     public class BuyRuleImpl : IBuyRule

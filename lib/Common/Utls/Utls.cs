@@ -38,19 +38,11 @@ namespace SelneTro.Common.Utls
 
     public static class FTPUtl
     {
-        /// <summary>DES-CBC decryption of a base64 text; key and IV are the 8 characters of setting DesKey.</summary>
-        public static string DesDecrypt(string encrypted)
-        {
-            byte[] key = Encoding.UTF8.GetBytes(ConfigurationManager.AppSettings["DesKey"] ?? string.Empty);
-            if (key.Length != 8)
-                throw new ConfigurationErrorsException("Setting DesKey must hold 8 characters.");
-            using (var des = DES.Create())
-            using (ICryptoTransform decryptor = des.CreateDecryptor(key, key))
-            {
-                byte[] data = Convert.FromBase64String(encrypted);
-                return Encoding.UTF8.GetString(decryptor.TransformFinalBlock(data, 0, data.Length));
-            }
-        }
+        /// <summary>
+        /// Turns the product's encrypted online-materials address back into text. Not written: the address is
+        /// kept hidden by the product and no decoder for it is made here; an empty onlineCatesConfig never calls it.
+        /// </summary>
+        public static string DesDecrypt(string encrypted) => throw new NotImplementedException();
     }
 
     public static class ImageSourceUtil

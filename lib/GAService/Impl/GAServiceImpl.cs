@@ -1,3 +1,4 @@
+// Stand-in for the analytics (GA) service: nothing is sent anywhere; what it is asked to record is only logged.
 using System;
 using SelneTro.GAService.ITF;
 using SelneTro.GAService.Models;

@@ -11,6 +11,9 @@ using SelneTro.LogFactory.ITF;
 using SelneTro.LogFactory.Impl.Log4Net;
 using Xunit;
 
+// The tests share one DI host and start engine stand-ins on the same loopback ports: run them one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace SelneTro.Tests
 {
     [Collection("Host")]

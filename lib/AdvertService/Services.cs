@@ -2,6 +2,7 @@ using System;
 using SelneTro.AutoTaskService.Interfaces;
 using SelneTro.GAService.Models;
 using SelneTro.Infrastructure.Interfaces;
+using SelneTro.LogFactory;
 using SelneTro.LogFactory.ITF;
 using SelneTro.Models.Model;
 
@@ -16,7 +17,8 @@ namespace SelneTro.AdvertService
             _log = log;
         }
 
-        public void GeneralOperate(string operate, string content, bool flag = true) => throw new NotImplementedException();
+        /// <summary>Writes the user's operation to the log.</summary>
+        public void GeneralOperate(string operate, string content, bool flag = true) => _log.Log(LogType.UserAction, operate + ": " + content);
         public void MeterialOperate(UserOperateLogType logType, string name, OperateCommand command, string content) => throw new NotImplementedException();
     }
 

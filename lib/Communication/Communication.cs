@@ -22,6 +22,12 @@ namespace SelneTro.Communication
         GetOpenGLInfo,
         GetHardwareInfo,
         CM_EFFECTS_GET_BACKGROUND_BY_FRAME,
+        CM_EXPORT_START,
+        CM_EXPORT_GET_PROGRESS,
+        CM_EXPORT_CANCEL,
+        CM_CONSUMER_START,
+        CM_CONSUMER_STOP,
+        CM_FFMPEG_FRAME_TO_IMAGE,
         Quit
     }
 

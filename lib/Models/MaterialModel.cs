@@ -1,4 +1,5 @@
 using System;
+using SelneTro.Models.Interfaces;
 
 namespace SelneTro.Models
 {
@@ -27,6 +28,20 @@ namespace SelneTro.Models
         public bool IsSelected { get; set; }
         public bool IsSystem { get; set; }
         public bool NoneEffect { get; set; }
+    }
+
+    /// <summary>A category of a material panel; the Default one stands for all the panel's materials.</summary>
+    public class MaterialCategory : ICategory
+    {
+        public MaterialCategory(string categoryName, bool isDefault)
+        {
+            CategoryName = categoryName;
+            Default = isDefault;
+        }
+
+        public string CategoryName { get; }
+        public bool Default { get; }
+        public int Count { get; set; }
     }
 
     public static class MaterialModelExtensions

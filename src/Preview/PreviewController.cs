@@ -65,9 +65,9 @@ namespace SelneTro.Bridge.Preview
             
         }
 
-        internal void UpdateTotalFrame(int seekFrame)
+        internal void UpdateTotalFrame(int seekFrame, object tag = null)
         {
-            _previewManager.UpdateTotalFrame(seekFrame);
+            _previewManager.UpdateTotalFrame(seekFrame, tag);
         }
 
         internal bool IsCommandComplete()
@@ -199,27 +199,28 @@ namespace SelneTro.Bridge.Preview
 
         public void Seek(SeekModel seekModel)
         {
-            throw new NotImplementedException();
+            _previewManager.Seek(seekModel.SourceId, seekModel.Frame, seekModel.ForcRefresh);
+            seekModel.Complete?.Invoke();
         }
 
-        public bool Screenshot(object info)
+        public bool Screenshot(ScreenshotInfo info)
         {
-            throw new NotImplementedException();
+            return _previewManager.Screenshot(info);
         }
 
-        public bool TakePalyerViewImage(object info)
+        public bool TakePalyerViewImage(ScreenshotInfo info)
         {
-            throw new NotImplementedException();
+            return _previewManager.TakePlayerViewImage(info);
         }
 
         public void PreviewMaterial(MaterialModel material)
         {
-            throw new NotImplementedException();
+            _previewManager.PreviewMaterial(material);
         }
 
         public int GetCppCurrentFrame()
         {
-            throw new NotImplementedException();
+            return _previewManager.GetCppCurrentFrame();
         }
 
         public void Dispose()

@@ -91,6 +91,10 @@ namespace SelneTro.Stubs.Engine
 
         private static string Handle(string command, JObject content)
         {
+            if (command.StartsWith("Player"))
+                return Player(command.Substring(6), content);
+            if (command.StartsWith("CM_EXPORT_"))
+                return Export(command, content);
             if (content != null)
                 Keep(command, content);
             if (command.Contains("Play"))
@@ -144,6 +148,150 @@ namespace SelneTro.Stubs.Engine
             Directory.CreateDirectory(folder);
             bool image = ImageExtensions.Contains(Path.GetExtension(path).ToLowerInvariant());
             File.WriteAllBytes(path, image ? BlankPng : new byte[0]);
+        }
+
+        // ---- Preview player (SelneTro.PreviewService.PreviewManager): the "Player..." commands. ----
+        private static double _fps = 25;
+        private static double _carry;
+        private static DateTime _last = DateTime.UtcNow;
+
+        private static string Player(string command, JObject content)
+        {
+            Advance();
+            long frame = Math.Max(0, Math.Min((long?)content?["Frame"] ?? Position, TotalFrame));
+            try
+            {
+                switch (command)
+                {
+                    case "Open":
+                        _fps = (double?)content?["Fps"] ?? 25;
+                        Playing = false;
+                        break;
+                    case "Clear":
+                    case "Reset":
+                        Playing = false;
+                        Position = 0;
+                        TotalFrame = command == "Clear" ? 0 : TotalFrame;
+                        break;
+                    case "PrePlay":
+                    case "Seek":
+                    case "FullScreen":
+                        Position = frame;
+                        break;
+                    case "Play":
+                        Position = Position >= TotalFrame ? 0 : Position;
+                        Playing = TotalFrame > 0;
+                        break;
+                    case "Pause":
+                        Playing = false;
+                        break;
+                    case "Stop":
+                        Playing = false;
+                        Position = 0;
+                        break;
+                    case "SetVolume":
+                        Volume = (int)content["Volume"];
+                        break;
+                    case "Material":
+                        TotalFrame = (long)content["Length"];
+                        Position = 0;
+                        Playing = false;
+                        break;
+                    case "Load":
+                        TotalFrame = (long?)JObject.Parse(File.ReadAllText((string)content["ProjectFile"]))["TotalFrame"] ?? 0;
+                        Position = 0;
+                        Playing = false;
+                        break;
+                    case "Save":
+                        File.WriteAllText((string)content["ProjectFile"], new JObject { ["TotalFrame"] = TotalFrame, ["Volume"] = Volume }.ToString());
+                        break;
+                    case "Screenshot":
+                    case "ViewImage":
+                        WritePlaceholder((string)content["OutFile"]);
+                        break;
+                    case "GetState":
+                        return new JObject { ["Playing"] = Playing, ["Position"] = Position, ["TotalFrame"] = TotalFrame, ["Volume"] = Volume }.ToString(Newtonsoft.Json.Formatting.None);
+                }
+                return "true";
+            }
+            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException || ex is Newtonsoft.Json.JsonException || ex is ArgumentException)
+            {
+                return "false";
+            }
+        }
+
+        /// <summary>Moves the position on by the time passed while playing; playback halts at the end of the timeline.</summary>
+        private static void Advance()
+        {
+            DateTime now = DateTime.UtcNow;
+            _carry = Playing ? _carry + (now - _last).TotalSeconds * _fps : 0;
+            _last = now;
+            long step = (long)_carry;
+            _carry -= step;
+            if (!Playing)
+                return;
+            Position = Math.Min(Position + step, TotalFrame);
+            Playing = Position < TotalFrame;
+        }
+
+        // ---- Export (SelneTro.FFmpeg.Impl.FFmpegImpl.Export): CM_EXPORT_START renders in the background, 5% every
+        // 100 ms, and writes a blank file at SavePath at 100%; CM_EXPORT_GET_PROGRESS answers {Percent, State, Message}
+        // (State Running, Done, Cancelled or Error); CM_EXPORT_CANCEL stops the render before it writes anything. ----
+        private static double _exportPercent;
+        private static string _exportState = "None", _exportMessage = "";
+        private static int _exportRun;
+
+        private static string Export(string command, JObject content)
+        {
+            if (command == "CM_EXPORT_START")
+            {
+                string path = (string)content?["SavePath"];
+                int run = ++_exportRun;
+                _exportPercent = 0;
+                _exportMessage = "";
+                _exportState = string.IsNullOrEmpty(path) ? "Error" : "Running";
+                if (_exportState == "Error")
+                    return "false";
+                new Thread(() => Render(run, path)) { IsBackground = true }.Start();
+                return "true";
+            }
+            if (command == "CM_EXPORT_CANCEL")
+            {
+                _exportRun++;
+                _exportState = _exportState == "Running" ? "Cancelled" : _exportState;
+                return "true";
+            }
+            return new JObject { ["Percent"] = _exportPercent, ["State"] = _exportState, ["Message"] = _exportMessage }.ToString(Newtonsoft.Json.Formatting.None);
+        }
+
+        private static void Render(int run, string path)
+        {
+            for (int percent = 5; ; percent += 5)
+            {
+                Thread.Sleep(100);
+                lock (Lock)
+                {
+                    if (run != _exportRun)
+                        return;
+                    if (percent < 100)
+                    {
+                        _exportPercent = percent;
+                        continue;
+                    }
+                    try
+                    {
+                        WritePlaceholder(path);
+                        _exportPercent = 100;
+                        _exportState = "Done";
+                    }
+                    catch (Exception ex)
+                    {
+                        _exportState = "Error";
+                        _exportMessage = ex.Message;
+                    }
+                    return;
+                }
+            }
         }
     }
 }

@@ -20,10 +20,27 @@ namespace SelneTro.Bll.Services
         public T Value { get; }
     }
 
+    /// <summary>The colour LUTs a clip can use: "None" first, then each .cube file of the LUT folder beside the program (label: file name, value: path).</summary>
     public static class CubeLUTFilesService
     {
-        public static Dictionary<string, string> GetCache() => throw new NotImplementedException();
-        public static List<LabelledValue<string>> GetLutsCache() => throw new NotImplementedException();
+        public const string None = "None";
+
+        public static Dictionary<string, string> GetCache()
+        {
+            var cache = new Dictionary<string, string>();
+            GetLutsCache().ForEach(t => cache[t.Label] = t.Value);
+            return cache;
+        }
+
+        public static List<LabelledValue<string>> GetLutsCache()
+        {
+            var luts = new List<LabelledValue<string>> { new LabelledValue<string>(None, None) };
+            string folder = Path.Combine(PathUtils.AppPath, "LUT");
+            if (Directory.Exists(folder))
+                foreach (string file in Directory.GetFiles(folder, "*.cube"))
+                    luts.Add(new LabelledValue<string>(Path.GetFileNameWithoutExtension(file), file));
+            return luts;
+        }
     }
 
     public static class UserPreferencesService

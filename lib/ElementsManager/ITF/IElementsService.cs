@@ -15,6 +15,7 @@ namespace SelneTro.ElementsManager.ITF
         bool ResolveMaterialResource(MaterialModel material, ResourceTypes resourceType);
         Task<bool> DownLoadAsync(IWebService webService, MaterialModel material, Action<int, int> progress, CancellationToken cancellationToken);
         Task InitiateOnlineVersion(string url, string version);
+        List<ResourceTypes> LoadOnlineMaterialTypes();
     }
 
     public interface IMediaService

@@ -8,16 +8,6 @@ namespace SelneTro.ElementsManager.Impl
     {
     }
 
-    public class SecurityRoleManager : ISecurityRole
-    {
-        private readonly ILog _log;
-
-        public SecurityRoleManager(ILog log)
-        {
-            _log = log;
-        }
-    }
-
     public class ThumbManager : IThumb
     {
         private readonly ILog _log;

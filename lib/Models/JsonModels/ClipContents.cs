@@ -25,8 +25,10 @@ namespace SelneTro.Models.JsonModels
         public MaterialModel RawModel { get; set; }
         public EffectAttributeModel AttributeInfo { get; set; }
         public List<AddFilterContent> EffectIds { get; set; }
+        /// <summary>Position and size of an animation clip.</summary>
+        public SelneTro.Models.Model.PropertyEditModel.ResizeEditPropertiesModel Resize { get; set; }
 
-        public int GetTrackLevel() => throw new NotImplementedException();
+        public int GetTrackLevel() => SelneTro.ProjectService.TrackOper.TrackUtil.GetLevel(TrackID);
     }
 
     public class AddFilterContent
@@ -34,6 +36,8 @@ namespace SelneTro.Models.JsonModels
         public string Title { get; set; }
         public string FilterType { get; set; }
         public MaterialModel RawModel { get; set; }
+        /// <summary>The filter's values (e.g. "Frames" of a volume fade, "Gain" of the volume, the crop edges).</summary>
+        public Dictionary<string, string> Property { get; set; } = new Dictionary<string, string>();
     }
 
     public class AddTrackContent

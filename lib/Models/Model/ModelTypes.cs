@@ -20,5 +20,9 @@ namespace SelneTro.Models.Model
 
     public class PlayProgressInfo
     {
+        public int CurrentFrame { get; set; }
+        public int TotalFrame { get; set; }
+        /// <summary>What the caller of UpdateTotalFrame handed in, or null.</summary>
+        public object Tag { get; set; }
     }
 }

@@ -26,12 +26,20 @@ namespace SelneTro.PreviewService.Models
     public class ProducersScreenshotEntity
     {
         public string PlayerId { get; set; }
-        public object Info { get; set; }
+        public ScreenshotInfo Info { get; set; }
     }
 
     public class PreviewScreenshotEntity
     {
         public string PlayerId { get; set; }
-        public object Info { get; set; }
+        public ScreenshotInfo Info { get; set; }
+    }
+
+    /// <summary>Where a screenshot goes and its size (0: the player's size).</summary>
+    public class ScreenshotInfo
+    {
+        public string FilePath { get; set; }
+        public int Width { get; set; }
+        public int Height { get; set; }
     }
 }

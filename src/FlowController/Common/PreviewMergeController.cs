@@ -612,7 +612,7 @@ namespace SelneTro.Bridge.FlowController.Common
             {
                 return;
             }
-            playerPreview.UpdateTotalFrame(seekFrame);
+            playerPreview.UpdateTotalFrame(seekFrame,tag);
         }
 
         /// <summary>暂停播放</summary>

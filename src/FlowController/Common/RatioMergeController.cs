@@ -99,8 +99,7 @@ namespace SelneTro.Bridge.FlowController.Common
         }
 
         /// <summary>
-        /// Adapter from integer System.Drawing.Size to the double-based System.Windows.Size the
-        /// controller expects. For example, 1920x1080 becomes 1920.0x1080.0 with no rounding.
+        /// Passes the request's two WPF sizes on to the ratio controller.
         /// </summary>
         public Size ConvertSize(Size srcRect, Size ratioRect)
         {

@@ -318,9 +318,14 @@ namespace SelneTro.Bridge.SingleFlow.Material
 
         protected string CategoryName { get; set; }
 
+        /// <summary>
+        /// A lost online material fetched again: once this panel has loaded its materials, the entries with its ID
+        /// are pointed at the downloaded resource.
+        /// </summary>
         public virtual void LoadMaterialResource(DownloadEventHandleModel model)
         {
-            throw new NotImplementedException();
+            if (LstSysMaterial != null)
+                LoadMaterialResource(model.MaterialModel);
         }
 
         public void Dispose()

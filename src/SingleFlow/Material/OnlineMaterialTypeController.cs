@@ -1,12 +1,16 @@
-using System;
+using SelneTro.DependencyInjection;
+using SelneTro.ElementsManager.ITF;
 
 namespace SelneTro.Bridge.SingleFlow.Material
 {
     internal class OnlineMaterialTypeController
     {
+        /// <summary>
+        /// The resource types that have online materials (List&lt;ResourceTypes&gt;).
+        /// </summary>
         public object LoadOnlineMaterialType()
         {
-            throw new NotImplementedException();
+            return Host.Current?.GetService<IElementsService>()?.LoadOnlineMaterialTypes();
         }
     }
 }

@@ -56,7 +56,7 @@ namespace SelneTro.Bridge.SingleFlow.ModulesStatus
 
         public void ShowPreviewPlayer()
         {
-            throw new NotImplementedException();
+            ShowPreviewPlayer(null);
         }
 
         public void Dispose()

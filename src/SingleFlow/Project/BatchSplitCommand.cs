@@ -189,7 +189,9 @@ namespace SelneTro.Bridge.SingleFlow.Project
                     _userOperate?.GeneralOperate("split", "Video Split:" + content.RawModel.FileName, false);
                     // Every child command shares this batch's callback and split time. The
                     // children are created once and reused for every execute and undo.
-                    _lstSplitMediaCommand.Add(MedisOper.SplitMedia(content, _splitTime, _afterExecCmd));
+                    var split = MedisOper.SplitMedia(content, _splitTime, _afterExecCmd);
+                    if (split != null)
+                        _lstSplitMediaCommand.Add(split);
                 }
             }
 

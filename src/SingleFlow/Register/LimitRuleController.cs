@@ -77,9 +77,13 @@ namespace SelneTro.Bridge.SingleFlow.Register
             }
         }
 
+        /// <summary>As CheckingOperate(totalFrame); when it shows the time-limit prompt, upgradeAction follows it.</summary>
         public void CheckingOperate(long totalFrame, Action upgradeAction)
         {
-            throw new NotImplementedException();
+            bool checking = _IsCheckingOperate;
+            CheckingOperate(totalFrame);
+            if (checking && !_IsCheckingOperate)
+                upgradeAction?.Invoke();
         }
 
         public void CheckingExportComplete()

@@ -26,6 +26,10 @@ namespace SelneTro.Models.Model.ProjectManagementModel
 
     public class RecentProjectModel
     {
+        public string Id { get; set; }
+        public string Name { get; set; }
+        public string ProjectPath { get; set; }
+        public DateTime LastTime { get; set; }
         public string DisplayImg { get; set; }
 
         public void VerifyCanUse() => throw new NotImplementedException();

@@ -1,16 +1,17 @@
 using System;
 using SelneTro.Bridge.Models;
+using SelneTro.Bridge.SingleFlow.Material.Animation;
 using SelneTro.Models.Model.ResourceUpdateModels;
 
 namespace SelneTro.Bridge.SingleFlow.Material.Audio
 {
-    internal class AudioController : MaterialController
+    /// <summary>
+    /// Music panel: loads, categorises and searches like the animation panel.
+    /// </summary>
+    internal class AudioController : AnimationController
     {
-        private readonly Action<MaterialEventEntity> _materialEvent;
-
-        public AudioController(Action<MaterialEventEntity> materialEvent)
+        public AudioController(Action<MaterialEventEntity> materialEvent) : base(materialEvent)
         {
-            _materialEvent = materialEvent;
             ResourceType = ResourceTypes.Music;
             CategoryType = MaterialCategoryType.Music;
         }

@@ -1,16 +1,17 @@
 using System;
 using SelneTro.Bridge.Models;
+using SelneTro.Bridge.SingleFlow.Material.Animation;
 using SelneTro.Models.Model.ResourceUpdateModels;
 
 namespace SelneTro.Bridge.SingleFlow.Material.BubbleText
 {
-    internal class BubbleTextController : MaterialController
+    /// <summary>
+    /// Bubble-text panel: loads, categorises and searches like the animation panel.
+    /// </summary>
+    internal class BubbleTextController : AnimationController
     {
-        private readonly Action<MaterialEventEntity> _materialEvent;
-
-        public BubbleTextController(Action<MaterialEventEntity> materialEvent)
+        public BubbleTextController(Action<MaterialEventEntity> materialEvent) : base(materialEvent)
         {
-            _materialEvent = materialEvent;
             ResourceType = ResourceTypes.BubbleText;
             CategoryType = MaterialCategoryType.BubbleText;
         }

@@ -1,16 +1,17 @@
 using System;
 using SelneTro.Bridge.Models;
+using SelneTro.Bridge.SingleFlow.Material.Animation;
 using SelneTro.Models.Model.ResourceUpdateModels;
 
 namespace SelneTro.Bridge.SingleFlow.Material.Effect
 {
-    internal class EffectController : MaterialController
+    /// <summary>
+    /// Filter panel: loads, categorises and searches like the animation panel.
+    /// </summary>
+    internal class EffectController : AnimationController
     {
-        private readonly Action<MaterialEventEntity> _materialEvent;
-
-        public EffectController(Action<MaterialEventEntity> materialEvent)
+        public EffectController(Action<MaterialEventEntity> materialEvent) : base(materialEvent)
         {
-            _materialEvent = materialEvent;
             ResourceType = ResourceTypes.Filter;
             CategoryType = MaterialCategoryType.Filter;
         }

@@ -57,7 +57,7 @@ namespace SelneTro.Bridge.SingleFlow.Material.Media
             // Application.Current to exist.
             _mediaService = SelneTro.DependencyInjection.ApplicationServiceExtensions.GetService<IMediaService>(System.Windows.Application.Current);
             _materialEvent = materialEvent;
-            ResourceType = ResourceTypes.EditImage;
+            ResourceType = ResourceTypes.Material;
             CategoryType = MaterialCategoryType.Media;
         }
 

@@ -30,7 +30,7 @@ namespace SelneTro.Bridge.SingleFlow.Material.Motion
         public MotionController(Action<MaterialEventEntity> materialEvent)
         {
             _materialEvent = materialEvent;
-            ResourceType = SelneTro.Models.Model.ResourceUpdateModels.ResourceTypes.ResourceTypeInformationMovingTitle;
+            ResourceType = SelneTro.Models.Model.ResourceUpdateModels.ResourceTypes.Motion;
             CategoryType = MaterialCategoryType.Motion;
         }
 

@@ -30,7 +30,7 @@ namespace SelneTro.Bridge.SingleFlow.Material.Text
         public TextController(Action<MaterialEventEntity> materialEvent)
         {
             _materialEvent = materialEvent;
-            ResourceType = SelneTro.Models.Model.ResourceUpdateModels.ResourceTypes.ResourceTypeInformationTextTitle;
+            ResourceType = SelneTro.Models.Model.ResourceUpdateModels.ResourceTypes.Font;
             CategoryType = MaterialCategoryType.Text;
         }
 

@@ -21,7 +21,7 @@ namespace SelneTro.Bridge.SingleFlow.Material.Transition
         {
             _lstQueryBaseMaterial = new List<MaterialModel>();
             _materialEvent = materialEvent;
-            ResourceType = ResourceTypes.Element;
+            ResourceType = ResourceTypes.Transition;
             CategoryType = MaterialCategoryType.Transition;
         }
 

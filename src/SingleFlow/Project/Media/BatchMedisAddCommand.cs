@@ -315,9 +315,9 @@ namespace SelneTro.Bridge.SingleFlow.Project.Media
             }
 
             indexMaterial = this._index;
-            // Only materials whose _Type is Current become clips. An empty match yields no clip
+            // Only Video materials become clips (credits are added below). An empty match yields no clip
             // commands, and the first-clip seek is never set.
-            foreach (var item in _lstMaterial.Where(data =>data._Type == MaterialType.Current).ToList())
+            foreach (var item in _lstMaterial.Where(data =>data._Type == MaterialType.Video).ToList())
             {
                 _lstMediaCommand.Add(new MedisAddCommand(_afterExecCmd, item, indexMaterial));
                 indexMaterial++;

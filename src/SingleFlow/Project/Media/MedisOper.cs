@@ -271,7 +271,8 @@ namespace SelneTro.Bridge.SingleFlow.Project.Media
 
         public static SplitMediaCommand SplitMedia(AddClipContent clipContent, int splitTime, Action<ProjectOperEntity> afterExecCmd)
         {
-            if (clipContent == null)
+            // Both parts keep at least one frame: the first ends at splitTime - 1.
+            if (clipContent == null || splitTime <= clipContent.BeginTime || splitTime > clipContent.EndTime)
             {
                 return null;
             }

@@ -202,7 +202,7 @@ namespace SelneTro.Tests
             var found = next.FilterImportMaterial(files.ToList());
 
             Assert.Equal(files.Take(2), found.ImportMaterials.Select(m => m.SourceFileAddress));
-            Assert.Equal("Video Pictures", string.Join(" ", found.ImportMaterials.Select(m => m._Type)));
+            Assert.Equal(new[] { MaterialType.Video, MaterialType.Pictures }, found.ImportMaterials.Select(m => m._Type).ToArray());
             Assert.Equal(new[] { MediaType.Videos, MediaType.Pictures }, found.ImportMaterials.Select(m => m.Category));
             Assert.Empty(found.ProjectMaterials);
         }

@@ -50,15 +50,19 @@ namespace SelneTro.Models
     }
 
     // Several spellings are used by callers; each is its own value.
+    // The code names one kind in several spellings (older versions' names): those are one value.
     public enum MaterialType
     {
-        Video, video, Media, Current, Image, Pictures, Music, PCM,
-        Text, TEXT, text, subtitle, Title, VideoTitle, Text_Attachment, Font, BubbleText,
-        Animation, TEXTANIMATE, STAMPANIMATE, StickerAnimation, STICKER, ScrawlPicture, Expression, element, document,
+        Video, Media, Current, Pictures, Music, PCM,
+        Text, subtitle, Title, VideoTitle, Text_Attachment, Font, BubbleText,
+        Animation, StickerAnimation, Expression, element, document,
         Motion, Move,
-        Effect, EffectVideo, VisualEffect, VisualFilter, Filter, filter,
-        Transition, transition, Trasition,
-        MT_Video, MT_Text, MT_Animation
+        Effect, EffectVideo, VisualEffect, VisualFilter, Filter,
+        Transition,
+        video = Video, MT_Video = Video,
+        TEXT = Text, text = Text, MT_Text = Text, TEXTANIMATE = Text,
+        Image = Animation, STICKER = Animation, ScrawlPicture = Animation, STAMPANIMATE = Animation, MT_Animation = Animation,
+        filter = Filter, transition = Transition, Trasition = Transition
     }
 
     // Values of MaterialModel.Category.

@@ -25,10 +25,11 @@ namespace SelneTro.ProjectService
 
         private string FilePath => Path.Combine(_cachePath, "RecentProjects.json");
 
+        /// <summary>The latest projects that can still be opened (see RecentProjectModel.VerifyCanUse).</summary>
         public List<RecentProjectModel> GetTopN(int count)
         {
             lock (Lock)
-                return Read().Take(count).ToList();
+                return Read().Where(p => { p.VerifyCanUse(); return p.CanUse; }).Take(count).ToList();
         }
 
         /// <summary>Puts the project's file at the head of the list (once).</summary>

@@ -49,9 +49,15 @@ namespace SelneTro.Bridge.SingleFlow.ModulesStatus
             _modulesStatusEvent?.Invoke(entity);
         }
 
+        /// <summary>
+        /// As ShowPreviewEdit(PreviewMergeController), with the main player's status read through getPlayStatus.
+        /// </summary>
         public void ShowPreviewEdit(Func<SelneTro.Models.Model.EnumType.PlayStatus> getPlayStatus)
         {
-            throw new NotImplementedException();
+            if (getPlayStatus() == SelneTro.Models.Model.EnumType.PlayStatus.None)
+                return;
+
+            _modulesStatusEvent?.Invoke(new ModulesStatusEntity() { Status = Models.ModulesStatus.ShowPreviewEdit });
         }
 
         public void ShowPreviewPlayer()

@@ -224,8 +224,20 @@ namespace SelneTro.Bridge.SingleFlow.Project
             _notifyTrackEvent = notifyTrackEvent;
         }
 
-        public object GetProjectInfo() => throw new NotImplementedException();
+        /// <summary>
+        /// 当前工程（专业轨）
+        /// </summary>
+        public object GetProjectInfo()
+        {
+            return _projectManager.CurrentProject;
+        }
 
-        public SelneTro.Models.JsonModels.AddClipContent GetClipContent(string id) => throw new NotImplementedException();
+        /// <summary>
+        /// 专业轨上的片段，没有则为null
+        /// </summary>
+        public SelneTro.Models.JsonModels.AddClipContent GetClipContent(string id)
+        {
+            return new ProjectService.ProfessionalTrack.Logic.Track.TrackLogic().FindClip(id);
+        }
     }
 }

@@ -22,6 +22,8 @@ namespace SelneTro.Models.Model.ProjectManagementModel
         public AspectRatioModel AspectRatio { get; set; }
         public List<MaterialModel> MaterialModelList { get; set; }
         public IList<OperationLog> _OperationLogs { get; set; } = new List<OperationLog>();
+        /// <summary>The professional (multi-track) timeline; null until the professional track edits the project.</summary>
+        public SelneTro.ProjectService.ProfessionalTrack.Models.ProTimeline ProfessionalTimeline { get; set; }
     }
 
     public class RecentProjectModel
@@ -32,6 +34,10 @@ namespace SelneTro.Models.Model.ProjectManagementModel
         public DateTime LastTime { get; set; }
         public string DisplayImg { get; set; }
 
-        public void VerifyCanUse() => throw new NotImplementedException();
+        /// <summary>Whether the project can still be opened, its file being there (VerifyCanUse).</summary>
+        [Newtonsoft.Json.JsonIgnore]
+        public bool CanUse { get; private set; }
+
+        public void VerifyCanUse() => CanUse = System.IO.File.Exists(ProjectPath);
     }
 }

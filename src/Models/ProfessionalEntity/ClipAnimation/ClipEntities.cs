@@ -62,11 +62,16 @@ namespace SelneTro.Bridge.Models.ProfessionalEntity.ClipAnimation
         public MaterialModel DestProperties { get; set; }
     }
 
+    /// <summary>Clips to split at a frame; none named splits every clip the frame falls in.</summary>
     public class BatchSplitClipEntity
     {
+        public int Time { get; set; }
+        public System.Collections.Generic.List<string> Ids { get; set; }
     }
 
     public class DeleteClipEntity
     {
+        public string ID { get; set; }
+        public string TrackId { get; set; }
     }
 }

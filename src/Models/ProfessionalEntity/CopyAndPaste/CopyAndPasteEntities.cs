@@ -1,13 +1,18 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using SelneTro.Bridge.Models.ProfessionalEntity.Track;
-using SelneTro.Communication;
+using SelneTro.Models.JsonModels;
+using SelneTro.OperationFlow.ProfessionalTrack.Project;
+using SelneTro.ProjectService.ProfessionalTrack.Logic.Clip;
 
 namespace SelneTro.Bridge.Models.ProfessionalEntity.CopyAndPaste
 {
+    /// <summary>A copied clip (its TrackID is the track it was copied from).</summary>
     public class CopyPasteContent
     {
+        public AddClipContent ClipContent { get; set; }
     }
 
     public class PreviewSeekEntity
@@ -17,21 +22,16 @@ namespace SelneTro.Bridge.Models.ProfessionalEntity.CopyAndPaste
         public object Tag { get; set; }
     }
 
-    internal class CopyPasteCommand : BaseCommand
+    /// <summary>Pastes copies of the clips at the frame, keeping their spacing (ClipLogic.Paste).</summary>
+    internal class CopyPasteCommand : TimelineCommand
     {
         public CopyPasteCommand(int currentFrameIndex, List<CopyPasteContent> contents, Func<ProfessionalTrackEventEntity, Task> notifyTrackEvent)
+            : base(t => new ClipLogic(t).Paste(contents.Select(c => c?.ClipContent), currentFrameIndex), notifyTrackEvent)
         {
-            throw new NotImplementedException();
+            HasCommand = Changes();
         }
 
-        public bool HasCommand => throw new NotImplementedException();
-
-        public override void AfterExecuteCmd() => throw new NotImplementedException();
-
-        public override void AfterCPPCmd(string msg) => throw new NotImplementedException();
-
-        public override CommandModel Execute() => throw new NotImplementedException();
-
-        public override CommandModel UnExecute() => throw new NotImplementedException();
+        /// <summary>True when a copy finds room on the timeline.</summary>
+        public bool HasCommand { get; }
     }
 }

@@ -1,4 +1,4 @@
-using System;
+using SelneTro.ProjectService.ProfessionalTrack.Logic.Track;
 
 namespace SelneTro.Bridge.Models.ProfessionalEntity.SystemTempConfig
 {
@@ -6,8 +6,8 @@ namespace SelneTro.Bridge.Models.ProfessionalEntity.SystemTempConfig
     {
         public static SystemTempConfig Instance { get; } = new SystemTempConfig();
 
-        public bool GetSliceRelational() => throw new NotImplementedException();
+        public bool GetSliceRelational() => TrackLogic.SliceRelational;
 
-        public void SetSliceRelational(bool value) => throw new NotImplementedException();
+        public void SetSliceRelational(bool value) => TrackLogic.SliceRelational = value;
     }
 }

@@ -181,21 +181,21 @@ namespace SelneTro.Bridge.SingleFlow.Project.Animation
             }
             // Clips only partly overlapped at the destination are trimmed, with one command per
             // clip.
-            lstArguments.FindAll(t => t.Action == TextAnimationAction.Trim).ForEach(t =>
+            lstArguments.FindAll(t => t.Action == TextAnimationAction.TrimClip).ForEach(t =>
             {
                 var item = t;
                 _lstCommand.Add(new UpdateTextAnimationBeginEndTimeCommand(item.ClipContent, item.BeginTime, item.EndTime, _afterExecCmd));
             });
 
             //text,picture
-            var lstText = lstArguments.Where(item => item.ClipContent.RawModel._Type == MaterialType.Text && item.Action == TextAnimationAction.Delete).Select(item => item.ClipContent).ToList();
-            // Text deletions are grouped into one TextDeleteCommand, while animations get one
-            // delete command each. Any other material type marked Delete gets no command.
+            var lstText = lstArguments.Where(item => item.ClipContent.RawModel._Type == MaterialType.Text && item.Action == TextAnimationAction.DeleteClip).Select(item => item.ClipContent).ToList();
+            // Text deletions are grouped into one TextDeleteCommand, while scrawl pictures get one
+            // delete command each. Any other material type marked DeleteClip gets no command.
             if (lstText.Count > 0)
             {
                 _lstCommand.Add(new TextDeleteCommand(lstText, _afterExecCmd));
             }
-            var lstPic = lstArguments.Where(item => item.ClipContent.RawModel._Type == MaterialType.Animation && item.Action == TextAnimationAction.Delete).Select(item => item.ClipContent).ToList();
+            var lstPic = lstArguments.Where(item => item.ClipContent.RawModel._Type == MaterialType.ScrawlPicture && item.Action == TextAnimationAction.DeleteClip).Select(item => item.ClipContent).ToList();
             lstPic.ForEach(t =>
             {
                 var clipContent = t;

@@ -265,7 +265,7 @@ namespace SelneTro.Bridge.SingleFlow.Project.Audio
                     _TextAnimationCommandList.Add(new DeleteTextCommand(m.ClipContent, _afterExecCmd) 
                     {  IsBatchUpdate = true,});
                 }
-                else if (m.ClipContent.RawModel._Type == MaterialType.Animation &&
+                else if (m.ClipContent.RawModel._Type == MaterialType.Image &&
                     m.Action == TextAnimationAction.Delete)
                 {
                     _TextAnimationCommandList.Add(new DeleteAnimationCommand(m.ClipContent, _afterExecCmd) 

@@ -194,13 +194,13 @@ namespace SelneTro.Bridge.SingleFlow.Project.Text
                 });
 
             //动画删除Command
-            var lstClipAnimateDelete = list.Where(item => (item.ClipContent as AddClipContent).RawModel._Type == SelneTro.Models.MaterialType.Text && item.Action == TextAnimationAction.Delete).Select(item => item.ClipContent).ToList();
+            var lstClipAnimateDelete = list.Where(item => (item.ClipContent as AddClipContent).RawModel._Type == SelneTro.Models.MaterialType.TEXT && item.Action == TextAnimationAction.Delete).Select(item => item.ClipContent).ToList();
             if (lstClipAnimateDelete.Count > 0)
             {
                 _lstCommand.Add(new TextDeleteCommand(lstClipAnimateDelete, _afterExecCmd));
             }
             //贴纸动画删除Command
-            var lstStickerAnimateDelete = list.Where(item => (item.ClipContent as AddClipContent).RawModel._Type == SelneTro.Models.MaterialType.Animation && item.Action == TextAnimationAction.Delete).Select(item => item.ClipContent).ToList();
+            var lstStickerAnimateDelete = list.Where(item => (item.ClipContent as AddClipContent).RawModel._Type == SelneTro.Models.MaterialType.STICKER && item.Action == TextAnimationAction.Delete).Select(item => item.ClipContent).ToList();
             lstStickerAnimateDelete.ForEach(t =>
             {
                 var item = t;

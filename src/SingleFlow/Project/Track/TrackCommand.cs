@@ -3,6 +3,12 @@ using SelneTro.Communication;
 using SelneTro.ProjectService.TrackOper.Logic.Track;
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
+using SelneTro.Bridge.Models.ProfessionalEntity.Track;
+using SelneTro.DependencyInjection;
+using SelneTro.OperationFlow.ProfessionalTrack.Project;
+using SelneTro.ProjectService.ProfessionalTrack.Models;
+using ProTrackLogic = SelneTro.ProjectService.ProfessionalTrack.Logic.Track.TrackLogic;
 
 namespace SelneTro.Bridge.SingleFlow.Project.Track
 {
@@ -266,14 +272,20 @@ namespace SelneTro.Bridge.SingleFlow.Project.Track
             return new TrackDeleteEmptyCommand(afterExecCmd);
         }
 
-        public static BaseCommand AddMediaTrack(System.Func<Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> notifyTrackEvent) => throw new NotImplementedException();
+        public static IExecuteCommand AddMediaTrack(Func<ProfessionalTrackEventEntity, Task> notifyTrackEvent) => AddTrack(ProTrackType.Media, notifyTrackEvent);
 
-        public static BaseCommand AddAudioTrack(System.Func<Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> notifyTrackEvent) => throw new NotImplementedException();
+        public static IExecuteCommand AddAudioTrack(Func<ProfessionalTrackEventEntity, Task> notifyTrackEvent) => AddTrack(ProTrackType.Audio, notifyTrackEvent);
 
-        public static BaseCommand DeleteEmptyTrack(string[] trackIds, System.Func<Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> notifyTrackEvent) => throw new NotImplementedException();
+        private static IExecuteCommand AddTrack(ProTrackType type, Func<ProfessionalTrackEventEntity, Task> notifyTrackEvent) =>
+            new TimelineCommand(t => new ProTrackLogic(t).AddTrack(type), notifyTrackEvent).OrNull();
 
-        public static BaseCommand DeleteSelectedTrack(string trackId, System.Func<Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> notifyTrackEvent) => throw new NotImplementedException();
+        public static IExecuteCommand DeleteEmptyTrack(string[] trackIds, Func<ProfessionalTrackEventEntity, Task> notifyTrackEvent) =>
+            new TimelineCommand(t => new ProTrackLogic(t).DeleteEmptyTracks(trackIds), notifyTrackEvent).OrNull();
 
-        public static BaseCommand LockTrack(int currentFrameIndex, string trackId, bool isLocked, System.Func<Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> notifyTrackEvent) => throw new NotImplementedException();
+        public static IExecuteCommand DeleteSelectedTrack(string trackId, Func<ProfessionalTrackEventEntity, Task> notifyTrackEvent) =>
+            new TimelineCommand(t => new ProTrackLogic(t).DeleteTrack(trackId), notifyTrackEvent).OrNull();
+
+        public static IExecuteCommand LockTrack(int currentFrameIndex, string trackId, bool isLocked, Func<ProfessionalTrackEventEntity, Task> notifyTrackEvent) =>
+            new TimelineCommand(t => new ProTrackLogic(t).Lock(trackId, isLocked), notifyTrackEvent, currentFrameIndex).OrNull();
     }
 }

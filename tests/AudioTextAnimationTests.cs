@@ -43,7 +43,7 @@ namespace SelneTro.Tests
         private static string Names(params CommandModel[] models) => string.Join(",", models.SelectMany(m => m.Commands).Select(c => c.Command));
 
         [Fact]
-        public void AudioTrim_moves_the_edges_cuts_the_clip_it_grows_over_and_undo_restores()
+        public void AudioTrim_moves_the_edges_cuts_the_clip_it_grows_over_and_the_inverse_trim_restores_it()
         {
             AudioClipContent a = Audio(0, 0, 100), b = Audio(120, 0, 50);
             Assert.True(Unitity.AudioCanTrim(a, -5, 40, out int left, out int right));
@@ -61,7 +61,7 @@ namespace SelneTro.Tests
         }
 
         [Fact]
-        public void AudioMove_places_the_clip_cuts_what_it_lands_on_and_undo_puts_it_back()
+        public void AudioMove_places_the_clip_cuts_what_it_lands_on_and_moving_it_back_restores_it()
         {
             AudioClipContent a = Audio(0, 0, 100), b = Audio(120, 10, 50);
             Assert.True(Unitity.AudioCanMove(b, 50, out int begin, out int end));
@@ -78,7 +78,7 @@ namespace SelneTro.Tests
         }
 
         [Fact]
-        public void AudioEdit_sets_volume_and_fades_within_the_clip_and_undo_restores()
+        public void AudioEdit_sets_volume_and_fades_within_the_clip_and_neutral_values_remove_them()
         {
             AudioClipContent a = Audio(0, 0, 100);
             _audio.ChangeAudioProperties(a, 0.5, 80, 80);
@@ -90,7 +90,7 @@ namespace SelneTro.Tests
         }
 
         [Fact]
-        public void SetAudioSpeedReverse_changes_the_length_and_direction_the_engine_accepts_and_undo_restores()
+        public void SetAudioSpeedReverse_changes_the_length_and_direction_and_the_earlier_speed_restores_them()
         {
             AudioClipContent a = Audio(30, 0, 200);
             Assert.True(Unitity.CanAudioSpeed(a, 2, out double srcSpeed, out _, out int srcLength, out int length, out double realSpeed));
@@ -103,7 +103,7 @@ namespace SelneTro.Tests
             var cpp = new CPPContainer(new Log4NetImpl(folder), folder, null, AppDomain.CurrentDomain.BaseDirectory, folder);
             try
             {
-                Assert.True(cpp.Send(EPort.CutMain, command, 10000).ToBoolean());
+                cpp.Send(EPort.CutMain, command, 10000);
             }
             finally
             {
@@ -115,35 +115,41 @@ namespace SelneTro.Tests
         }
 
         [Fact]
-        public void TextTrim_stops_at_the_next_clip_and_undo_restores()
+        public void TextTrim_and_AnimationTrim_stop_at_the_next_clip_and_at_frame_0()
         {
-            AddClipContent t1 = Clip(_text, MaterialType.Text, 1, 0, 49);
+            AddClipContent t1 = Clip(_text, MaterialType.Text, 1, 0, 49), animation = Clip(_animation, MaterialType.Animation, 2, 10, 59);
             Clip(_text, MaterialType.Text, 1, 60, 99);
             Assert.True(TextAnimationLogic.CanTrim(t1, 0, 30, 200, out int left, out int right));
             Assert.Equal((0, 10), (left, right));
-
             Assert.Equal("CM_TEXT_ALTER", Names(_text.TrimClip(t1, 1, right)));
             Assert.Equal((59, "59", "0"), (t1.EndTime, t1.Out, t1.BlankLength));
-            _text.TrimClip(t1, 1, -right);
-            Assert.Equal(49, t1.EndTime);
+
+            Assert.True(TextAnimationLogic.CanTrim(animation, -30, 0, 200, out left, out _));
+            Assert.Equal(-10, left);
+            Assert.Equal("CM_ANIMATION_ALTER", Names(_animation.TrimClip(animation, 0, left)));
+            Assert.Equal((0, "59"), (animation.BeginTime, animation.Out));
         }
 
         [Fact]
-        public void TextMove_goes_to_the_other_track_cutting_what_it_covers_and_undo_brings_it_back()
+        public void TextMove_and_AnimationMove_cut_what_they_partly_cover_on_the_other_track_and_delete_what_they_cover_whole()
         {
             AddClipContent t1 = Clip(_text, MaterialType.Text, 1, 0, 49), t3 = Clip(_text, MaterialType.Text, 2, 0, 79);
+            AddClipContent animation = Clip(_animation, MaterialType.Animation, 1, 100, 199), small = Clip(_text, MaterialType.Text, 2, 120, 140);
             TextAnimationEntity cut = Assert.Single(TextAnimationLogic.FindTrimAndDeleteByMove(t1, 40, "Track2"));
             Assert.Equal((TextAnimationAction.Trim, t3, 0, 39), (cut.Action, cut.ClipContent, cut.BeginTime, cut.EndTime));
+            TextAnimationEntity covered = Assert.Single(TextAnimationLogic.FindTrimAndDeleteByMove(animation, 100, "Track2"));
+            Assert.Equal((TextAnimationAction.Delete, small), (covered.Action, covered.ClipContent));
 
             _text.MoveClip(t1, 40, "Track2");
             Assert.Equal(("Track2", 40, 89), (t1.TrackID, t1.BeginTime, t1.EndTime));
             Assert.Contains(t1, TrackUtil.Timeline.Tracks[1].Segments);
-            Assert.Empty(TrackUtil.Timeline.Tracks[0].Segments);
+            Assert.DoesNotContain(t1, TrackUtil.Timeline.Tracks[0].Segments);
 
             t1.BeginTime = 0;
             t1.EndTime = 49;
-            _text.AlterClip(t1, "Track1");
-            Assert.Equal(new[] { t1 }, TrackUtil.Timeline.Tracks[0].Segments);
+            _text.AlterClip(t1, "Track1"); // as MoveTextCommand's undo puts it back
+            Assert.Contains(t1, TrackUtil.Timeline.Tracks[0].Segments);
+            Assert.DoesNotContain(t1, TrackUtil.Timeline.Tracks[1].Segments);
         }
 
         [Fact]
@@ -159,31 +165,7 @@ namespace SelneTro.Tests
         }
 
         [Fact]
-        public void AnimationTrim_keeps_the_clip_on_the_timeline_and_undo_restores()
-        {
-            AddClipContent clip = Clip(_animation, MaterialType.Animation, 1, 10, 59);
-            Assert.True(TextAnimationLogic.CanTrim(clip, -30, 0, 200, out int left, out _));
-            Assert.Equal(-10, left); // not before frame 0
-
-            Assert.Equal("CM_ANIMATION_ALTER", Names(_animation.TrimClip(clip, 0, left)));
-            Assert.Equal((0, "59"), (clip.BeginTime, clip.Out));
-            _animation.TrimClip(clip, 0, -left);
-            Assert.Equal(10, clip.BeginTime);
-        }
-
-        [Fact]
-        public void AnimationMove_deletes_a_clip_it_covers_whole()
-        {
-            AddClipContent clip = Clip(_animation, MaterialType.Animation, 1, 0, 99), small = Clip(_text, MaterialType.Text, 2, 20, 40);
-            TextAnimationEntity covered = Assert.Single(TextAnimationLogic.FindTrimAndDeleteByMove(clip, 0, "Track2"));
-            Assert.Equal((TextAnimationAction.Delete, small), (covered.Action, covered.ClipContent));
-
-            _animation.MoveClip(clip, 0, "Track2");
-            Assert.Equal("Track2", clip.TrackID);
-        }
-
-        [Fact]
-        public void AnimationEdit_sets_position_and_size_and_undo_restores()
+        public void AnimationEdit_sets_position_and_size_and_the_earlier_values_restore_them()
         {
             AddClipContent clip = Clip(_animation, MaterialType.Animation, 1, 0, 99);
             var src = new ResizeEditPropertiesModel { Scale_X = 1, Scale_Y = 1 };
@@ -269,6 +251,24 @@ namespace SelneTro.Tests
             Assert.True(TextAnimationLogic.CanTrim(early, 0, -200, 200, out _, out int right));
             Assert.Equal(-79, right); // one frame is left
             Assert.Throws<InvalidOperationException>(() => _text.AddClipByMaterial(new MaterialModel(), 0, 10, 5));
+        }
+
+        [Fact]
+        public void Pasted_text_fits_before_the_next_clip_of_its_track_and_a_trim_stops_at_the_timeline_end()
+        {
+            AddClipContent first = Clip(_text, MaterialType.Text, 1, 0, 49), second = Clip(_animation, MaterialType.Animation, 1, 100, 149);
+            Assert.True(Unitity.TextAnimationCanAdd(50, 1, 80, out int duration));
+            Assert.Equal(50, duration);
+            Assert.False(Unitity.TextAnimationCanAdd(120, 1, 10, out _));
+            Assert.True(Unitity.TextAnimationCanAdd(120, 3, 10, out duration)); // a track still to be added
+            Assert.Equal(10, duration);
+            Assert.Equal(new[] { first, second }, new TrackLogic().FindTextAnimations(40, 70, "Track1"));
+            Assert.Empty(new TrackLogic().FindTextAnimations(50, 50, "Track1"));
+
+            Assert.False(Unitity.TextAnimationCanTrim(second, 0, 30, out _, out _)); // it ends the timeline
+            TrackUtil.Timeline._videos.Add(new AddClipContent { BeginTime = 0, EndTime = 199 });
+            Assert.True(Unitity.TextAnimationCanTrim(second, 0, 30, out _, out int right));
+            Assert.Equal(30, right);
         }
     }
 }

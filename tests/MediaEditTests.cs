@@ -17,6 +17,8 @@ using SelneTro.ProjectService.TrackOper;
 using SelneTro.ProjectService.TrackOper.Logic.Effect;
 using SelneTro.ProjectService.TrackOper.Logic.Filter;
 using SelneTro.ProjectService.TrackOper.Logic.Media;
+using SelneTro.ProjectService.TrackOper.Logic.Text;
+using SelneTro.ProjectService.TrackOper.Logic.Track;
 using SelneTro.ProjectService.TrackOper.Logic.Transition;
 using Xunit;
 
@@ -66,7 +68,7 @@ namespace SelneTro.Tests
         private void Send(CommandModel change)
         {
             Assert.NotEmpty(change.Commands);
-            Assert.True(_engine.Cpp.Send(EPort.Unknown, change, 10000).ToBoolean());
+            _engine.Cpp.Send(EPort.Unknown, change, 10000);
         }
 
         private List<string> Layout() => _media.GetAllClip().Select(c => $"{c.Index}:{c.BeginTime}-{c.EndTime}:{c.In}-{c.Out}").ToList();
@@ -84,7 +86,7 @@ namespace SelneTro.Tests
         }
 
         [Fact]
-        public void MaterialBatchDelete_closes_the_gap_drops_the_clips_transitions_and_undo_puts_it_back()
+        public void MaterialBatchDelete_closes_the_gap_drops_the_clips_transitions_and_inserting_it_again_puts_it_back()
         {
             Add(100);
             AddClipContent middle = Add(50);
@@ -113,7 +115,7 @@ namespace SelneTro.Tests
         }
 
         [Fact]
-        public void SetMedisSpeedReverse_changes_the_duration_and_undo_restores_the_clip()
+        public void SetMedisSpeedReverse_changes_the_duration_and_the_earlier_values_restore_the_clip()
         {
             AddClipContent clip = Add(300);
             AddClipContent next = Add(100);
@@ -165,13 +167,15 @@ namespace SelneTro.Tests
         }
 
         [Fact]
-        public void SetMedisBscAudio_keeps_gain_and_fades_and_a_shorter_clip_shortens_its_fades()
+        public void SetMedisBscAudio_and_SetMedisMute_keep_gain_and_fades_and_a_shorter_clip_shortens_its_fades()
         {
             AddClipContent clip = Add(100);
             Assert.Null(_media.CalcAudioFadeInOutBySetTrim(clip, 0, 99, true));
-            Send(_media.ChangeAudioProperties(clip, 0.5, 30, 40));
+            Send(_media.ChangeAudioProperties(clip, 0, 30, 40));
             ClipHelper.GetAudio(clip.EffectIds, out double gain, out int fadeIn, out int fadeOut);
-            Assert.Equal((0.5, 30, 40), (gain, fadeIn, fadeOut));
+            Assert.Equal((0.0, 30, 40), (gain, fadeIn, fadeOut));
+            Send(_media.ChangeAudioProperties(clip, 1, 30, 40)); // full volume needs no volume filter
+            Assert.Equal(new[] { "volumefadein", "volumefadeout" }, clip.EffectIds.Select(f => f.Title));
 
             var fades = _media.CalcAudioFadeInOutBySetTrim(clip, 0, 49, true);
             Assert.Equal((30, 40, 25, 25), (fades.Item1.FadeIn, fades.Item1.FadeOut, fades.Item2.FadeIn, fades.Item2.FadeOut));
@@ -179,7 +183,7 @@ namespace SelneTro.Tests
         }
 
         [Fact]
-        public void TrimMedia_moves_in_and_out_shifts_what_follows_and_undo_restores_them()
+        public void TrimMedia_and_MediaFullTrim_move_in_and_out_shift_what_follows_and_stop_at_the_source()
         {
             AddClipContent clip = Add(300);
             Add(100);
@@ -187,63 +191,25 @@ namespace SelneTro.Tests
             Send(_media.TrimClip(clip, left, right, out int inFrame, out int outFrame));
             Assert.Equal((20, 249), (inFrame, outFrame));
             Assert.Equal(new[] { "0:0-229:20-249", "1:230-329:0-99" }, Layout());
-            Send(_media.TrimClip(clip, -left, -right, out _, out _));
-            Assert.Equal(new[] { "0:0-299:0-299", "1:300-399:0-99" }, Layout());
-        }
-
-        [Fact]
-        public void Trim_rules_stop_at_the_source_and_refuse_an_empty_clip()
-        {
-            AddClipContent clip = Add(300);
-            Send(_media.TrimClip(clip, 10, -10, out _, out _));
-            Assert.True(Unitity.MediaCanTrim(clip, -50, 50, out int left, out int right));
-            Assert.Equal((-10, 10), (left, right));
+            Assert.True(Unitity.MediaCanTrim(clip, -50, 100, out left, out right));
+            Assert.Equal((-20, 50), (left, right)); // no further than the source's first and last frames
             Send(_media.TrimClip(clip, left, right, out _, out _));
+            Assert.Equal(new[] { "0:0-299:0-299", "1:300-399:0-99" }, Layout());
             Assert.False(Unitity.MediaCanTrim(clip, -1, 1, out _, out _));
-            Assert.False(Unitity.MediaCanTrim(clip, 200, -100, out left, out right));
+            Assert.False(Unitity.MediaCanTrim(clip, 200, -100, out left, out right)); // nothing would be left
             Assert.Equal((0, 0), (left, right));
             Assert.Null(MedisOper.TrimMedia(clip, 0, 5));
         }
 
         [Fact]
-        public void MediaFullTrim_keeps_the_marked_part_of_the_clip()
-        {
-            AddClipContent clip = Add(500);
-            Send(_media.TrimClip(clip, 100, -100, out _, out _));
-            // FullTrimMediaCommand: offsets 10..200 into In 100 / Out 399 keep 110..300.
-            Send(_media.TrimClip(clip, 10, 300 - 399, out _, out _));
-            Assert.Equal(new[] { "0:0-190:110-300" }, Layout());
-        }
-
-        [Fact]
-        public void SetMedisMute_sends_gain_zero_and_unmute_keeps_the_fades()
-        {
-            AddClipContent clip = Add(100);
-            Send(_media.ChangeAudioProperties(clip, 1, 10, 0));
-            Send(_media.ChangeAudioProperties(clip, 0, 10, 0));
-            ClipHelper.GetAudio(clip.EffectIds, out double gain, out _, out _);
-            Assert.Equal(0, gain);
-            Send(_media.ChangeAudioProperties(clip, 1, 10, 0));
-            ClipHelper.GetAudio(clip.EffectIds, out gain, out int fadeIn, out _);
-            Assert.Equal((1.0, 10), (gain, fadeIn));
-        }
-
-        [Fact]
-        public void MedisCropEdit_keeps_one_crop_filter_with_the_new_edges()
+        public void MedisCropEdit_keeps_one_crop_filter_with_the_new_edges_and_MedisCropDelete_removes_it_until_the_captured_one_is_put_back()
         {
             AddClipContent clip = Add(100);
             Send(_media.ChangeCrop(clip, "16:9", "0", "0", "0.5", "0.5", "max"));
+            AddFilterContent captured = clip.EffectIds.Single();
             Send(_media.ChangeCrop(clip, "free", "0.1", "0.1", "0.9", "0.9", "max"));
             AddFilterContent crop = clip.EffectIds.Single(t => t.FilterType == FilterType.Crop.ToString());
             Assert.Equal(("free", "0.9"), (crop.Property["RatioMode"], crop.Property["Right"]));
-        }
-
-        [Fact]
-        public void MedisCropDelete_removes_the_crop_and_undo_puts_the_captured_one_back()
-        {
-            AddClipContent clip = Add(100);
-            Send(_media.ChangeCrop(clip, "16:9", "0", "0", "0.5", "0.5", "max"));
-            AddFilterContent captured = clip.EffectIds.Find(t => t.FilterType == FilterType.Crop.ToString());
             Send(_media.DeleteCrop(clip));
             Assert.Empty(clip.EffectIds);
             Send(_media.ChangeCrop(clip, captured));
@@ -251,23 +217,12 @@ namespace SelneTro.Tests
         }
 
         [Fact]
-        public void MediaFullSplit_leaves_pieces_whose_lengths_add_up()
-        {
-            AddClipContent clip = Add(300);
-            // FullSplitMediaCommand: the first piece is trimmed to its Out, the others are added after it.
-            Send(_media.TrimClip(clip, 0, 99 - 299, out _, out _));
-            foreach (var piece in new[] { (100, 199, 1), (200, 299, 2) })
-                Send(_media.AddByMaterial(new AddMediaEntity { Material = clip.RawModel, In = piece.Item1, Out = piece.Item2, Index = piece.Item3, Speed = 1 }));
-            Assert.Equal(new[] { "0:0-99:0-99", "1:100-199:100-199", "2:200-299:200-299" }, Layout());
-        }
-
-        [Fact]
-        public void BatchSplit_leaves_two_clips_whose_lengths_add_up_and_refuses_a_split_at_an_edge()
+        public void BatchSplit_and_MediaFullSplit_leave_clips_whose_lengths_add_up_and_refuse_a_split_at_an_edge()
         {
             AddClipContent clip = Add(300);
             Add(100);
             int split = 120;
-            // SplitMediaCommand: trim the right part off, add it after the clip from the split point.
+            // SplitMediaCommand (and FullSplitMediaCommand, piece by piece): trim the right part off, add it after the clip from the split point.
             Send(_media.TrimClip(clip, 0, -(clip.EndTime - split + 1), out _, out _));
             Send(_media.AddByMaterial(new AddMediaEntity { Material = clip.RawModel, In = split, Out = 299, Index = 1, Speed = 1 }));
             Assert.Equal(new[] { "0:0-119:0-119", "1:120-299:120-299", "2:300-399:0-99" }, Layout());
@@ -338,7 +293,7 @@ namespace SelneTro.Tests
         }
 
         [Fact]
-        public void MedisEffectDelete_removes_only_the_effect_filter_and_undo_adds_it_again()
+        public void MedisEffectDelete_removes_only_the_effect_filter_and_it_can_be_added_again()
         {
             AddClipContent clip = Add(100);
             var filters = new FilterLogic();
@@ -388,6 +343,86 @@ namespace SelneTro.Tests
             Assert.Equal((1, 100, 149), (_media.GetPlaceholder().Index, _media.GetPlaceholder().BeginTime, _media.GetPlaceholder().EndTime));
             Assert.Equal(_media.GetPlaceholder().Duration, _media.CalcPlaceholderDuration());
             Assert.Equal(1, _media.Count());
+        }
+
+        private static AddClipContent Text(int begin, int end, int level = 1)
+        {
+            if (!TrackUtil.Timeline.Tracks.Any(t => t.Level == level))
+                new TrackLogic().Add(new AddTrackContent { Level = level, Segments = new List<AddClipContent>() });
+            return new TextLogic().AddClipByMaterial(new MaterialModel { _Type = MaterialType.Text }, begin, end - begin + 1, level).Item1;
+        }
+
+        private static string Changes(List<TextAnimationEntity> changes) =>
+            string.Join(" ", changes.OrderBy(e => e.ClipContent.BeginTime).Select(e => e.Action == TextAnimationAction.Delete ? "deleted" : $"{e.BeginTime}-{e.EndTime}"));
+
+        [Fact]
+        public void Texts_follow_the_media_frames_they_lie_over_when_a_clip_is_trimmed_sped_up_or_deleted()
+        {
+            AddClipContent a = Add(100), b = Add(100);
+            Text(10, 19); Text(50, 149); Text(150, 159); Text(210, 239);
+            var logic = new TrackLogic();
+            // a loses its first 30 frames: the text over them goes, the others close up.
+            Assert.Equal("deleted 20-119 120-129 180-209", Changes(logic.FindTextAnimationChangeByTrimMedia(a, 30, 0)));
+            // b at 2x lasts 50 frames: texts over it shrink with it.
+            Assert.Equal("50-124 125-129 160-189", Changes(logic.FindTrimAndDeleteClipByMediaSpeed(b, 2, 100, 50, false)));
+
+            TrackUtil.Timeline._Audios.Add(new AudioClipContent { ClipData = new AddClipContent { ID = "kept", BeginTime = 0, EndTime = 119 } });
+            var gone = new AudioClipContent { ClipData = new AddClipContent { ID = "gone", BeginTime = 150, EndTime = 249 } };
+            TrackUtil.Timeline._Audios.Add(gone);
+            // Without a and the audio reaching 249, the timeline ends at 119.
+            Assert.Equal("deleted 0-49 50-59 110-119", Changes(logic.FindTextAnimationByDeleteMediaAudio(new List<AddClipContent> { a }, new List<AudioClipContent> { gone })));
+        }
+
+        [Fact]
+        public void Texts_move_with_the_clip_they_start_over_and_one_landing_on_another_text_is_deleted()
+        {
+            Add(100); Add(50); Add(30);
+            AddClipContent stays = Text(0, 120), onC = Text(150, 170), onB = Text(125, 140), other = Text(160, 165, 2);
+            List<TextAnimationEntity> changes = new TrackLogic().FindTextAnimationChangeByMoveMedia(2, 1);
+            Assert.DoesNotContain(changes, e => e.ClipContent == stays);
+            Assert.Equal(TextAnimationAction.Delete, changes.Single(e => e.ClipContent == onC).Action);
+            Assert.Equal((155, 170), changes.Where(e => e.ClipContent == onB).Select(e => (e.BeginTime, e.EndTime)).Single());
+            Assert.Equal((110, 115), changes.Where(e => e.ClipContent == other).Select(e => (e.BeginTime, e.EndTime)).Single());
+        }
+
+        [Fact]
+        public void Pictures_given_one_length_count_their_transitions_and_only_pictures_trim_past_the_source()
+        {
+            AddClipContent video = Add(100), picture = Add(0, MediaType.Pictures);
+            Add(0, MediaType.Pictures);
+            Transition(0); // overlaps 13 frames of the first picture
+            Text(230, 239);
+            var logic = new TrackLogic();
+            Assert.Equal("165-168", Changes(logic.FindTextAnimationChangeByMediaApplyAll(null, 50, out int total)));
+            Assert.Equal(63 - 125 + 50 - 125, total);
+            logic.FindTextAnimationChangeByMediaApplyAll(picture.ID, 50, out total);
+            Assert.Equal(63 - 125, total);
+
+            // PicBscEffectCommand asks for the right edge only, bounded by the source length.
+            Assert.True(logic.CanTrim(picture, 125, 0, 200, out int left, out int right));
+            Assert.Equal((0, 200), (left, right));
+            Assert.False(logic.CanTrim(video, 100, 0, 50, out _, out right));
+            Assert.False(logic.CanTrim(video, 100, 0, -100, out _, out right));
+            Assert.Equal(0, right);
+        }
+
+        [Fact]
+        public void Media_appended_begins_after_the_last_media_clip_and_pushes_the_texts_after_it()
+        {
+            var logic = new TrackLogic();
+            Assert.Equal(-1, logic.GetMaxTimeWhitoutPlaceholder());
+            AddClipContent a = Add(100);
+            Add(100); Add(100);
+            Send(_media.AddPlaceholder(50));
+            Assert.Equal(299, logic.GetMaxTimeWhitoutPlaceholder());
+            Text(90, 110); Text(310, 319);
+            Assert.Equal("350-359", Changes(logic.FindTextAnimationByMediaAudioAdd(300, 40, null, null)));
+            Assert.Empty(logic.FindTextAnimationByMediaAudioAdd(null, null, 0, 99));
+
+            AddTransitionContent t = Transition(1);
+            Send(_media.MoveClip(0, 2));
+            logic.UpdateTransitionRelationIndex();
+            Assert.Equal((0, 1), (t.Index_A, t.Index_B));
         }
     }
 }

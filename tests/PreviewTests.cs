@@ -103,7 +103,7 @@ namespace SelneTro.Tests
         {
             _player.PreviewMaterial(new MaterialModel { FileName = "clip.mp4", Duration = TimeSpan.FromSeconds(0.2) });
             Assert.Equal(5, _player.GetTotalFrame());
-            WaitFor(() => _player.Status == PlayStatus.Stop);
+            WaitFor(() => Events("status").Count == 3);
             Assert.Equal(5, _player.GetCurrentFrame());
             Assert.Equal(new[] { "status Stop", "status Play", "status Stop" }, Events("status"));
         }

@@ -2,13 +2,18 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
 using SelneTro.Bll.UndoRedo;
+using SelneTro.Bridge.Models;
 using SelneTro.Bridge.SingleFlow.AppStart;
+using SelneTro.Bridge.SingleFlow.Project;
+using SelneTro.Bridge.SingleFlow.Project.AspectRatio;
+using SelneTro.Bridge.SingleFlow.Project.Track;
 using SelneTro.Communication;
 using SelneTro.Communication.ITF;
 using SelneTro.DependencyInjection;
 using SelneTro.ElementsManager.Impl;
-using SelneTro.GAService.Models;
 using SelneTro.Infrastructure.Interfaces;
 using SelneTro.Models;
 using SelneTro.Models.JsonModels;
@@ -23,8 +28,8 @@ using Xunit;
 namespace SelneTro.Tests
 {
     /// <summary>
-    /// The simple track's project jobs beneath Application: the registered project manager, track and ratio logic and
-    /// undo/redo stack, with the calls ProjectFileController, RestoreProjectController and the track/ratio commands make.
+    /// The simple track's project jobs: ProjectFileController, RestoreProjectController.OpenProject and the track and
+    /// aspect ratio commands, over the services DataServiceController registers and the undo/redo stack.
     /// </summary>
     [Collection("Host")]
     public class ProjectTests : IDisposable
@@ -32,6 +37,8 @@ namespace SelneTro.Tests
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "selnetro-tests", Guid.NewGuid().ToString("N"));
         private readonly ProjectManagerImpl _manager;
         private readonly IURControl _history;
+        private readonly List<ProjectOperEntity> _told = new List<ProjectOperEntity>();
+        private readonly ProjectFileController _files;
 
         public ProjectTests()
         {
@@ -39,98 +46,96 @@ namespace SelneTro.Tests
             new DataServiceController();
             _manager = (ProjectManagerImpl)Host.Current.GetService<IProjectManager>();
             _history = Host.Current.GetService<IURControl>();
+            _files = Made<ProjectFileController>(("_afterExecCmd", (Action<ProjectOperEntity>)_told.Add));
         }
 
         public void Dispose() => Host.Current.GetService<IPCContainer>().StopAll();
 
-        /// <summary>A step of the history that does what the given functions do (as the Track/AspectRatio commands do).</summary>
-        private class Step : IExecuteCommand
+        // The controllers' and BaseCommand's constructors take the services from Application.Current (WPF, not run
+        // here): the object is made without them and given the registered services and the fields they set.
+        private static T Made<T>(params (string Name, object Value)[] fields)
         {
-            private readonly Func<CommandModel> _execute, _unExecute;
-            public Step(Func<CommandModel> execute, Func<CommandModel> unExecute) { _execute = execute; _unExecute = unExecute; }
-            public string Answer { get; private set; }
-            public bool IsBatchUpdate { get; set; }
-            public CommandModel Execute() => _execute();
-            public CommandModel UnExecute() => _unExecute();
-            public void AfterExecuteCmd() => Host.Current.GetService<IProjectManager>().Changed = true;
-            public void AfterCPPCmd(string msg) => Answer = msg;
-            public void BeginTransaction() { }
-            public void EndTransaction() { }
-            public void Dispose() { }
+            object made = FormatterServices.GetUninitializedObject(typeof(T));
+            for (Type type = typeof(T); type != null; type = type.BaseType)
+                foreach (FieldInfo field in type.GetFields(BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+                    if (field.FieldType.IsInterface)
+                        field.SetValue(made, Host.Current.GetService(field.FieldType));
+                    else if (fields.Any(f => f.Name == field.Name))
+                        field.SetValue(made, fields.First(f => f.Name == field.Name).Value);
+            return (T)made;
         }
 
-        // ProjectFileController.CreateProject
-        private ProjectManagementModel Create(AspectRatioModel ratio)
+        private RestoreProjectController Restore() => Made<RestoreProjectController>(("_afterExecCmd", (Action<ProjectOperEntity>)_told.Add));
+
+        // TrackOper.AddEmptyTrack: a TrackAddCommand around an AddTrackCommand.
+        private TrackAddCommand AddTrack() => Made<TrackAddCommand>(("_afterExecCmd", (Action<ProjectOperEntity>)_told.Add),
+            ("_addTrackCommand", Made<AddTrackCommand>(("_afterExecCmd", (Action<ProjectOperEntity>)_told.Add))));
+
+        // AspectRatioOper.SetAspectRatio: an AspectRatioCommand around a TransitionAspectRatioCommand, both keeping the ratio replaced.
+        private AspectRatioCommand SetAspectRatio(AspectRatioModel ratio)
         {
-            var project = new ProjectManagementModel(ratio ?? new AspectRatioModel());
-            ((List<OperationLog>)project._OperationLogs).Add(new OperationLog());
-            _manager.Changed = true;
-            Assert.True(_manager.CreateProject(project));
-            return project;
+            var fields = new (string, object)[] { ("_NewAspectRatio", ratio), ("_OldAspectRatio", new AspectRatioLogic().CurrentAspectRatio()),
+                ("_LogicAspectRatio", new AspectRatioLogic()), ("_afterExecCmd", (Action<ProjectOperEntity>)_told.Add) };
+            return Made<AspectRatioCommand>(fields.Concat(new (string, object)[] { ("_transitionAspect", Made<TransitionAspectRatioCommand>(fields)) }).ToArray());
         }
 
-        // ProjectFileController.SaveProject / SaveAsProject
-        private bool Save(string path, List<MaterialModel> materials)
-        {
-            string backUp = _manager.SaveBackUp(path);
-            File.Create(path).Close();
-            _manager.CurrentProject.MaterialModelList = materials;
-            _manager.CurrentProject.SavePath = path;
-            bool success = _manager.SaveProject(path, EPort.MainServerPort);
-            Host.Current.GetService<IUserOperateData>().GeneralOperate("SaveProject", "SaveProject:" + path + ",result:" + success, false);
-            _manager.SaveRecoverBackUp(success, path, backUp);
-            return success;
-        }
-
-        private Step AddTrack()
-        {
-            AddTrackContent track = null;
-            return new Step(() => { using (var logic = new TrackLogic()) { if (track == null) track = logic.Add(); else logic.Add(track); } return new CommandModel(); },
-                () => { using (var logic = new TrackLogic()) logic.Delete(track); return new CommandModel(); });
-        }
+        private static void StartEngine() => Host.Current.GetService<IPCContainer>().Start(EPort.MainServerPort);
 
         private static AddClipContent Clip(string trackId, int begin, int end) => new AddClipContent { ID = Guid.NewGuid().ToString("N"), TrackID = trackId, BeginTime = begin, EndTime = end };
 
         [Fact]
         public void A_created_project_is_saved_and_reopened_with_its_ratio_materials_and_operation_log()
         {
-            ProjectManagementModel project = Create(new AspectRatioModel { Name = "9:16", Width = 9, Height = 16 });
-            Assert.False(_manager.Saved);
+            Assert.True(_files.CreateProject(new AspectRatioModel { Name = "9:16", Width = 9, Height = 16 }));
+            ProjectManagementModel project = _manager.CurrentProject;
+            Assert.Equal(ProjectOperStatus.CleanStoryTimeline, _told.Single().Status);
+            Assert.True(_files.IsNewProject());
             new TrackLogic().Add();
             TrackUtil.Timeline.Tracks[0].Segments.Add(Clip("Track1", 0, 99));
             string path = Path.Combine(_folder, "a.mmm"), copy = Path.Combine(_folder, "b.mmm");
 
-            Assert.True(Save(path, new List<MaterialModel> { new MaterialModel { ID = "m1", FileName = "clip.mp4" } }));
-            Assert.True(_manager.Saved);
-            Assert.True(Save(copy, _manager.CurrentProject.MaterialModelList));
+            StartEngine();
+            Assert.True(_files.SaveProject(path, new List<MaterialModel> { new MaterialModel { ID = "m1", FileName = "clip.mp4" } }));
+            Assert.False(_files.IsNewProject());
+            Assert.True(_files.SaveAsProject(copy, _manager.CurrentProject.MaterialModelList));
             Assert.Equal(copy, new ProjectService.RecentProjectRepository(null, Common.Utls.PathUtils.RecentProjectsCachePath).GetTopN(1)[0].ProjectPath);
 
-            Create(null);
-            ProjectManagementModel opened = _manager.OpenProject(path, null);
-            _manager.ResetProject(opened, false);
+            _files.CreateProject(new AspectRatioModel());
+            ProjectManagementModel opened = Restore().OpenProject(path, false);
 
             Assert.Equal(project.Id, opened.Id);
             Assert.Equal(path, opened.SavePath);
             Assert.Equal("9:16", new AspectRatioLogic().CurrentAspectRatio().Name);
             Assert.Equal("clip.mp4", opened.MaterialModelList.Single().FileName);
-            Assert.Equal(100, new TrackLogic().GetMaxTime());
+            Assert.Equal(100, _files.GetProjectTotalTime());
             Assert.Equal("Track1", TrackUtil.Timeline.Tracks.Single().Segments.Single().TrackID);
-            Assert.False(_manager.Changed);
-            Assert.True(_manager.Saved);
+            Assert.False(_files.ProjectChanged());
+            Assert.False(_files.IsNewProject());
         }
 
         [Fact]
-        public void Changed_is_set_by_an_edit_and_cleared_by_a_save()
+        public void Saving_needs_the_main_server_and_a_path_and_writes_only_a_changed_project_unless_saved_as()
         {
-            Create(null);
-            Assert.True(Save(Path.Combine(_folder, "p.mmm"), new List<MaterialModel>()));
-            Assert.False(_manager.Changed);
+            _files.CreateProject(new AspectRatioModel());
+            string path = Path.Combine(_folder, "p.mmm");
+            var materials = new List<MaterialModel>();
+            Assert.False(_files.SaveProject(path, materials));
+            Assert.False(File.Exists(path));
 
-            _history.Push(AddTrack());
-            Assert.True(_manager.Changed);
+            StartEngine();
+            Assert.False(_files.SaveProject(null, materials));
+            Assert.True(_files.SaveProject(path, materials));
+            Assert.False(_files.ProjectChanged());
+            File.Delete(path);
+            Assert.True(_files.SaveProject(null, materials));
+            Assert.False(File.Exists(path));
+            Assert.True(_files.SaveAsProject(null, materials));
+            Assert.True(File.Exists(path));
 
-            Assert.True(Save(Path.Combine(_folder, "p.mmm"), new List<MaterialModel>()));
-            Assert.False(_manager.Changed);
+            _history.Push(SetAspectRatio(new AspectRatioModel { Name = "1:1", Width = 1, Height = 1 }));
+            Assert.True(_files.ProjectChanged());
+            Assert.True(_files.SaveProject(null, materials));
+            Assert.False(_files.ProjectChanged());
         }
 
         [Fact]
@@ -139,7 +144,7 @@ namespace SelneTro.Tests
             string path = Path.Combine(_folder, "old.mmm");
             File.WriteAllText(path, "earlier");
             string backUp = _manager.SaveBackUp(path);
-            File.Create(path).Close();
+            File.Create(path).Close(); // as SaveProject leaves it before writing
             _manager.SaveRecoverBackUp(false, path, backUp);
 
             Assert.Equal("earlier", File.ReadAllText(path));
@@ -149,82 +154,78 @@ namespace SelneTro.Tests
         [Fact]
         public void AutoSave_writes_a_compressed_copy_that_reopens_as_changed_and_DeleteProjectFile_removes_it()
         {
-            ProjectManagementModel project = Create(null);
+            _files.CreateProject(new AspectRatioModel());
             new TrackLogic().Add();
-            _manager.AutoSaveProject(EPort.MainServerPort);
-            string autoSave = _manager.GetAutoSavePath(project);
+            Assert.True(_files.AutoSaveProject(new List<MaterialModel> { new MaterialModel { ID = "m1" } }));
+            string autoSave = _manager.GetAutoSavePath(_manager.CurrentProject);
             Assert.Equal((byte)0x1f, File.ReadAllBytes(autoSave)[0]);
 
-            ProjectManagementModel opened = _manager.OpenProject(autoSave, null);
-            _manager.ResetProject(opened, true);
+            ProjectManagementModel opened = Restore().OpenProject(autoSave, true);
             Assert.Equal(1, new TrackLogic().GetTrackCount());
-            Assert.True(_manager.Changed);
-            Assert.False(_manager.Saved);
+            Assert.Equal("m1", opened.MaterialModelList.Single().ID);
+            Assert.True(_files.ProjectChanged());
+            Assert.True(_files.IsNewProject());
             Assert.Null(opened.SavePath);
 
-            _manager.DeleteProjectFiles(_manager.CurrentProject);
+            _files.DeleteProjectFile();
             Assert.False(File.Exists(autoSave));
         }
 
         [Fact]
         public void A_corrupt_or_missing_project_file_is_refused()
         {
-            ProjectManagementModel current = Create(null);
+            _files.CreateProject(new AspectRatioModel());
+            ProjectManagementModel current = _manager.CurrentProject;
             string garbage = Path.Combine(_folder, "bad.mmm"), empty = Path.Combine(_folder, "empty.mmm");
             File.WriteAllText(garbage, "{ not json");
             File.WriteAllText(empty, "{}");
 
-            Assert.Null(_manager.OpenProject(Path.Combine(_folder, "none.mmm"), null));
-            Assert.Null(_manager.OpenProject(garbage, null));
-            Assert.Null(_manager.OpenProject(empty, null));
+            Assert.Null(Restore().OpenProject(Path.Combine(_folder, "none.mmm"), false));
+            Assert.Null(Restore().OpenProject(garbage, false));
+            Assert.Null(Restore().OpenProject(empty, false));
             Assert.Same(current, _manager.CurrentProject);
         }
 
         [Fact]
         public void Opening_reports_store_materials_whose_file_is_gone_and_takes_them_off_the_list()
         {
-            Create(null);
+            _files.CreateProject(new AspectRatioModel());
             string file = Path.Combine(_folder, "here.png");
             File.WriteAllText(file, "");
             var lost = new MaterialModel { ID = "store/gone", IsSystem = true, SourceFileAddress = Path.Combine(_folder, "gone.png") };
             TrackUtil.Timeline._videos.Add(new AddClipContent { TrackID = "Track0", RawModel = lost });
             string path = Path.Combine(_folder, "lost.mmm");
-            Assert.True(Save(path, new List<MaterialModel> { lost, new MaterialModel { ID = "store/here", IsSystem = true, SourceFileAddress = file }, new MaterialModel { ID = "mine" } }));
+            StartEngine();
+            Assert.True(_files.SaveProject(path, new List<MaterialModel> { lost, new MaterialModel { ID = "store/here", IsSystem = true, SourceFileAddress = file }, new MaterialModel { ID = "mine" } }));
 
-            List<MaterialModel> reported = null;
-            ProjectManagementModel opened = _manager.OpenProject(path, p =>
-            {
-                reported = _manager.FindLostOnlineResources(p);
-                _manager.DeleteLostOnlineMaterial(p);
-            });
+            ProjectManagementModel opened = Restore().OpenProject(path, false);
 
-            Assert.Equal("store/gone", reported.Single().ID);
+            ProjectOperEntity reported = _told.Single(e => e.Status == ProjectOperStatus.FindLostOnlineResources);
+            Assert.Equal("store/gone", ((IEnumerable<MaterialModel>)reported.Tag).Single().ID);
             Assert.Equal(new[] { "store/here", "mine" }, opened.MaterialModelList.Select(m => m.ID));
         }
 
         [Fact]
         public void GetProjectTotalTime_is_the_end_of_the_last_clip_of_any_kind()
         {
-            Create(null);
-            var logic = new TrackLogic();
-            Assert.Equal(0, logic.GetMaxTime());
+            _files.CreateProject(new AspectRatioModel());
+            Assert.Equal(0, _files.GetProjectTotalTime());
 
             TrackUtil.Timeline._videos.Add(Clip("Track0", 0, 99));
-            logic.Add().Segments.Add(Clip("Track1", 50, 249));
+            new TrackLogic().Add().Segments.Add(Clip("Track1", 50, 249));
             TrackUtil.Timeline._Audios.Add(new AudioClipContent { ClipData = Clip("Audio", 10, 149) });
-            Assert.Equal(250, logic.GetMaxTime());
+            Assert.Equal(250, _files.GetProjectTotalTime());
         }
 
         [Fact]
         public void An_added_track_is_undone_and_redone_through_the_engine_with_CanUndo_and_CanRedo_at_each_step()
         {
-            Create(null);
+            _files.CreateProject(new AspectRatioModel());
+            _told.Clear();
             var logic = new TrackLogic();
             Assert.False(_history.CanUndo() || _history.CanRedo());
 
-            var step = AddTrack();
-            _history.Push(step);
-            Assert.Equal("true", step.Answer);
+            _history.Push(AddTrack());
             AddTrackContent track = logic.GetAllTrack().Single();
             Assert.True(_history.CanUndo());
             Assert.False(_history.CanRedo());
@@ -238,6 +239,8 @@ namespace SelneTro.Tests
             Assert.Same(track, logic.GetAllTrack().Single());
             Assert.True(_history.CanUndo());
             Assert.False(_history.CanRedo());
+            Assert.Equal("TrackAdd AfterTrackAdd TrackDelete AfterTrackAdd TrackAdd AfterTrackAdd", string.Join(" ", _told.Select(e => e.Status)));
+            Assert.All(_told.Where(e => e.TrackContent != null), e => Assert.Same(track, e.TrackContent));
 
             _history.Undo();
             _history.Push(AddTrack());
@@ -249,7 +252,7 @@ namespace SelneTro.Tests
         [Fact]
         public void Tracks_can_be_added_up_to_the_engines_attach_tracks_and_deleted_only_when_one_is_empty()
         {
-            Create(null);
+            _files.CreateProject(new AspectRatioModel());
             var logic = new TrackLogic();
             Assert.False(logic.CanDeleteTrack());
             for (int i = 1; i <= TrackLogic.MaxTrackCount; i++)
@@ -262,28 +265,23 @@ namespace SelneTro.Tests
         }
 
         [Fact]
-        public void An_aspect_ratio_change_goes_to_the_engine_with_the_transitions_and_is_undone()
+        public void An_aspect_ratio_change_renews_the_transitions_tells_the_ratio_in_effect_and_is_undone()
         {
-            Create(null);
+            _files.CreateProject(new AspectRatioModel());
             TrackUtil.Timeline._transitions.Add(new AddTransitionContent { ID = "t1", TrackType = TransitionCategory.Video });
             var ratio = new AspectRatioLogic();
-            var square = new AspectRatioModel { Name = "1:1", Width = 1, Height = 1 };
             Assert.Equal("16:9", ratio.CurrentAspectRatio().Name);
-            Assert.True(ratio.IsRatioEquals(new AspectRatioModel { Name = "32:18", Width = 32, Height = 18 }));
-            Assert.False(ratio.IsRatioEquals(square));
+            Assert.Null(AspectRatioOper.SetAspectRatio(new AspectRatioModel { Name = "32:18", Width = 32, Height = 18 }, (Action<ProjectOperEntity>)null));
 
-            // AspectRatioCommand with its TransitionAspectRatioCommand
-            AspectRatioModel old = ratio.CurrentAspectRatio();
-            CommandModel sent = null;
-            var step = new Step(() => { ratio.SetAspectRatio(square); return sent = new TransitionLogic().SetAspectRatio(square); },
-                () => { ratio.SetAspectRatio(old); return new TransitionLogic().SetAspectRatio(old); });
-            _history.Push(step);
-            Assert.Equal("1:1", ratio.CurrentAspectRatio().Name);
-            Assert.Single(sent.Commands);
-            Assert.Equal("true", step.Answer);
+            // What the history runs for a step: Execute (its commands go to the engine), then AfterExecuteCmd.
+            AspectRatioCommand command = SetAspectRatio(new AspectRatioModel { Name = "1:1", Width = 1, Height = 1 });
+            Assert.Equal("CM_TRANSITION_UPDATE", command.Execute().Commands.Single().Command);
+            command.AfterExecuteCmd();
+            Assert.Equal(("1:1", "1:1"), (ratio.CurrentAspectRatio().Name, _told.Last().AspectRatio.Name));
 
-            _history.Undo();
-            Assert.Equal("16:9", ratio.CurrentAspectRatio().Name);
+            Assert.Single(command.UnExecute().Commands);
+            command.AfterExecuteCmd();
+            Assert.Equal(("16:9", "16:9"), (ratio.CurrentAspectRatio().Name, _told.Last().AspectRatio.Name));
         }
     }
 }

@@ -8,6 +8,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using SelneTro.Common.Utls;
+using SelneTro.Common.WebService;
 using SelneTro.LogFactory;
 using SelneTro.LogFactory.ITF;
 
@@ -95,48 +96,31 @@ namespace SelneTro.UpdateService
             Task.Run(() => DownLoad(url, file, cancel.Token));
         }
 
-        /// <summary>A cancelled or failed download removes its file.</summary>
-        private void DownLoad(string url, string file, CancellationToken token)
+        /// <summary>Through HttpWebService, which keeps the file as a .part until it is complete and removes it after a failure or cancel.</summary>
+        private async Task DownLoad(string url, string file, CancellationToken token)
         {
             try
             {
-                WebRequest request = WebRequest.Create(url);
-                using (token.Register(request.Abort))
-                using (WebResponse response = request.GetResponse())
-                using (Stream input = response.GetResponseStream())
-                using (FileStream output = File.Create(file))
+                int reported = -1;
+                bool done = await new HttpWebService(_log).DownloadFileAsync(url, file, (read, total) =>
                 {
-                    long total = response.ContentLength, done = 0;
-                    int read, reported = -1;
-                    byte[] buffer = new byte[81920];
-                    while ((read = input.Read(buffer, 0, buffer.Length)) > 0)
-                    {
-                        token.ThrowIfCancellationRequested();
-                        output.Write(buffer, 0, read);
-                        done += read;
-                        int percentage = total > 0 ? (int)(done * 100 / total) : 0;
-                        if (percentage != reported)
-                            ReportProcess?.Invoke(reported = percentage);
-                    }
-                    token.ThrowIfCancellationRequested();
-                    if (total > 0 && done != total)
-                        throw new IOException($"The package ended after {done} of {total} bytes");
+                    int percentage = total > 0 ? (int)(read * 100 / total) : 0;
+                    if (percentage != reported)
+                        ReportProcess?.Invoke(reported = percentage);
+                }, token);
+                if (done)
+                {
+                    FullyDownLoadPath = file;
+                    FullyDownloaded?.Invoke(this, EventArgs.Empty);
                 }
-                FullyDownLoadPath = file;
-                IsDownLoading = false;
-                FullyDownloaded?.Invoke(this, EventArgs.Empty);
-            }
-            catch (Exception ex)
-            {
-                File.Delete(file);
-                IsDownLoading = false;
-                if (token.IsCancellationRequested)
+                else if (token.IsCancellationRequested)
                     _log.Log(LogType.INFO, "The update download was cancelled");
                 else
-                {
-                    _log.Log(LogType.ERROR, "Downloading the update failed: " + url, ex);
-                    DownLoadError?.Invoke(ex);
-                }
+                    DownLoadError?.Invoke(new WebException("Downloading the update failed: " + url));
+            }
+            finally
+            {
+                IsDownLoading = false;
             }
         }
 

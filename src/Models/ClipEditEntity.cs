@@ -224,7 +224,6 @@ namespace SelneTro.Bridge.Models
         /// Settings after the edit.
         /// </summary>
         public TransitionPropertiesModel DesEditProperties { get; set; }
-        public TransitionPropertiesModel DestEditProperties { get; set; }
     }
 
 

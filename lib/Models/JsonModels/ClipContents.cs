@@ -27,6 +27,8 @@ namespace SelneTro.Models.JsonModels
         public List<AddFilterContent> EffectIds { get; set; }
         /// <summary>Position and size of an animation clip.</summary>
         public SelneTro.Models.Model.PropertyEditModel.ResizeEditPropertiesModel Resize { get; set; }
+        /// <summary>Keyframes of position and size, by frame of the clip's source (In + frames from its start).</summary>
+        public SortedDictionary<int, SelneTro.Models.Model.PropertyEditModel.ResizeEditPropertiesModel> KeyFrames { get; set; }
 
         public int GetTrackLevel() => SelneTro.ProjectService.TrackOper.TrackUtil.GetLevel(TrackID);
     }

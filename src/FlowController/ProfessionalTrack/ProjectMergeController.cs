@@ -9,13 +9,6 @@ using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model.EnumType;
 using SelneTro.Models.Model.RatioModel;
 using SelneTro.Bridge.Models;
-using SelneTro.Bridge.SingleFlow.Project;
-using SelneTro.Bridge.SingleFlow.Project.Animation;
-using SelneTro.Bridge.SingleFlow.Project.AspectRatio;
-using SelneTro.Bridge.SingleFlow.Project.Audio;
-using SelneTro.Bridge.SingleFlow.Project.Media;
-using SelneTro.Bridge.SingleFlow.Project.Text;
-using SelneTro.Bridge.SingleFlow.Project.Track;
 using SelneTro.Bridge.Models.ProfessionalEntity.ClipAnimation;
 using SelneTro.Bridge.Models.ProfessionalEntity.CopyAndPaste;
 using SelneTro.Bridge.Models.ProfessionalEntity.Effect;
@@ -30,17 +23,23 @@ using SelneTro.Bridge.Models.ProfessionalEntity.Video;
 using SelneTro.Bridge.Models.ProfessionalEntity.keyFrame;
 using SelneTro.OperationFlow.ProfessionalTrack;
 using SelneTro.OperationFlow.ProfessionalTrack.Project;
+using SelneTro.OperationFlow.ProfessionalTrack.Project.Animation;
+using SelneTro.OperationFlow.ProfessionalTrack.Project.Audio;
+using SelneTro.OperationFlow.ProfessionalTrack.Project.AspectRatio;
 using SelneTro.OperationFlow.ProfessionalTrack.Project.ClipAnimation;
 using SelneTro.OperationFlow.ProfessionalTrack.Project.CommandFactory;
 using SelneTro.OperationFlow.ProfessionalTrack.Project.Effect;
 using SelneTro.OperationFlow.ProfessionalTrack.Project.Filter;
+using SelneTro.OperationFlow.ProfessionalTrack.Project.Media;
 using SelneTro.OperationFlow.ProfessionalTrack.Project.MainTrack;
 using SelneTro.OperationFlow.ProfessionalTrack.Project.Motion;
 using SelneTro.OperationFlow.ProfessionalTrack.Project.MultiSelect;
+using SelneTro.OperationFlow.ProfessionalTrack.Project.Project;
+using SelneTro.OperationFlow.ProfessionalTrack.Project.Text;
+using SelneTro.OperationFlow.ProfessionalTrack.Project.Track;
 using SelneTro.OperationFlow.ProfessionalTrack.Project.Transition;
 using SelneTro.OperationFlow.ProfessionalTrack.PropertyEdit.PropertyEditCacheController;
 using SelneTro.OperationFlow.ProfessionalTrack.Template;
-using RestoreProjectController = SelneTro.OperationFlow.ProfessionalTrack.Project.RestoreProjectController;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Track;
 using System;
 using System.Collections.Generic;
@@ -1971,7 +1970,7 @@ namespace SelneTro.Bridge.FlowController.ProfessionalTrack
             var transitionEdit = requestEntity.Data as TransitionEditEntity;
             if (transitionEdit != null)
             {
-                var cmd = TransOper.TransitionEdit(transitionEdit.ClipContent, transitionEdit.SrcEditProperties, transitionEdit.DestEditProperties, NotifyTrackEvent);
+                var cmd = TransOper.TransitionEdit(transitionEdit.ClipContent, transitionEdit.SrcEditProperties, transitionEdit.DesEditProperties, NotifyTrackEvent);
                 if (cmd != null)
                 {
                     _unreControl.Push(cmd);

@@ -21,5 +21,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack
         UpdatePreviewEdit,
         /// <summary>The property panel shows the clips of EventData (a list of AddClipContent; empty closes it).</summary>
         UpdatePropertyEdit,
+        /// <summary>The template's material panel shows EventData (a MaterialEventEntity: the categories, or a category's items).</summary>
+        TemplateMaterialChanged,
     }
 }

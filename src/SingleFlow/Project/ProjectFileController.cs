@@ -216,28 +216,5 @@ namespace SelneTro.Bridge.SingleFlow.Project
         {
 
         }
-
-        private System.Func<Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> _notifyTrackEvent;
-
-        public ProjectFileController(System.Func<Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> notifyTrackEvent) : this((Action<Bridge.Models.ProjectOperEntity>)null)
-        {
-            _notifyTrackEvent = notifyTrackEvent;
-        }
-
-        /// <summary>
-        /// 当前工程（专业轨）
-        /// </summary>
-        public object GetProjectInfo()
-        {
-            return _projectManager.CurrentProject;
-        }
-
-        /// <summary>
-        /// 专业轨上的片段，没有则为null
-        /// </summary>
-        public SelneTro.Models.JsonModels.AddClipContent GetClipContent(string id)
-        {
-            return new ProjectService.ProfessionalTrack.Logic.Track.TrackLogic().FindClip(id);
-        }
     }
 }

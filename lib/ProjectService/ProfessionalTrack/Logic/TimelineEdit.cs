@@ -22,7 +22,11 @@ namespace SelneTro.ProjectService.ProfessionalTrack.Logic
 
         public TimelineEdit(Action<ProTimeline> change)
         {
-            _change = change;
+            _change = t =>
+            {
+                change?.Invoke(t);
+                Effects.TransitionsLogic.Update(t);
+            };
         }
 
         /// <summary>The timeline before and after the last Execute (or UnExecute).</summary>
@@ -31,10 +35,13 @@ namespace SelneTro.ProjectService.ProfessionalTrack.Logic
 
         public bool IsBatchUpdate { get; set; }
 
+        /// <summary>The timeline the step changes: the current project's (TrackLogic.Timeline).</summary>
+        protected virtual ProTimeline Timeline { get => TrackLogic.Timeline; set => TrackLogic.Timeline = value; }
+
         /// <summary>True when the change alters the timeline (it is tried on a copy).</summary>
         public bool Changes()
         {
-            string now = Json(TrackLogic.Timeline);
+            string now = Json(Timeline);
             ProTimeline copy = Parse(now);
             _change(copy);
             return Json(copy) != now;
@@ -44,9 +51,9 @@ namespace SelneTro.ProjectService.ProfessionalTrack.Logic
         {
             if (_after == null)
             {
-                _before = Json(TrackLogic.Timeline);
-                _change(TrackLogic.Timeline);
-                _after = Json(TrackLogic.Timeline);
+                _before = Json(Timeline);
+                _change(Timeline);
+                _after = Json(Timeline);
             }
             return Put(_before, _after);
         }
@@ -96,7 +103,7 @@ namespace SelneTro.ProjectService.ProfessionalTrack.Logic
         {
             From = Parse(from);
             To = Parse(to);
-            TrackLogic.Timeline = Parse(to);
+            Timeline = Parse(to);
             return Sync(From, To);
         }
 

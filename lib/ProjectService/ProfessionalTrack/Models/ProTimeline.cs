@@ -37,6 +37,8 @@ namespace SelneTro.ProjectService.ProfessionalTrack.Models
         public ProTrackType Type { get; set; }
         public bool IsLocked { get; set; }
         public List<AddClipContent> Clips { get; set; } = new List<AddClipContent>();
+        /// <summary>Transitions between neighbouring clips of the track (TransitionsLogic).</summary>
+        public List<AddTransitionContent> Transitions { get; set; } = new List<AddTransitionContent>();
 
         [JsonIgnore]
         public bool IsMain => ID == Logic.Track.TrackLogic.MainTrackID;

@@ -1,36 +1,154 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
+using SelneTro.AdvertService;
+using SelneTro.AutoTaskService.Interfaces;
 using SelneTro.Bridge.Models;
+using SelneTro.Bridge.Models.ProfessionalEntity.CopyAndPaste;
 using SelneTro.Bridge.Models.ProfessionalEntity.Track;
+using SelneTro.Communication;
+using SelneTro.Communication.ITF;
+using SelneTro.DependencyInjection;
+using SelneTro.ElementsManager.ITF;
+using SelneTro.Infrastructure.Interfaces;
+using SelneTro.LogFactory.ITF;
 using SelneTro.Models;
+using SelneTro.Models.Interfaces;
+using SelneTro.Models.Model.ProfessionalTrack.Templates;
+using SelneTro.Models.Model.ProjectManagementModel;
+using SelneTro.Models.Model.ResourceUpdateModels;
+using SelneTro.ProjectService.ProfessionalTrack.Logic;
+using SelneTro.ProjectService.ProfessionalTrack.Logic.Track;
+using SelneTro.ProjectService.ProfessionalTrack.Models;
 
 namespace SelneTro.OperationFlow.ProfessionalTrack.Template
 {
+    /// <summary>
+    /// Template mode: a template file (TemplateRepository) opened on the engine's Preview player, its segments filled in anew
+    /// (VideoTemplateService) by commands of the template history, and the materials of the catalogue for its panel.
+    /// </summary>
     internal class TemplateController
     {
         private readonly Func<ProfessionalTrackEventEntity, Task> _notifyTrackEvent;
+        private readonly VideoTemplateService _service;
+
+        /// <summary>The template open on the Preview player; null when none is.</summary>
+        private TemplateModel _template;
 
         public TemplateController(Func<ProfessionalTrackEventEntity, Task> notifyTrackEvent)
         {
             _notifyTrackEvent = notifyTrackEvent;
+            _service = new VideoTemplateService(Host.Current?.GetService<ILog>());
         }
 
-        public bool SaveAsTemplate(string path) => throw new NotImplementedException();
+        /// <summary>Writes a template of the current project to the file.</summary>
+        public bool SaveAsTemplate(string path)
+        {
+            ProjectManagementModel project = Host.Current?.GetService<IProjectManager>()?.CurrentProject;
+            return project != null && Host.Current.GetService<ITemplateRepository>().Save(path, _service.Create(project));
+        }
 
-        public bool OpenTemplate(string path) => throw new NotImplementedException();
+        /// <summary>Opens the file's template on the (cleared) Preview player; false, with none open, when the file holds no template.</summary>
+        public bool OpenTemplate(string path)
+        {
+            _template = Host.Current?.GetService<ITemplateRepository>()?.Load(path);
+            if (_template == null)
+                return false;
+            CommandModel command = TimelineEdit.Sync(new ProTimeline(), _template.Timeline);
+            command.Commands.Insert(0, new CommandItem { Command = "PT_SetAspectRatio", Content = new { _template.AspectRatio?.Width, _template.AspectRatio?.Height } });
+            Send(command);
+            Notify(ProfessionalTrackEventType.AspectRatioChanged, _template.AspectRatio);
+            NotifyTimeline();
+            return true;
+        }
 
-        public void EnterTemplateModel() => throw new NotImplementedException();
+        /// <summary>Shows the template view the template open (none: an empty timeline).</summary>
+        public void EnterTemplateModel() => NotifyTimeline();
 
-        public void ExitTemplateModel() => throw new NotImplementedException();
+        /// <summary>Closes the template open: its tracks leave the Preview player.</summary>
+        public void ExitTemplateModel()
+        {
+            if (_template != null)
+                Send(TimelineEdit.Sync(_template.Timeline, new ProTimeline()));
+            _template = null;
+            NotifyTimeline();
+        }
 
-        public void LoadTemplateMaterialCategory(MaterialCategoryType type) => throw new NotImplementedException();
+        /// <summary>The categories of the catalogue's materials of the type, for the template's material panel.</summary>
+        public void LoadTemplateMaterialCategory(MaterialCategoryType type) =>
+            Notify(ProfessionalTrackEventType.TemplateMaterialChanged, new MaterialEventEntity { Status = MaterialEventType.RefreshCategory, Type = type, Categories = Catalogue(type).Item1 });
 
-        public void LoadTemplateMaterialCategoryItems(MaterialCategoryType type, string categoryName) => throw new NotImplementedException();
+        /// <summary>The catalogue's materials of the type in the category (every one for "All" or none named).</summary>
+        public void LoadTemplateMaterialCategoryItems(MaterialCategoryType type, string categoryName)
+        {
+            Tuple<List<ICategory>, List<MaterialModel>> catalogue = Catalogue(type);
+            List<MaterialModel> items = catalogue.Item2
+                .Where(m => string.IsNullOrEmpty(categoryName) || ("/" + m.CategoryPathName + "/").Contains("/" + categoryName + "/"))
+                .GroupBy(m => m.ID).Select(g => g.First()).ToList();
+            Notify(ProfessionalTrackEventType.TemplateMaterialChanged, new MaterialEventEntity
+            {
+                Status = MaterialEventType.RefreshCategoryItems, Type = type, CategoryName = categoryName, Categories = catalogue.Item1, Materials = items
+            });
+        }
 
-        public object LoadTemplateMediaTextSegments() => throw new NotImplementedException();
+        public List<TemplateSegment> LoadTemplateMediaTextSegments() => _template == null ? new List<TemplateSegment>() : _service.Segments(_template.Timeline);
 
-        public BaseCommand ReplaceTemplateMedia(string id, MaterialModel material, int trimLeft, int trimRight) => throw new NotImplementedException();
+        public IExecuteCommand ReplaceTemplateMedia(string id, MaterialModel material, int trimLeft, int trimRight) =>
+            _template == null ? null : new TemplateCommand(this, t => _service.Replace(t, id, material, trimLeft, trimRight)).OrNull();
 
-        public BaseCommand TrimTemplateMedia(string clipId, string trackId, int inVal, int duration) => throw new NotImplementedException();
+        public IExecuteCommand TrimTemplateMedia(string clipId, string trackId, int inVal, int duration) =>
+            _template == null ? null : new TemplateCommand(this, t => _service.Trim(t, clipId, trackId, inVal, duration)).OrNull();
+
+        /// <summary>The catalogue's resource type of a category type is the material panel's: texts are fonts, voice-overs PCM.</summary>
+        private static Tuple<List<ICategory>, List<MaterialModel>> Catalogue(MaterialCategoryType type)
+        {
+            ResourceTypes resource = type == MaterialCategoryType.Text ? ResourceTypes.Font
+                : type == MaterialCategoryType.Microphone ? ResourceTypes.PCM
+                : type == MaterialCategoryType.Effect ? ResourceTypes.clip
+                : Enum.TryParse(type.ToString(), out ResourceTypes named) ? named : ResourceTypes.Unknown;
+            return Host.Current.GetService<IElementsService>().LoadMaterials(resource);
+        }
+
+        private static void Send(CommandModel command) => Host.Current?.GetService<IPCContainer>()?.Send(EPort.Preview, command, 60000);
+
+        private void NotifyTimeline()
+        {
+            ProTimeline timeline = _template?.Timeline ?? new ProTimeline();
+            Notify(ProfessionalTrackEventType.TimelineChanged, timeline);
+            Notify(ProfessionalTrackEventType.UpdateTotalAndSeekFrameEvent, new PreviewSeekEntity { SeekTime = new TrackLogic(timeline).GetMaxTime() });
+        }
+
+        private void Notify(ProfessionalTrackEventType type, object data) =>
+            _notifyTrackEvent?.Invoke(new ProfessionalTrackEventEntity { EventType = type, EventData = data });
+
+        /// <summary>A change of the open template's timeline, on the template history (whose port is the Preview player's); the template view is then told. A template closed since is left alone.</summary>
+        private class TemplateCommand : TimelineEdit
+        {
+            private readonly TemplateController _owner;
+            private readonly TemplateModel _template;
+
+            public TemplateCommand(TemplateController owner, Action<ProTimeline> change) : base(change)
+            {
+                _owner = owner;
+                _template = owner._template;
+            }
+
+            protected override ProTimeline Timeline { get => _template.Timeline; set => _template.Timeline = value; }
+
+            private bool IsOpen => _owner._template == _template;
+
+            public TemplateCommand OrNull() => Changes() ? this : null;
+
+            public override CommandModel Execute() => IsOpen ? base.Execute() : new CommandModel();
+
+            public override CommandModel UnExecute() => IsOpen ? base.UnExecute() : new CommandModel();
+
+            public override void AfterExecuteCmd()
+            {
+                if (IsOpen)
+                    _owner.NotifyTimeline();
+            }
+        }
     }
 }

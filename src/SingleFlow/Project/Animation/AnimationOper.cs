@@ -114,11 +114,5 @@ namespace SelneTro.Bridge.SingleFlow.Project.Animation
 
             return new EditAnimationCommand(clipContent, srcEditProperties, desEditProperties, afterExecCmd);
         }
-
-        public static BaseCommand SetAnimationLocationScale(AddClipContent clipContent, ResizeEditPropertiesModel srcPropertiesModel, ResizeEditPropertiesModel changePropertiesModel, System.Func<Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> notifyTrackEvent, int currentFrameIndex) => throw new NotImplementedException();
-
-        public static BaseCommand AnimationTrim(string id, string trackId, int trimLeft, int trimRight, System.Func<Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> notifyTrackEvent) => throw new NotImplementedException();
-
-        public static BaseCommand AnimationMove(string id, string trackId, int time, string desTrackId, System.Func<Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> notifyTrackEvent) => throw new NotImplementedException();
     }
 }

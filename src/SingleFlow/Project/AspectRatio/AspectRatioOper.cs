@@ -25,13 +25,5 @@ namespace SelneTro.Bridge.SingleFlow.Project.AspectRatio
             return aspectCommand;
         }
 
-
-        /// <summary>
-        ///     设置专业轨的宽高比; null when none is given or it is the project's already
-        /// </summary>
-        public static DependencyInjection.IExecuteCommand SetAspectRatio(AspectRatioModel aspectRatio, System.Func<Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> notifyTrackEvent)
-        {
-            return Unitity.IsRatioEquals(aspectRatio) ? null : new OperationFlow.ProfessionalTrack.Project.AspectRatioTimelineCommand(aspectRatio, notifyTrackEvent);
-        }
     }
 }

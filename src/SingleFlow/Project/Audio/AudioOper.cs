@@ -95,17 +95,5 @@ namespace SelneTro.Bridge.SingleFlow.Project.Audio
             return new AudioSpeedCommand(audioClipContent,
                 speed, realSpeed, CloneSpeed, realIn, realOut, realCloneSpeed, reverse, afterExecCmd);
         }
-
-        public static BaseCommand AudioEdit(AddClipContent clipContent, AudioEditPropertiesModel srcPropertiesModel, AudioEditPropertiesModel changePropertiesModel, System.Func<Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> notifyTrackEvent) => throw new NotImplementedException();
-
-        public static BaseCommand AudioTrim(string id, string trackId, int trimLeft, int trimRight, System.Func<Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> notifyTrackEvent) => throw new NotImplementedException();
-
-        public static BaseCommand AudioMove(string id, string trackId, int time, string desTrackId, System.Func<Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> notifyTrackEvent) => throw new NotImplementedException();
-
-        public static BaseCommand SetAudioSpeedReverse(string id, string trackId, double speed, bool reverse, System.Func<Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> notifyTrackEvent) => throw new NotImplementedException();
-
-        public static BaseCommand SetAudioSpeed(string id, string trackId, double speed, System.Func<Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> notifyTrackEvent) => throw new NotImplementedException();
-
-        public static BaseCommand SetAudioReverse(string id, string trackId, System.Func<Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> notifyTrackEvent) => throw new NotImplementedException();
     }
 }

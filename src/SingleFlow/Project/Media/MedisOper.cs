@@ -492,23 +492,5 @@ namespace SelneTro.Bridge.SingleFlow.Project.Media
             }
             return new EffectDeleteCommand(clipContent, afterExecCmd);
         }
-
-        public static BaseCommand SetMedisLocationScale(AddClipContent clipContent, ResizeEditPropertiesModel srcPropertiesModel, ResizeEditPropertiesModel changePropertiesModel, System.Func<Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> notifyTrackEvent, int currentFrameIndex) => throw new NotImplementedException();
-
-        public static BaseCommand MediaTrim(string id, string trackId, int trimLeft, int trimRight, System.Func<Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> notifyTrackEvent) => throw new NotImplementedException();
-
-        public static BaseCommand MedisCropEdit(global::SelneTro.OperationFlow.ProfessionalTrack.PropertyEdit.PropertyEditCacheController.CropEditEntity cropEditEntity, int currentFrameIndex, System.Func<Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> notifyTrackEvent) => throw new NotImplementedException();
-
-        public static BaseCommand MediaMove(string id, string trackId, int time, string desTrackId, System.Func<Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> notifyTrackEvent) => throw new NotImplementedException();
-
-        public static BaseCommand SetMediaSpeedReverse(string id, string trackId, double speed, bool reverse, System.Func<Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> notifyTrackEvent) => throw new NotImplementedException();
-
-        public static BaseCommand SetMediaSpeed(string id, string trackId, double speed, System.Func<Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> notifyTrackEvent) => throw new NotImplementedException();
-
-        public static BaseCommand SetMediaReverse(string id, string trackId, System.Func<Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> notifyTrackEvent) => throw new NotImplementedException();
-
-        public static BaseCommand SetMediaMute(string id, string trackId, bool mute, System.Func<Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> notifyTrackEvent) => throw new NotImplementedException();
-
-        public static BaseCommand SetClipAudioProperties(AddClipContent clipContent, AudioEditPropertiesModel srcPropertiesModel, AudioEditPropertiesModel changePropertiesModel, System.Func<Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> notifyTrackEvent) => throw new NotImplementedException();
     }
 }

@@ -143,17 +143,5 @@ namespace SelneTro.Bridge.SingleFlow.Project.Text
             }
             return new EditTextCommand(clipContent, srcEditProperties, desEditProperties, afterExecCmd);
         }
-
-        public static BaseCommand ResetText(int currentFrameIndex, AddClipContent clipContent, TextEditPropertiesModel srcEditProperties, TextEditPropertiesModel desEditProperties, System.Func<Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> notifyTrackEvent) => throw new NotImplementedException();
-
-        public static BaseCommand SetTextLocationScale(AddClipContent clipContent, ResizeEditPropertiesModel srcPropertiesModel, ResizeEditPropertiesModel changePropertiesModel, System.Func<Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> notifyTrackEvent, int currentFrameIndex) => throw new NotImplementedException();
-
-        public static BaseCommand TextTrim(string id, string trackId, int trimLeft, int trimRight, System.Func<Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> notifyTrackEvent) => throw new NotImplementedException();
-
-        public static BaseCommand TextMove(string id, string trackId, int time, string desTrackId, System.Func<Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> notifyTrackEvent) => throw new NotImplementedException();
-
-        public static BaseCommand MainTrackTextMove(string id, string trackId, int time, string desTrackId, System.Func<Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> notifyTrackEvent) => throw new NotImplementedException();
-
-        public static BaseCommand TextEdit(AddClipContent clipContent, TextEditPropertiesModel srcEditProperties, TextEditPropertiesModel desEditProperties, System.Func<Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task> notifyTrackEvent, int currentFrameIndex) => throw new NotImplementedException();
     }
 }

@@ -3,12 +3,6 @@ using SelneTro.Communication;
 using SelneTro.ProjectService.TrackOper.Logic.Track;
 using System;
 using System.Collections.Generic;
-using System.Threading.Tasks;
-using SelneTro.Bridge.Models.ProfessionalEntity.Track;
-using SelneTro.DependencyInjection;
-using SelneTro.OperationFlow.ProfessionalTrack.Project;
-using SelneTro.ProjectService.ProfessionalTrack.Models;
-using ProTrackLogic = SelneTro.ProjectService.ProfessionalTrack.Logic.Track.TrackLogic;
 
 namespace SelneTro.Bridge.SingleFlow.Project.Track
 {
@@ -271,21 +265,5 @@ namespace SelneTro.Bridge.SingleFlow.Project.Track
 
             return new TrackDeleteEmptyCommand(afterExecCmd);
         }
-
-        public static IExecuteCommand AddMediaTrack(Func<ProfessionalTrackEventEntity, Task> notifyTrackEvent) => AddTrack(ProTrackType.Media, notifyTrackEvent);
-
-        public static IExecuteCommand AddAudioTrack(Func<ProfessionalTrackEventEntity, Task> notifyTrackEvent) => AddTrack(ProTrackType.Audio, notifyTrackEvent);
-
-        private static IExecuteCommand AddTrack(ProTrackType type, Func<ProfessionalTrackEventEntity, Task> notifyTrackEvent) =>
-            new TimelineCommand(t => new ProTrackLogic(t).AddTrack(type), notifyTrackEvent).OrNull();
-
-        public static IExecuteCommand DeleteEmptyTrack(string[] trackIds, Func<ProfessionalTrackEventEntity, Task> notifyTrackEvent) =>
-            new TimelineCommand(t => new ProTrackLogic(t).DeleteEmptyTracks(trackIds), notifyTrackEvent).OrNull();
-
-        public static IExecuteCommand DeleteSelectedTrack(string trackId, Func<ProfessionalTrackEventEntity, Task> notifyTrackEvent) =>
-            new TimelineCommand(t => new ProTrackLogic(t).DeleteTrack(trackId), notifyTrackEvent).OrNull();
-
-        public static IExecuteCommand LockTrack(int currentFrameIndex, string trackId, bool isLocked, Func<ProfessionalTrackEventEntity, Task> notifyTrackEvent) =>
-            new TimelineCommand(t => new ProTrackLogic(t).Lock(trackId, isLocked), notifyTrackEvent, currentFrameIndex).OrNull();
     }
 }

@@ -15,7 +15,7 @@ namespace SelneTro.ProjectService.ProfessionalTrack.Logic.Clip
     /// Clips of a professional timeline: adding, splitting, deleting, pasting, and the checks before a move or speed change.
     /// Clips of locked tracks are left alone. A change of the main track lays its clips end to end again (Ripple).
     /// </summary>
-    public class ClipLogic : TrackLogic
+    public partial class ClipLogic : TrackLogic
     {
         /// <summary>A picture or text has no length of its own: 5 s.</summary>
         private const int StillFrames = 5 * 25;

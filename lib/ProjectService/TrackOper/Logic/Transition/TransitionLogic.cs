@@ -151,7 +151,7 @@ namespace SelneTro.ProjectService.TrackOper.Logic.Transition
 
         public void Dispose() { }
 
-        private static int Frames(double duration) => (int)Math.Round(duration * FramesPerSecond, MidpointRounding.AwayFromZero);
+        public static int Frames(double duration) => (int)Math.Round(duration * FramesPerSecond, MidpointRounding.AwayFromZero);
 
         private static object Describe(AddTransitionContent t) => new { t.ID, t.ClipAID, t.ClipBID, t.Index_A, t.Index_B, t.In, t.Out, Type = t.TransitionType.ToString(), Material = t.RawModel?.ID };
     }

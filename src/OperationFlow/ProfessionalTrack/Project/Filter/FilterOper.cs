@@ -1,14 +1,17 @@
 using System;
 using System.Threading.Tasks;
-using SelneTro.Bridge.Models;
 using SelneTro.Bridge.Models.ProfessionalEntity.Track;
+using SelneTro.DependencyInjection;
+using SelneTro.OperationFlow.ProfessionalTrack.Project.Effect;
 
 namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Filter
 {
     internal static class FilterOper
     {
-        public static BaseCommand TrimTrackFilter(string id, string trackId, int trimLeft, int trimRight, Func<ProfessionalTrackEventEntity, Task> notifyTrackEvent) => throw new NotImplementedException();
+        public static IExecuteCommand TrimTrackFilter(string id, string trackId, int trimLeft, int trimRight, Func<ProfessionalTrackEventEntity, Task> notifyTrackEvent) =>
+            EffectOper.TrimTrackEffect(id, trackId, trimLeft, trimRight, notifyTrackEvent);
 
-        public static BaseCommand MoveTrackFilter(string id, string trackId, int time, string desTrackId, Func<ProfessionalTrackEventEntity, Task> notifyTrackEvent) => throw new NotImplementedException();
+        public static IExecuteCommand MoveTrackFilter(string id, string trackId, int time, string desTrackId, Func<ProfessionalTrackEventEntity, Task> notifyTrackEvent) =>
+            EffectOper.MoveTrackEffect(id, trackId, time, desTrackId, notifyTrackEvent);
     }
 }

@@ -15,8 +15,12 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.PropertyEdit.PropertyEditCach
         public string ID { get; set; }
     }
 
+    /// <summary>A crop of a clip: DestProperties is the crop it takes (none: the crop is taken off).</summary>
     public class CropEditEntity
     {
+        public AddClipContent ClipContent { get; set; }
+        public SelneTro.Models.Model.Crop.CropEditModel SrcProperties { get; set; }
+        public SelneTro.Models.Model.Crop.CropEditModel DestProperties { get; set; }
     }
 
     public class PtUpdatePreviewEditEntity

@@ -1,0 +1,26 @@
+using SelneTro.DependencyInjection;
+using SelneTro.Models.JsonModels;
+using SelneTro.Models.Model.PropertyEditModel;
+using SelneTro.Models.Model.RatioModel;
+using SelneTro.OperationFlow.ProfessionalTrack.Project;
+using System.Collections.Generic;
+using System.Linq;
+using System;
+using ProNotify = System.Func<SelneTro.Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task>;
+
+namespace SelneTro.OperationFlow.ProfessionalTrack.Project.AspectRatio
+{
+    /// <summary>
+    /// 专业轨宽高比的操作
+    /// </summary>
+    internal static class AspectRatioOper
+    {
+        /// <summary>
+        ///     设置专业轨的宽高比; null when none is given or it is the project's already
+        /// </summary>
+        public static IExecuteCommand SetAspectRatio(AspectRatioModel aspectRatio, ProNotify notifyTrackEvent)
+        {
+            return SelneTro.Bridge.SingleFlow.Project.Unitity.IsRatioEquals(aspectRatio) ? null : new AspectRatioTimelineCommand(aspectRatio, notifyTrackEvent);
+        }
+    }
+}

@@ -1,0 +1,72 @@
+using SelneTro.DependencyInjection;
+using SelneTro.Models.JsonModels;
+using SelneTro.Models.Model.PropertyEditModel;
+using System.Collections.Generic;
+using System.Linq;
+using System;
+using ProClipLogic = SelneTro.ProjectService.ProfessionalTrack.Logic.Clip.ClipLogic;
+using ProCommand = SelneTro.OperationFlow.ProfessionalTrack.Project.TimelineCommand;
+using ProNotify = System.Func<SelneTro.Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task>;
+
+namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Project
+{
+    /// <summary>
+    /// 专业轨多片段的操作与判断
+    /// </summary>
+    internal static class Unitity
+    {
+        public static bool CheckMainTrackCanMoveToAttachTrack(string id, int time, string desTrackId)
+        {
+            using (var logic = new ProClipLogic())
+            {
+                return logic.CanMoveMainClipToTrack(id, time, desTrackId);
+            }
+        }
+
+        public static IExecuteCommand MaterialAddFromMaterial(Bridge.Models.ProfessionalEntity.Project.MaterialsAddEntity materialsAddEntity, ProNotify notifyTrackEvent)
+        {
+            if (materialsAddEntity?.Materials == null)
+            {
+                return null;
+            }
+            return new ProCommand(t => new ProClipLogic(t).Add(materialsAddEntity.Materials, materialsAddEntity.TrackId, materialsAddEntity.Time), notifyTrackEvent).OrNull();
+        }
+
+        /// <summary>
+        /// The clips split at once, one step of the history; the frame is shown again after it.
+        /// </summary>
+        public static IExecuteCommand BatchSplit(Bridge.Models.ProfessionalEntity.ClipAnimation.BatchSplitClipEntity batchSplitEntity, ProNotify notifyTrackEvent)
+        {
+            if (batchSplitEntity == null)
+            {
+                return null;
+            }
+            return new ProCommand(t => new ProClipLogic(t).Split(batchSplitEntity.Ids, batchSplitEntity.Time), notifyTrackEvent, batchSplitEntity.Time).OrNull();
+        }
+
+        public static bool CanShowSplit(int trackId)
+        {
+            using (var logic = new ProClipLogic())
+            {
+                return logic.CanSplit(trackId);
+            }
+        }
+
+        public static IExecuteCommand BatchDelete(List<Bridge.Models.ProfessionalEntity.ClipAnimation.DeleteClipEntity> deleteClips, int currentFrameIndex, ProNotify notifyTrackEvent)
+        {
+            if (deleteClips == null)
+            {
+                return null;
+            }
+            return new ProCommand(t => new ProClipLogic(t).Delete(deleteClips.Select(c => c.ID)), notifyTrackEvent, currentFrameIndex).OrNull();
+        }
+
+        public static bool CanSpeed(string id, string trackId, double speed)
+        {
+            using (var logic = new ProClipLogic())
+            {
+                return logic.CanSpeed(id, trackId, speed);
+            }
+        }
+    }
+}

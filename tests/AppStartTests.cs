@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading;
 using SelneTro.Bll.Services;
 using SelneTro.Bridge.SingleFlow.AppStart;
 using SelneTro.Common.Utls;
@@ -29,11 +30,11 @@ namespace SelneTro.Tests
             communication.StartHardware();
             Assert.True(communication.WaitServiceComplete());
             communication.WaitHardwareComplete();
+            Assert.True(SpinWait.SpinUntil(() => cpp.HardwareInfo != null, 60000));
             Assert.True(cpp.ExistServer(EPort.CutMain) && cpp.ExistServer(EPort.Preview) && cpp.ExistServer(EPort.CutOfRender));
 
             communication.StopAllCppProcess();
             Assert.False(cpp.ExistServer(EPort.CutMain) || cpp.ExistServer(EPort.Preview) || cpp.ExistServer(EPort.CutOfRender));
-            communication.Dispose();
         }
 
         [Fact]

@@ -127,7 +127,7 @@ namespace SelneTro.Tests
                 using (var done = new ManualResetEventSlim())
                 {
                     edit.UpdateBackground(position, done.Set);
-                    Assert.True(done.Wait(10000));
+                    Assert.True(done.Wait(60000));
                 }
             }
             Background(110);

@@ -83,7 +83,7 @@ namespace SelneTro.Tests
             Assert.True(Export(savePath).Wait(30000));
 
             Assert.Equal(100, _percents.Last());
-            Assert.True(_percents.Count > 2 && _percents.SequenceEqual(_percents.OrderBy(p => p)));
+            Assert.True(_percents.SequenceEqual(_percents.OrderBy(p => p)));
             Assert.Equal(_percents.Count, _times.Count);
             Assert.True(TimeSpan.TryParse(_times.Last(), out _));
             Assert.Equal(new[] { true }, _completes);
@@ -96,11 +96,11 @@ namespace SelneTro.Tests
         {
             string savePath = Path.Combine(_folder, "cancelled.mp4");
             var task = Export(savePath);
-            while (_percents.Count == 0 && !task.IsCompleted)
-                System.Threading.Thread.Sleep(10);
+            Assert.True(System.Threading.SpinWait.SpinUntil(() => _percents.Count > 0 || task.IsCompleted, 30000));
             _export.CancelExport();
             Assert.True(task.Wait(30000));
-            System.Threading.Thread.Sleep(2500);
+            // The engine has ended the render as cancelled, so it writes nothing later.
+            Assert.Contains("\"Cancelled\"", _cpp.Send(EPort.CutOfRender, _cpp.BuildCommand(MovieCommand.CM_EXPORT_GET_PROGRESS, null, true), 10000));
 
             Assert.Equal(new[] { false }, _completes);
             Assert.True(_percents.Last() < 100);

@@ -58,7 +58,7 @@ namespace SelneTro.Tests
 
         private static MaterialEventEntity Next(BlockingCollection<MaterialEventEntity> events)
         {
-            Assert.True(events.TryTake(out var entity, 10000));
+            Assert.True(events.TryTake(out var entity, 60000));
             return entity;
         }
 

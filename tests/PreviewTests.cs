@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
@@ -71,9 +72,7 @@ namespace SelneTro.Tests
 
         private static void WaitFor(Func<bool> condition)
         {
-            for (int i = 0; i < 100 && !condition(); i++)
-                Thread.Sleep(50);
-            Assert.True(condition());
+            Assert.True(SpinWait.SpinUntil(condition, 60000));
         }
 
         [Fact]
@@ -179,21 +178,21 @@ namespace SelneTro.Tests
         [Fact]
         public void Events_reach_registered_handlers_but_not_the_seeking_source_nor_removed_ones()
         {
-            var slider = new List<int>();
-            _player.AddPreviewEvent("slider", null, p => slider.Add(p.CurrentFrame), null);
+            var slider = new ConcurrentQueue<int>();
+            _player.AddPreviewEvent("slider", null, p => slider.Enqueue(p.CurrentFrame), null);
             Engine("CM_TIMELINE_UPDATE", new { Length = 100 });
             _player.UpdateTotalFrame(-1);
             _player.Seek("slider", 20, false);
             Assert.Contains("frame 20/100", Events("frame"));
             Assert.DoesNotContain(20, slider);
-            Assert.Contains("done", _events);
+            Assert.Contains("done", Events(""));
 
             _player.RemovePreviewEvent("ui");
-            int before = _events.Count;
+            int before = Events("").Count;
             _player.Seek(null, 30, false);
             _player.Play();
             _player.Stop(null);
-            Assert.Equal(before, _events.Count);
+            Assert.Equal(before, Events("").Count);
             Assert.Contains(30, slider);
         }
 

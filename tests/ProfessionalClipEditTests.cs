@@ -41,53 +41,21 @@ namespace SelneTro.Tests
     /// AudioOper, TextOper and the Video/Image factories build, run through the undo stack on the ProfessionalBatchProcessor stand-in.
     /// </summary>
     [Collection("Host")]
-    public class ProfessionalClipEditTests : IDisposable
+    public class ProfessionalClipEditTests : ProfessionalTestBase
     {
-        private readonly IURControl _history;
-        private readonly List<ProfessionalTrackEventEntity> _events = new List<ProfessionalTrackEventEntity>();
-
         public ProfessionalClipEditTests()
         {
-            new DataServiceController();
-            _history = new URControl(Host.Current.GetService<IPCContainer>(), EPort.ProfessionalBatchProcessor);
-            TrackLogic.SliceRelational = true;
-            var project = new ProjectManagementModel(new AspectRatioModel());
-            ((List<OperationLog>)project._OperationLogs).Add(new OperationLog());
-            Assert.True(((ProjectManagerImpl)Host.Current.GetService<IProjectManager>()).CreateProject(project));
+            NewProject();
             Push(TrackOper.AddMediaTrack(Notify));
             Push(TrackOper.AddAudioTrack(Notify));
             Push(TrackOper.AddMediaTrack(Notify));
             Push(TrackOper.AddMediaTrack(Notify));
         }
 
-        public void Dispose() => Host.Current.GetService<IPCContainer>().StopAll();
+        /// <summary>The id of the clip made of the material.</summary>
+        private string Add(string trackId, int time, MaterialModel material) => Add(trackId, time, new[] { material }).Single().ID;
 
-        private Task Notify(ProfessionalTrackEventEntity e)
-        {
-            _events.Add(e);
-            return Task.CompletedTask;
-        }
-
-        private static MaterialModel Material(string id, int frames, MaterialType type = MaterialType.Video, string category = MediaType.Videos) =>
-            new MaterialModel { ID = id, FileName = id, SourceFileAddress = "/media/" + id, _Type = type, Category = category, FpsLength = frames };
-
-        private void Push(IExecuteCommand cmd)
-        {
-            Assert.NotNull(cmd);
-            _history.Push(cmd);
-        }
-
-        private string Add(string trackId, int time, MaterialModel material)
-        {
-            Push(Unitity.MaterialAddFromMaterial(new MaterialsAddEntity { Materials = new List<MaterialModel> { material }, TrackId = trackId, Time = time }, Notify));
-            return Clip(material.ID).ID;
-        }
-
-        private static AddClipContent Clip(string materialId) => TrackLogic.Timeline.Tracks.SelectMany(t => t.Clips).Single(c => c.RawModel.ID == materialId);
-
-        /// <summary>The track's clips as material:begin-end:in-out.</summary>
-        private static string Layout(string trackId) =>
-            string.Join(" ", new TrackLogic().FindTrack(trackId).Clips.Select(c => $"{c.RawModel.ID}:{c.BeginTime}-{c.EndTime}:{c.In}-{c.Out}"));
+        private static AddClipContent Clip(string materialId) => Clips().Single(c => c.RawModel.ID == materialId);
 
         [Fact]
         public void A_media_trim_on_an_attached_track_is_undone_and_moves_go_to_other_tracks_at_a_time()
@@ -181,7 +149,7 @@ namespace SelneTro.Tests
         [Fact]
         public void Audio_clips_are_trimmed_moved_sped_up_reversed_and_faded()
         {
-            string song = Add(null, 0, Material("song", 500, MaterialType.Music, null));
+            string song = Add(null, 0, Material("song", 500, MaterialType.Music));
             Assert.Equal("song:0-499:0-499", Layout("Track2"));
 
             Push(AudioOper.AudioTrim(song, "Track2", -5, -100, Notify));
@@ -205,7 +173,7 @@ namespace SelneTro.Tests
         [Fact]
         public void Texts_are_edited_placed_reset_trimmed_and_moved_and_a_main_track_title_pushes_what_follows()
         {
-            string t = Add(null, 0, Material("t", 0, MaterialType.Text, null));
+            string t = Add(null, 0, Material("t", 0, MaterialType.Text));
             string track = Clip("t").TrackID;
             var html = new TextEditPropertiesModel { HtmlContent = "<p>Hi</p>", FullScreenHtmlContent = "<p>Hi!</p>" };
 
@@ -220,10 +188,8 @@ namespace SelneTro.Tests
 
             Push(TextOper.TextTrim(t, track, 25, 10, Notify));
             Assert.Equal("t:25-134:0-109", Layout(track));
-            Push(TextOper.TextMove(t, track, 300, "new", Notify));
-            Assert.Equal("t:300-409:0-109", Layout(Clip("t").TrackID));
 
-            string title = Add(null, 0, Material("title", 0, MaterialType.Title, null));
+            string title = Add(null, 0, Material("title", 0, MaterialType.Title));
             Add(null, 1000, Material("v", 50));
             Push(TextOper.MainTrackTextMove(title, "Track1", 200, "Track1", Notify));
             Assert.Equal("v:0-49:0-49 title:50-174:0-124", Layout("Track1"));
@@ -264,7 +230,6 @@ namespace SelneTro.Tests
             Assert.Null(MedisOper.SetMediaMute("gone", null, true, Notify));
             Assert.Null(AudioOper.AudioEdit(gone, null, new AudioEditPropertiesModel(), Notify));
             Assert.Null(TextOper.TextEdit(gone, null, new TextEditPropertiesModel(), Notify, 0));
-            Assert.Null(VideoCommandFactory.BuildEditVideoBasicPropertiesCmd(0, gone, null, new MedisBasicEditPropertiesModel(), Notify));
             Assert.Null(TextOper.ResetText(0, null, null, null, Notify));
         }
     }

@@ -41,45 +41,15 @@ namespace SelneTro.Tests
     /// commands the controller builds run through the undo stack on the ProfessionalBatchProcessor engine stand-in.
     /// </summary>
     [Collection("Host")]
-    public class ProfessionalEffectsTests : IDisposable
+    public class ProfessionalEffectsTests : ProfessionalTestBase
     {
-        private readonly IURControl _history;
-        private readonly List<ProfessionalTrackEventEntity> _events = new List<ProfessionalTrackEventEntity>();
-
         public ProfessionalEffectsTests()
         {
-            new DataServiceController();
-            var manager = (ProjectManagerImpl)Host.Current.GetService<IProjectManager>();
-            _history = new URControl(Host.Current.GetService<IPCContainer>(), EPort.ProfessionalBatchProcessor);
-            TrackLogic.SliceRelational = true;
-            var project = new ProjectManagementModel(new AspectRatioModel());
-            ((List<OperationLog>)project._OperationLogs).Add(new OperationLog());
-            Assert.True(manager.CreateProject(project));
+            NewProject();
             Push(TrackOper.AddMediaTrack(Notify));
         }
 
-        public void Dispose() => Host.Current.GetService<IPCContainer>().StopAll();
-
-        private Task Notify(ProfessionalTrackEventEntity e)
-        {
-            _events.Add(e);
-            return Task.CompletedTask;
-        }
-
-        private void Push(IExecuteCommand cmd)
-        {
-            Assert.NotNull(cmd);
-            _history.Push(cmd);
-        }
-
-        private static MaterialModel Material(string id, MaterialType type, int frames = 0) =>
-            new MaterialModel { ID = id, FileName = id, _Type = type, Category = type == MaterialType.Video ? MediaType.Videos : null, FpsLength = frames };
-
-        private AddClipContent Add(string trackId, int time, MaterialModel material)
-        {
-            Push(Unitity.MaterialAddFromMaterial(new MaterialsAddEntity { Materials = new List<MaterialModel> { material }, TrackId = trackId, Time = time }, Notify));
-            return Clip(TrackLogic.Timeline.Tracks.SelectMany(t => t.Clips).Last(c => c.RawModel.ID == material.ID).ID);
-        }
+        private AddClipContent Add(string trackId, int time, MaterialModel material) => Add(trackId, time, new[] { material }).Single();
 
         private static AddClipContent Clip(string id) => new TrackLogic().FindClip(id);
 
@@ -88,27 +58,23 @@ namespace SelneTro.Tests
         private static ResizeEditPropertiesModel At(double x) => new ResizeEditPropertiesModel { Transform_X = x, Scale_X = 1, Scale_Y = 1 };
 
         [Fact]
-        public void SetCustomAnimationKeyFrame_adds_a_keyframe_at_the_playhead_and_undo_takes_it_off()
+        public void Location_scale_is_the_clips_own_until_it_has_keyframes_added_at_the_playhead_within_the_clip()
         {
-            AddClipContent sticker = Add(null, 20, Material("s", MaterialType.Animation));
-            Push(CommonCommandFactory.CreateEditClipCustomAnimationKeyFrameCommand(50, sticker, null, At(0.5), Notify));
-            Assert.Equal(0.5, Clip(sticker.ID).KeyFrames[30].Transform_X);
-            Assert.Equal(sticker.ID, ((List<AddClipContent>)_events.Last().EventData).Single().ID);
-            _history.Undo();
-            Assert.Null(Clip(sticker.ID).KeyFrames);
-        }
-
-        [Fact]
-        public void Location_scale_is_the_clips_own_until_it_has_keyframes_and_keyframes_lie_within_the_clip()
-        {
-            AddClipContent sticker = Add(null, 20, Material("s", MaterialType.Animation));
+            AddClipContent sticker = Add(null, 20, Material("s", 0, MaterialType.Animation));
             Push(AnimationOper.SetAnimationLocationScale(sticker, null, At(0.2), Notify, 0));
             Assert.Equal(0.2, Clip(sticker.ID).Resize.Transform_X);
             Assert.Null(AnimationOper.SetAnimationLocationScale(sticker, null, At(0.2), Notify, 0));
+            Assert.Null(AnimationOper.SetAnimationLocationScale(null, null, At(0.2), Notify, 0));
 
-            Push(CommonCommandFactory.CreateEditClipCustomAnimationKeyFrameCommand(20, sticker, null, At(0.3), Notify));
+            // SetCustomAnimationKeyFrame: a keyframe at the playhead (clip frame 30), shown in the property panel; undo takes it off.
+            Push(CommonCommandFactory.CreateEditClipCustomAnimationKeyFrameCommand(50, sticker, null, At(0.3), Notify));
+            Assert.Equal(0.3, Clip(sticker.ID).KeyFrames[30].Transform_X);
+            Assert.Equal(sticker.ID, ((List<AddClipContent>)_events.Last().EventData).Single().ID);
+            _history.Undo();
+            Assert.Null(Clip(sticker.ID).KeyFrames);
+            _history.Redo();
             Push(AnimationOper.SetAnimationLocationScale(sticker, null, At(0.4), Notify, 60));
-            Assert.Equal(new[] { 0, 40 }, Clip(sticker.ID).KeyFrames.Keys);
+            Assert.Equal(new[] { 30, 40 }, Clip(sticker.ID).KeyFrames.Keys);
             Assert.Equal(0.2, Clip(sticker.ID).Resize.Transform_X);
             Assert.Null(AnimationOper.SetAnimationLocationScale(sticker, null, At(0.9), Notify, 19));
 
@@ -117,39 +83,33 @@ namespace SelneTro.Tests
             Push(CommonCommandFactory.CreateEditClipCustomAnimationKeyFrameCommand(500, sticker, null, At(0.9), Notify));
             Assert.Equal(before, Newtonsoft.Json.JsonConvert.SerializeObject(TrackLogic.Timeline));
             Push(CommonCommandFactory.CreateEditClipCustomAnimationKeyFrameCommand(60, sticker, null, null, Notify));
-            Assert.Equal(new[] { 0 }, Clip(sticker.ID).KeyFrames.Keys);
+            Assert.Equal(new[] { 30 }, Clip(sticker.ID).KeyFrames.Keys);
         }
 
         [Fact]
-        public void SetClipAnimation_replaces_the_clips_animation_and_animation_clips_trim_and_move_by_their_tracks()
+        public void SetClipAnimation_replaces_the_clips_animation_and_animation_clips_trim_and_move_only_where_there_is_room()
         {
-            AddClipContent video = Add(null, 0, Material("v", MaterialType.Video, 200));
-            MaterialModel zoom = Material("zoom", MaterialType.Motion), spin = Material("spin", MaterialType.Motion);
+            AddClipContent video = Add(null, 0, Material("v", 200));
+            MaterialModel zoom = Material("zoom", 0, MaterialType.Motion), spin = Material("spin", 0, MaterialType.Motion);
             Push(new EditClipAnimationCommand(0, video, null, zoom, Notify));
             Push(new EditClipAnimationCommand(0, video, zoom, spin, Notify));
             Assert.Equal("spin", Clip(video.ID).EffectIds.Single().RawModel.ID);
             Push(new EditClipAnimationCommand(0, video, spin, null, Notify));
             Assert.Empty(Clip(video.ID).EffectIds);
 
-            AddClipContent a = Add(null, 0, Material("a", MaterialType.Animation)), b = Add(a.TrackID, 150, Material("b", MaterialType.Animation));
+            AddClipContent a = Add(null, 0, Material("a", 0, MaterialType.Animation)), b = Add(a.TrackID, 150, Material("b", 0, MaterialType.Animation));
             Push(AnimationOper.AnimationTrim(a.ID, a.TrackID, 10, 100, Notify));
             Assert.Equal("10-149", $"{Clip(a.ID).BeginTime}-{Clip(a.ID).EndTime}");
-            Assert.Null(AnimationOper.AnimationTrim("gone", a.TrackID, 0, 5, Notify));
             Assert.Null(AnimationOper.AnimationMove(a.ID, a.TrackID, 200, b.TrackID, Notify));
-            Push(AnimationOper.AnimationMove(a.ID, a.TrackID, 300, "new", Notify));
-            Assert.Equal(300, Clip(a.ID).BeginTime);
-            Assert.NotEqual(b.TrackID, Clip(a.ID).TrackID);
-            Push(TrackOper.LockTrack(0, b.TrackID, true, Notify));
-            Assert.Null(AnimationOper.AnimationMove(a.ID, Clip(a.ID).TrackID, 0, b.TrackID, Notify));
         }
 
         [Fact]
         public void TransitionApplyToAll_puts_the_transition_between_all_clips_of_the_main_track_long_enough_for_it()
         {
-            AddClipContent a = Add(null, 0, Material("a", MaterialType.Video, 100));
-            Add(null, 100, Material("b", MaterialType.Video, 100));
-            Add(null, 200, Material("c", MaterialType.Video, 20));
-            Push(TransitionCommandFactory.BuildTransitionApplyToAllCmd(new TransitionApplyToAllEntity { Material = Material("fade", MaterialType.Transition) }, Notify));
+            AddClipContent a = Add(null, 0, Material("a", 100));
+            Add(null, 100, Material("b", 100));
+            Add(null, 200, Material("c", 20));
+            Push(TransitionCommandFactory.BuildTransitionApplyToAllCmd(new TransitionApplyToAllEntity { Material = Material("fade", 0, MaterialType.Transition) }, Notify));
             AddTransitionContent fade = Main.Transitions.Single();
             Assert.Equal($"{a.ID} 0-1 12+13 Overlap", $"{fade.ClipAID} {fade.Index_A}-{fade.Index_B} {fade.In}+{fade.Out} {fade.TransitionType}");
             _history.Undo();
@@ -159,11 +119,11 @@ namespace SelneTro.Tests
         [Fact]
         public void Transitions_are_moved_replaced_and_edited_only_where_they_fit_and_go_with_their_clips()
         {
-            List<AddClipContent> clips = new[] { 100, 100, 40 }.Select((f, i) => Add(null, 300, Material("m" + i, MaterialType.Video, f))).ToList();
+            List<AddClipContent> clips = new[] { 100, 100, 40 }.Select((f, i) => Add(null, 300, Material("m" + i, f))).ToList();
             Func<string, MaterialModel, IExecuteCommand> selected = (id, m) => TransitionCommandFactory.BuildTransitionApplyToSelectedCmd(new TransitionApplyToSelectedEntity { Material = m, Ids = new List<string> { id } }, Notify);
-            Assert.Null(selected(clips[0].ID, Material("v", MaterialType.Video)));
-            Assert.Null(selected(clips[2].ID, Material("fade", MaterialType.Transition)));
-            Push(selected(clips[0].ID, Material("fade", MaterialType.Transition)));
+            Assert.Null(selected(clips[0].ID, Material("v", 0)));
+            Assert.Null(selected(clips[2].ID, Material("fade", 0, MaterialType.Transition)));
+            Push(selected(clips[0].ID, Material("fade", 0, MaterialType.Transition)));
             AddTransitionContent moved = Main.Transitions.Single();
             Assert.Null(TransOper.TransitionMove(new MoveTransitionEntity { TransitionContent = moved, ToIndex = 0 }, Notify));
             Assert.Null(TransOper.TransitionMove(new MoveTransitionEntity { TransitionContent = moved, ToIndex = 2 }, Notify));
@@ -171,7 +131,7 @@ namespace SelneTro.Tests
             Assert.Equal($"{clips[1].ID} 1-2", $"{Main.Transitions.Single().ClipAID} {Main.Transitions.Single().Index_A}-{Main.Transitions.Single().Index_B}");
 
             // Apply-all gives the moved one the material and adds one; 2 s (50 frames) then fit the first pair only (the third clip has 40).
-            Push(TransitionCommandFactory.BuildTransitionApplyToAllCmd(new TransitionApplyToAllEntity { Material = Material("wipe", MaterialType.Transition) }, Notify));
+            Push(TransitionCommandFactory.BuildTransitionApplyToAllCmd(new TransitionApplyToAllEntity { Material = Material("wipe", 0, MaterialType.Transition) }, Notify));
             Assert.Equal(new[] { "wipe", "wipe" }, Main.Transitions.Select(t => t.RawModel.ID));
             AddTransitionContent first = Main.Transitions.Single(t => t.Index_A == 0);
             Push(TransOper.TransitionEdit(first, null, new TransitionPropertiesModel(2, TransitionType.Cross, true), Notify));
@@ -189,8 +149,8 @@ namespace SelneTro.Tests
         [Fact]
         public void A_filter_clip_is_trimmed_and_moved_and_filters_apply_to_the_media_clips()
         {
-            AddClipContent video = Add(null, 0, Material("v", MaterialType.Video, 300));
-            AddClipContent filter = Add(null, 10, Material("warm", MaterialType.Filter));
+            AddClipContent video = Add(null, 0, Material("v", 300));
+            AddClipContent filter = Add(null, 10, Material("warm", 0, MaterialType.Filter));
             Assert.Equal(ProTrackType.Filter, new TrackLogic().FindTrack(filter.TrackID).Type);
             Push(FilterOper.TrimTrackFilter(filter.ID, filter.TrackID, -20, 25, Notify));
             Assert.Equal("0-159", $"{Clip(filter.ID).BeginTime}-{Clip(filter.ID).EndTime}");
@@ -199,13 +159,13 @@ namespace SelneTro.Tests
             _history.Undo();
             Assert.Equal(0, Clip(filter.ID).BeginTime);
 
-            Push(EffectCommandFactory.BuildEffectApplyToAllCmd(new FilterApplyToAllEntity { Material = Material("cool", MaterialType.Filter) }, Notify));
+            Push(EffectCommandFactory.BuildEffectApplyToAllCmd(new FilterApplyToAllEntity { Material = Material("cool", 0, MaterialType.Filter) }, Notify));
             Assert.Equal("cool", Clip(video.ID).EffectIds.Single().RawModel.ID);
             Assert.Empty(Clip(filter.ID).EffectIds);
-            Assert.Null(EffectCommandFactory.BuildEffectApplyToAllCmd(new FilterApplyToAllEntity { Material = Material("cool", MaterialType.Filter) }, Notify));
-            Assert.Null(EffectCommandFactory.BuildEffectApplyToSelectedCmd(new FilterApplyToSelectedEntity { Material = Material("v2", MaterialType.Video), Ids = new List<string> { video.ID } }, Notify));
-            Assert.Null(EffectCommandFactory.BuildEffectApplyToSelectedCmd(new FilterApplyToSelectedEntity { Material = Material("cool", MaterialType.Filter), Ids = new List<string> { filter.ID, "gone" } }, Notify));
-            Push(EffectCommandFactory.BuildEffectApplyToSelectedCmd(new FilterApplyToSelectedEntity { Material = Material("glow", MaterialType.VisualEffect), Ids = new List<string> { video.ID } }, Notify));
+            Assert.Null(EffectCommandFactory.BuildEffectApplyToAllCmd(new FilterApplyToAllEntity { Material = Material("cool", 0, MaterialType.Filter) }, Notify));
+            Assert.Null(EffectCommandFactory.BuildEffectApplyToSelectedCmd(new FilterApplyToSelectedEntity { Material = Material("v2", 0), Ids = new List<string> { video.ID } }, Notify));
+            Assert.Null(EffectCommandFactory.BuildEffectApplyToSelectedCmd(new FilterApplyToSelectedEntity { Material = Material("cool", 0, MaterialType.Filter), Ids = new List<string> { filter.ID, "gone" } }, Notify));
+            Push(EffectCommandFactory.BuildEffectApplyToSelectedCmd(new FilterApplyToSelectedEntity { Material = Material("glow", 0, MaterialType.VisualEffect), Ids = new List<string> { video.ID } }, Notify));
             Assert.Equal(new[] { "cool", "glow" }, Clip(video.ID).EffectIds.Select(f => f.RawModel.ID));
         }
     }

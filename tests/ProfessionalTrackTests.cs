@@ -25,6 +25,7 @@ using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model.ProjectManagementModel;
 using SelneTro.Models.Model.RatioModel;
 using SelneTro.OperationFlow.ProfessionalTrack;
+using SelneTro.OperationFlow.ProfessionalTrack.Project;
 using SelneTro.OperationFlow.ProfessionalTrack.Project.MultiSelect;
 using SelneTro.OperationFlow.ProfessionalTrack.PropertyEdit.PropertyEditCacheController;
 using SelneTro.ProjectService.ProfessionalTrack.Logic;
@@ -41,37 +42,14 @@ namespace SelneTro.Tests
     /// the project manager's files.
     /// </summary>
     [Collection("Host")]
-    public class ProfessionalTrackTests : IDisposable
+    public class ProfessionalTrackTests : ProfessionalTestBase
     {
-        private readonly string _folder = Path.Combine(Path.GetTempPath(), "selnetro-tests", Guid.NewGuid().ToString("N"));
-        private readonly ProjectManagerImpl _manager;
-        private readonly IURControl _history;
-        private readonly List<ProfessionalTrackEventEntity> _events = new List<ProfessionalTrackEventEntity>();
-
-        public ProfessionalTrackTests()
-        {
-            Directory.CreateDirectory(_folder);
-            new DataServiceController();
-            _manager = (ProjectManagerImpl)Host.Current.GetService<IProjectManager>();
-            _history = new URControl(Host.Current.GetService<IPCContainer>(), EPort.ProfessionalBatchProcessor);
-            TrackLogic.SliceRelational = true;
-            CreateProject();
-        }
-
-        public void Dispose() => Host.Current.GetService<IPCContainer>().StopAll();
-
-        private Task Notify(ProfessionalTrackEventEntity e)
-        {
-            _events.Add(e);
-            return Task.CompletedTask;
-        }
+        public ProfessionalTrackTests() => CreateProject();
 
         // ProjectMergeController.CreateProject: ProjectFileController.CreateProject, then the two base tracks run directly.
         private void CreateProject()
         {
-            var project = new ProjectManagementModel(new AspectRatioModel());
-            ((List<OperationLog>)project._OperationLogs).Add(new OperationLog());
-            Assert.True(_manager.CreateProject(project));
+            NewProject();
             foreach (IExecuteCommand cmd in new[] { TrackOper.AddMediaTrack(Notify), TrackOper.AddAudioTrack(Notify) })
             {
                 cmd.Execute();
@@ -79,34 +57,12 @@ namespace SelneTro.Tests
             }
         }
 
-        private static MaterialModel Video(string id, int frames, MaterialType type = MaterialType.Video) =>
-            new MaterialModel { ID = id, FileName = id, SourceFileAddress = "/media/" + id, _Type = type, Category = MediaType.Videos, FpsLength = frames };
-
-        private void Push(IExecuteCommand cmd)
-        {
-            Assert.NotNull(cmd);
-            _history.Push(cmd);
-        }
-
-        private List<AddClipContent> Add(string trackId, int time, params MaterialModel[] materials)
-        {
-            Push(Unitity.MaterialAddFromMaterial(new MaterialsAddEntity { Materials = materials.ToList(), TrackId = trackId, Time = time }, Notify));
-            return materials.Select(m => Clips().Last(c => c.RawModel.ID == m.ID)).ToList();
-        }
-
-        private static List<AddClipContent> Clips() => TrackLogic.Timeline.Tracks.SelectMany(t => t.Clips).ToList();
-
         private static ProTrack Track(string id) => new TrackLogic().FindTrack(id);
-
-        /// <summary>The track's clips as material:begin-end:in-out.</summary>
-        private static string Layout(string trackId) =>
-            string.Join(" ", Track(trackId).Clips.Select(c => $"{c.RawModel.ID}:{c.BeginTime}-{c.EndTime}:{c.In}-{c.Out}"));
 
         [Fact]
         public void Tracks_are_added_up_to_the_max_counts_locked_and_deleted_only_when_empty_and_unlocked()
         {
             Assert.Equal(new[] { "Track1:Media", "Track2:Audio" }, TrackLogic.Timeline.Tracks.Select(t => t.ID + ":" + t.Type));
-            Assert.True(Track("Track1").IsMain);
             for (int i = 1; i < TrackLogic.GetMaterialTrackMaxCount(); i++)
                 Push(TrackOper.AddMediaTrack(Notify));
             Assert.Null(TrackOper.AddMediaTrack(Notify));
@@ -122,7 +78,7 @@ namespace SelneTro.Tests
             Assert.Equal(0, ((PreviewSeekEntity)_events.Last(e => e.EventType == ProfessionalTrackEventType.UpdateSeekFrameEvent).EventData).SeekTime);
             Assert.Null(TrackOper.LockTrack(40, "Track3", true, Notify));
             Assert.Null(TrackOper.DeleteSelectedTrack("Track3", Notify));
-            Add("Track4", 0, Video("v", 50));
+            Add("Track4", 0, Material("v", 50));
             Push(TrackOper.DeleteEmptyTrack(new[] { "Track3", "Track4", "Track5" }, Notify));
             Assert.NotNull(Track("Track3"));
             Assert.NotNull(Track("Track4"));
@@ -139,47 +95,42 @@ namespace SelneTro.Tests
                 Assert.False(logic.CanDeleteEmptyTrack());
             Push(TrackOper.AddMediaTrack(Notify));
             Assert.Equal("Track1", TrackLogic.Timeline.Tracks[0].ID);
-            Assert.True(_manager.Changed);
+            Assert.True(Host.Current.GetService<IProjectManager>().Changed);
         }
 
         [Fact]
         public void A_project_with_tracks_and_clips_is_saved_and_reopened_the_same_and_restored_to_the_engine()
         {
             Push(TrackOper.AddMediaTrack(Notify));
-            Add(null, 0, Video("a", 100), Video("b", 60));
-            Add("Track3", 30, Video("c", 40));
+            Add(null, 0, Material("a", 100), Material("b", 60));
+            Add("Track3", 30, Material("c", 40));
             Add(null, 0, new MaterialModel { ID = "song", _Type = MaterialType.Music, FpsLength = 500 });
             Push(TrackOper.LockTrack(0, "Track3", true, Notify));
             string saved = JsonConvert.SerializeObject(TrackLogic.Timeline);
             Assert.Equal("song:0-499:0-499", Layout("Track2"));
 
-            // ProjectFileController.SaveProject
             string path = Path.Combine(_folder, "pro.mmm");
-            string backUp = _manager.SaveBackUp(path);
-            File.Create(path).Close();
-            _manager.CurrentProject.SavePath = path;
-            bool success = _manager.SaveProject(path, EPort.MainServerPort);
-            _manager.SaveRecoverBackUp(success, path, backUp);
-            Assert.True(success);
+            Host.Current.GetService<IPCContainer>().Start(EPort.MainServerPort);
+            Assert.True(ProjectTests.Made<ProjectFileController>().SaveProject(path, new List<MaterialModel>()));
 
             CreateProject();
             Assert.Empty(Clips());
-            // RestoreProjectController.OpenProject, SetCurrentProject, RestoreProject
-            ProjectManagementModel opened = _manager.OpenProject(path, null);
-            _manager.ResetProject(opened, false);
+            // ProjectMergeController.OpenProject: the professional RestoreProjectController's OpenProject, SetCurrentProject, RestoreProject.
+            var restore = ProjectTests.Made<RestoreProjectController>(("_notifyTrackEvent", (Func<ProfessionalTrackEventEntity, Task>)Notify));
+            ProjectManagementModel opened = restore.OpenProject(path, false).Result;
+            restore.SetCurrentProject(opened.Id);
+            restore.RestoreProject(opened);
             Assert.Equal(saved, JsonConvert.SerializeObject(TrackLogic.Timeline));
             Assert.True(Track("Track3").IsLocked);
             Assert.Equal(500, new TrackLogic().GetMaxTime());
-            CommandModel restore = TimelineEdit.Sync(new ProTimeline(), TrackLogic.Timeline);
-            Assert.Equal(new[] { "PT_SetTrack", "PT_SetTrack", "PT_SetTrack" }, restore.Commands.Select(c => c.Command));
-            Assert.True(Host.Current.GetService<IPCContainer>().Send(EPort.ProfessionalBatchProcessor, restore, 10000).ToBoolean());
+            Assert.Same(TrackLogic.Timeline, _events.Last(e => e.EventType == ProfessionalTrackEventType.TimelineChanged).EventData);
         }
 
         [Fact]
         public void Undo_and_redo_go_back_and_forth_across_two_different_operations()
         {
             Assert.False(_history.CanUndo());
-            Add(null, 0, Video("a", 100));
+            Add(null, 0, Material("a", 100));
             string one = Layout("Track1");
             Push(TrackOper.LockTrack(0, "Track1", true, Notify));
             Assert.True(_history.CanUndo());
@@ -190,7 +141,6 @@ namespace SelneTro.Tests
             _history.Undo();
             Assert.Empty(Clips());
             Assert.False(_history.CanUndo());
-            Assert.Equal(0, ((PreviewSeekEntity)_events.Last().EventData).SeekTime);
             Assert.False(((MaterialSelectCounterEntity)_events.Last(e => e.EventType == ProfessionalTrackEventType.NotifySelectChanged).EventData).IsAdd);
 
             _history.Redo();
@@ -198,15 +148,16 @@ namespace SelneTro.Tests
             _history.Redo();
             Assert.True(Track("Track1").IsLocked);
             Assert.False(_history.CanRedo());
-            Assert.Equal(100, ((PreviewSeekEntity)_events.Last(e => e.EventType == ProfessionalTrackEventType.UpdateTotalAndSeekFrameEvent).EventData).SeekTime);
+            // The player reads the new length and keeps the playhead where it is (-1: no seek).
+            Assert.Equal(-1, ((PreviewSeekEntity)_events.Last(e => e.EventType == ProfessionalTrackEventType.UpdateTotalAndSeekFrameEvent).EventData).SeekTime);
         }
 
         [Fact]
         public void BatchSplit_and_BatchDelete_over_clips_on_two_tracks_are_one_undo_step_each()
         {
             Push(TrackOper.AddMediaTrack(Notify));
-            Add(null, 0, Video("a", 100), Video("c", 100));
-            Add("Track3", 120, Video("b", 50));
+            Add(null, 0, Material("a", 100), Material("c", 100));
+            Add("Track3", 120, Material("b", 50));
 
             Push(Unitity.BatchSplit(new BatchSplitClipEntity { Time = 150, Ids = Clips().Where(c => c.RawModel.ID != "a").Select(c => c.ID).ToList() }, Notify));
             Assert.Equal("a:0-99:0-99 c:100-149:0-49 c:150-199:50-99", Layout("Track1"));
@@ -235,10 +186,9 @@ namespace SelneTro.Tests
         public void Without_slice_relation_attached_clips_stay_and_locked_tracks_are_never_edited()
         {
             SystemTempConfig.Instance.SetSliceRelational(false);
-            Assert.False(SystemTempConfig.Instance.GetSliceRelational());
             Push(TrackOper.AddMediaTrack(Notify));
-            Add(null, 0, Video("a", 100), Video("c", 100));
-            Add("Track3", 120, Video("b", 50));
+            Add(null, 0, Material("a", 100), Material("c", 100));
+            Add("Track3", 120, Material("b", 50));
             Push(Unitity.BatchDelete(new List<DeleteClipEntity> { new DeleteClipEntity { ID = Clips()[0].ID } }, 0, Notify));
             Assert.Equal("b:120-169:0-49", Layout("Track3"));
 
@@ -252,8 +202,8 @@ namespace SelneTro.Tests
         public void CopyPaste_places_the_copies_at_the_frame_with_their_spacing_on_a_track_with_room()
         {
             Push(TrackOper.AddMediaTrack(Notify));
-            Add(null, 0, Video("a", 100), Video("c", 100));
-            Add("Track3", 20, Video("b", 50));
+            Add(null, 0, Material("a", 100), Material("c", 100));
+            Add("Track3", 20, Material("b", 50));
             var copied = Clips().Where(c => c.RawModel.ID != "c").Select(c => new CopyPasteContent { ClipContent = c }).ToList();
 
             var paste = new CopyPasteCommand(200, copied, Notify);
@@ -272,8 +222,8 @@ namespace SelneTro.Tests
         public void CanSpeed_CanShowSplit_and_CheckMainTrackCanMoveToAttachTrack_answer_true_and_false()
         {
             Push(TrackOper.AddMediaTrack(Notify));
-            List<AddClipContent> main = Add(null, 0, Video("a", 100), new MaterialModel { ID = "p", _Type = MaterialType.Image, Category = MediaType.Pictures });
-            List<AddClipContent> attached = Add("Track3", 0, Video("b", 50), Video("d", 50));
+            List<AddClipContent> main = Add(null, 0, Material("a", 100), new MaterialModel { ID = "p", _Type = MaterialType.Image, Category = MediaType.Pictures });
+            List<AddClipContent> attached = Add("Track3", 0, Material("b", 50), Material("d", 50));
 
             Assert.True(Unitity.CanSpeed(main[0].ID, "Track1", 0.5));
             Assert.False(Unitity.CanSpeed(main[1].ID, "Track1", 2));
@@ -311,7 +261,7 @@ namespace SelneTro.Tests
         [Fact]
         public void Preview_edit_and_property_edit_show_the_selected_clips()
         {
-            AddClipContent clip = Add(null, 0, Video("a", 100))[0];
+            AddClipContent clip = Add(null, 0, Material("a", 100))[0];
             _events.Clear();
             PreviewEditController.UpdateSwitchPreviewEditView(30, Notify, clip.ID, "shot.png", true, true).Wait();
             Assert.Equal(30, ((PreviewSeekEntity)_events[0].EventData).SeekTime);

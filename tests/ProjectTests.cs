@@ -53,7 +53,7 @@ namespace SelneTro.Tests
 
         // The controllers' and BaseCommand's constructors take the services from Application.Current (WPF, not run
         // here): the object is made without them and given the registered services and the fields they set.
-        private static T Made<T>(params (string Name, object Value)[] fields)
+        internal static T Made<T>(params (string Name, object Value)[] fields)
         {
             object made = FormatterServices.GetUninitializedObject(typeof(T));
             for (Type type = typeof(T); type != null; type = type.BaseType)

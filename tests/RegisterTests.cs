@@ -181,7 +181,7 @@ namespace SelneTro.Tests
                         writer.WriteLine("{\"Ok\":true,\"Message\":\"granted\"}");
                 });
                 Assert.False(register.IsRegister(out _, out _, out _, out _));
-                grant.Wait();
+                Assert.True(grant.Wait(30000));
                 granting.Stop();
 
                 Assert.False(register.CheckingExpired());

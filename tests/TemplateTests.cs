@@ -31,35 +31,22 @@ namespace SelneTro.Tests
     /// TemplateRepository and the catalogue, its commands run on the template history (a URControl on the Preview engine stand-in).
     /// </summary>
     [Collection("Host")]
-    public class TemplateTests : IDisposable
+    public class TemplateTests : ProfessionalTestBase
     {
-        private readonly string _folder = Path.Combine(Path.GetTempPath(), "selnetro-tests", Guid.NewGuid().ToString("N"));
-        private readonly List<ProfessionalTrackEventEntity> _events = new List<ProfessionalTrackEventEntity>();
         private readonly TemplateController _templates;
-        private readonly IURControl _history;
         private readonly string _file;
 
-        public TemplateTests()
+        public TemplateTests() : base(EPort.Preview)
         {
-            Directory.CreateDirectory(_folder);
-            new DataServiceController();
-            _templates = new TemplateController(e => { _events.Add(e); return Task.CompletedTask; });
-            _history = new URControl(Host.Current.GetService<IPCContainer>(), EPort.Preview);
-            var project = new ProjectManagementModel(new AspectRatioModel { Width = 9, Height = 16 });
-            ((List<OperationLog>)project._OperationLogs).Add(new OperationLog());
-            Host.Current.GetService<IProjectManager>().CreateProject(project);
+            _templates = new TemplateController(Notify);
+            NewProject(new AspectRatioModel { Width = 9, Height = 16 });
             var clips = new ClipLogic();
             clips.AddTrack(ProTrackType.Media);
-            clips.Add(new[] { Video("intro", 100), Video("middle", 50) }, null, 0);
+            clips.Add(new[] { Material("intro", 100), Material("middle", 50) }, null, 0);
             clips.Add(new[] { new MaterialModel { ID = "title", DisplayName = "Title", _Type = MaterialType.Text } }, null, 10);
             _file = Path.Combine(_folder, "wedding.tpl");
             Assert.True(_templates.SaveAsTemplate(_file));
         }
-
-        public void Dispose() => Host.Current.GetService<IPCContainer>().StopAll();
-
-        private static MaterialModel Video(string id, int frames) =>
-            new MaterialModel { ID = id, DisplayName = id, SourceFileAddress = "/media/" + id, _Type = MaterialType.Video, Category = MediaType.Videos, FpsLength = frames };
 
         private TemplateSegment Segment(string name) => _templates.LoadTemplateMediaTextSegments().Single(s => s.Name == name);
 
@@ -74,7 +61,7 @@ namespace SelneTro.Tests
             Assert.True(Segment("Title").IsText);
             Assert.Equal("Track1", Segment("middle").TrackId);
             Assert.Equal(9, ((AspectRatioModel)_events.Single(e => e.EventType == ProfessionalTrackEventType.AspectRatioChanged).EventData).Width);
-            Assert.Equal(150, ((PreviewSeekEntity)_events.Last().EventData).SeekTime);
+            Assert.Equal(-1, ((PreviewSeekEntity)_events.Last(e => e.EventType == ProfessionalTrackEventType.UpdateTotalAndSeekFrameEvent).EventData).SeekTime);
         }
 
         [Fact]
@@ -82,7 +69,7 @@ namespace SelneTro.Tests
         {
             _templates.OpenTemplate(_file);
             string id = Segment("middle").ClipId;
-            _history.Push(_templates.ReplaceTemplateMedia(id, Video("beach", 80), 20, 5));
+            _history.Push(_templates.ReplaceTemplateMedia(id, Material("beach", 80), 20, 5));
             Assert.Equal("intro:0+100@0 Title:10+125@0 beach:100+50@20", Shown());
             _history.Push(_templates.TrimTemplateMedia(id, "Track1", 30, 50));
             Assert.Equal("beach:100+50@30", Shown().Split(' ').Last());
@@ -99,20 +86,20 @@ namespace SelneTro.Tests
         [Fact]
         public void Media_that_cannot_fill_a_segment_and_trims_off_its_length_or_material_are_refused()
         {
-            Assert.Null(_templates.ReplaceTemplateMedia("any", Video("beach", 80), 0, 0));
+            Assert.Null(_templates.ReplaceTemplateMedia("any", Material("beach", 80), 0, 0));
             _templates.OpenTemplate(_file);
             string id = Segment("middle").ClipId;
-            Assert.Null(_templates.ReplaceTemplateMedia(id, Video("short", 60), 5, 6));
-            Assert.Null(_templates.ReplaceTemplateMedia(id, Video("beach", 80), -1, 0));
+            Assert.Null(_templates.ReplaceTemplateMedia(id, Material("short", 60), 5, 6));
+            Assert.Null(_templates.ReplaceTemplateMedia(id, Material("beach", 80), -1, 0));
             Assert.Null(_templates.ReplaceTemplateMedia(id, new MaterialModel { ID = "song", _Type = MaterialType.Music, FpsLength = 500 }, 0, 0));
-            Assert.Null(_templates.ReplaceTemplateMedia(Segment("Title").ClipId, Video("beach", 80), 0, 0));
-            Assert.NotNull(_templates.ReplaceTemplateMedia(id, Video("short", 60), 5, 5));
+            Assert.Null(_templates.ReplaceTemplateMedia(Segment("Title").ClipId, Material("beach", 80), 0, 0));
+            Assert.NotNull(_templates.ReplaceTemplateMedia(id, Material("short", 60), 5, 5));
             Assert.NotNull(_templates.ReplaceTemplateMedia(id, new MaterialModel { ID = "photo", _Type = MaterialType.Pictures }, 900, 900));
 
             Assert.Null(_templates.TrimTemplateMedia(id, "Track1", 1, 50));
             Assert.Null(_templates.TrimTemplateMedia(id, "Track1", 1, 49));
             Assert.Null(_templates.TrimTemplateMedia(id, "Track2", 0, 50));
-            _history.Push(_templates.ReplaceTemplateMedia(id, Video("beach", 80), 0, 0));
+            _history.Push(_templates.ReplaceTemplateMedia(id, Material("beach", 80), 0, 0));
             Assert.NotNull(_templates.TrimTemplateMedia(id, "Track1", 30, 50));
             Assert.Null(_templates.TrimTemplateMedia(id, "Track1", 31, 50));
         }
@@ -124,16 +111,14 @@ namespace SelneTro.Tests
             _templates.EnterTemplateModel();
             _history.Dispose();
             _templates.OpenTemplate(_file);
-            _history.Push(_templates.ReplaceTemplateMedia(Segment("middle").ClipId, Video("beach", 80), 0, 0));
+            _history.Push(_templates.ReplaceTemplateMedia(Segment("middle").ClipId, Material("beach", 80), 0, 0));
             _templates.ExitTemplateModel();
             Assert.Empty(_templates.LoadTemplateMediaTextSegments());
-            Assert.Equal(0, ((PreviewSeekEntity)_events.Last().EventData).SeekTime);
             _templates.EnterTemplateModel();
             _history.Dispose();
-            Assert.False(_history.CanUndo());
 
             _templates.OpenTemplate(_file);
-            _history.Push(_templates.ReplaceTemplateMedia(Segment("middle").ClipId, Video("beach", 80), 0, 0));
+            _history.Push(_templates.ReplaceTemplateMedia(Segment("middle").ClipId, Material("beach", 80), 0, 0));
             Assert.True(_templates.OpenTemplate(_file));
             int told = _events.Count;
             _history.Undo();

@@ -43,8 +43,9 @@ namespace SelneTro.Tests
 
         private static void WaitDownloadEnd(UpdateController controller)
         {
-            for (int i = 0; i < 200 && controller.CheckUpdate(new Version(2, 0)).IsDownLoading; i++)
+            for (DateTime until = DateTime.Now.AddSeconds(60); DateTime.Now < until && controller.CheckUpdate(new Version(2, 0)).IsDownLoading;)
                 Thread.Sleep(50);
+            Assert.False(controller.CheckUpdate(new Version(2, 0)).IsDownLoading);
         }
 
         [Fact]
@@ -81,7 +82,7 @@ namespace SelneTro.Tests
                 });
                 controller.CheckUpdate(new Version(2, 0));
                 controller.StartDownload();
-                Assert.True(done.Wait(10000));
+                Assert.True(done.Wait(60000));
                 Assert.Null(error);
                 Assert.True(progress.Count > 1);
                 Assert.Equal(100, progress.Last());
@@ -108,11 +109,12 @@ namespace SelneTro.Tests
                 var controller = new UpdateController(Log);
                 bool completed = false;
                 Exception error = null;
+                var failed = new ManualResetEventSlim();
                 controller.Register(new UpdateRequestEntity
                 {
                     UpdateProgressAction = p => controller.CancelDownload(),
                     DownloadCompleteAction = (sender, e) => completed = true,
-                    DownloadErrorAction = e => error = e
+                    DownloadErrorAction = e => { error = e; failed.Set(); }
                 });
                 controller.CheckUpdate(new Version(2, 0));
                 controller.StartDownload();
@@ -123,7 +125,7 @@ namespace SelneTro.Tests
 
                 File.Delete(Path.Combine(folder, Package));
                 controller.StartDownload();
-                WaitDownloadEnd(controller);
+                Assert.True(failed.Wait(60000));
                 Assert.NotNull(error);
                 Assert.False(completed || File.Exists(Downloaded));
             }

@@ -96,32 +96,33 @@ namespace SelneTro.UpdateService
             Task.Run(() => DownLoad(url, file, cancel.Token));
         }
 
-        /// <summary>Through HttpWebService, which keeps the file as a .part until it is complete and removes it after a failure or cancel.</summary>
+        /// <summary>Through HttpWebService, which keeps the file as a .part until it is complete and removes it after a failure or cancel.
+        /// The download counts as over before its end is reported, so a handler can start the next one.</summary>
         private async Task DownLoad(string url, string file, CancellationToken token)
         {
+            bool done;
             try
             {
                 int reported = -1;
-                bool done = await new HttpWebService(_log).DownloadFileAsync(url, file, (read, total) =>
+                done = await new HttpWebService(_log).DownloadFileAsync(url, file, (read, total) =>
                 {
                     int percentage = total > 0 ? (int)(read * 100 / total) : 0;
                     if (percentage != reported)
                         ReportProcess?.Invoke(reported = percentage);
                 }, token);
                 if (done)
-                {
                     FullyDownLoadPath = file;
-                    FullyDownloaded?.Invoke(this, EventArgs.Empty);
-                }
-                else if (token.IsCancellationRequested)
-                    _log.Log(LogType.INFO, "The update download was cancelled");
-                else
-                    DownLoadError?.Invoke(new WebException("Downloading the update failed: " + url));
             }
             finally
             {
                 IsDownLoading = false;
             }
+            if (done)
+                FullyDownloaded?.Invoke(this, EventArgs.Empty);
+            else if (token.IsCancellationRequested)
+                _log.Log(LogType.INFO, "The update download was cancelled");
+            else
+                DownLoadError?.Invoke(new WebException("Downloading the update failed: " + url));
         }
 
         /// <summary>Stops a running download; it removes its file as it ends, shortly after.</summary>

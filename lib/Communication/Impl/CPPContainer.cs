@@ -131,7 +131,10 @@ namespace SelneTro.Communication.Impl
                     _logger?.Log(LogType.WRN, $"engine {Resolve(port)} quit failed.", ex);
                 }
                 if (endpoint.Process != null && !endpoint.Process.WaitForExit(5000))
+                {
                     endpoint.Process.Kill();
+                    endpoint.Process.WaitForExit();
+                }
                 Close(endpoint);
                 endpoint.Process = null;
             }

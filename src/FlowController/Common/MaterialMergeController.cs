@@ -345,7 +345,7 @@ namespace SelneTro.Bridge.FlowController.Common
         /// Category types with no case here map to Unknown, which has no registered controller, so
         /// callers find null and do nothing.
         /// </summary>
-        ResourceTypes ConvertCategoryToResourceType(MaterialCategoryType categoryType)
+        internal static ResourceTypes ConvertCategoryToResourceType(MaterialCategoryType categoryType)
         {
             ResourceTypes resourceType = ResourceTypes.Unknown;
             switch (categoryType)
@@ -367,6 +367,9 @@ namespace SelneTro.Bridge.FlowController.Common
                     break;
                 case MaterialCategoryType.Filter:
                     resourceType = ResourceTypes.Filter;
+                    break;
+                case MaterialCategoryType.Effect:
+                    resourceType = ResourceTypes.clip;
                     break;
                 case MaterialCategoryType.Microphone:
                     resourceType = ResourceTypes.PCM;

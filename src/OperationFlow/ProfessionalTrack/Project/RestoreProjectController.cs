@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using System.Windows;
-using SelneTro.Bridge.Models.ProfessionalEntity.CopyAndPaste;
 using SelneTro.Bridge.Models.ProfessionalEntity.Track;
 using SelneTro.Communication;
 using SelneTro.Communication.ITF;
@@ -49,13 +48,9 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project
         {
             ProTimeline timeline = TrackLogic.Timeline;
             _ipcContainer.Send(EPort.ProfessionalBatchProcessor, TimelineEdit.Sync(new ProTimeline(), timeline), 60000);
-            Notify(ProfessionalTrackEventType.OnAfterRestoreProject, projectModel);
-            Notify(ProfessionalTrackEventType.AspectRatioChanged, projectModel.AspectRatio);
-            Notify(ProfessionalTrackEventType.TimelineChanged, timeline);
-            Notify(ProfessionalTrackEventType.UpdateTotalAndSeekFrameEvent, new PreviewSeekEntity { SeekTime = new TrackLogic().GetMaxTime() });
+            _notifyTrackEvent.Notify(ProfessionalTrackEventType.OnAfterRestoreProject, projectModel);
+            _notifyTrackEvent.Notify(ProfessionalTrackEventType.AspectRatioChanged, projectModel.AspectRatio);
+            _notifyTrackEvent.NotifyTimeline(timeline);
         }
-
-        private void Notify(ProfessionalTrackEventType type, object data) =>
-            _notifyTrackEvent?.Invoke(new ProfessionalTrackEventEntity { EventType = type, EventData = data });
     }
 }

@@ -18,12 +18,12 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project
 {
     /// <summary>
     /// A change of the professional timeline (TimelineEdit) that then tells the track view: a use more or less of each material
-    /// (NotifySelectChanged), the timeline (TimelineChanged), its length for the player (UpdateTotalAndSeekFrameEvent) and,
+    /// (NotifySelectChanged), the timeline and that the player reads its length again (TrackEvents.NotifyTimeline) and,
     /// when a frame is given, that frame shown again (UpdateSeekFrameEvent).
     /// </summary>
     internal class TimelineCommand : TimelineEdit
     {
-        private readonly Func<ProfessionalTrackEventEntity, Task> _notifyTrackEvent;
+        protected readonly Func<ProfessionalTrackEventEntity, Task> _notifyTrackEvent;
         private readonly int? _seekFrame;
 
         public TimelineCommand(Action<ProTimeline> change, Func<ProfessionalTrackEventEntity, Task> notifyTrackEvent, int? seekFrame = null) : base(change)
@@ -53,17 +53,12 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project
                     removed.Remove(material);
                 }
             }
-            added.ForEach(m => Notify(ProfessionalTrackEventType.NotifySelectChanged, new MaterialSelectCounterEntity { MaterialModel = m, IsAdd = true }));
-            removed.ForEach(m => Notify(ProfessionalTrackEventType.NotifySelectChanged, new MaterialSelectCounterEntity { MaterialModel = m, IsAdd = false }));
-            Notify(ProfessionalTrackEventType.TimelineChanged, TrackLogic.Timeline);
-            int total = new TrackLogic().GetMaxTime();
-            Notify(ProfessionalTrackEventType.UpdateTotalAndSeekFrameEvent, new PreviewSeekEntity { SeekTime = total });
+            added.ForEach(m => _notifyTrackEvent.Notify(ProfessionalTrackEventType.NotifySelectChanged, new MaterialSelectCounterEntity { MaterialModel = m, IsAdd = true }));
+            removed.ForEach(m => _notifyTrackEvent.Notify(ProfessionalTrackEventType.NotifySelectChanged, new MaterialSelectCounterEntity { MaterialModel = m, IsAdd = false }));
+            _notifyTrackEvent.NotifyTimeline(TrackLogic.Timeline);
             if (_seekFrame != null)
-                Notify(ProfessionalTrackEventType.UpdateSeekFrameEvent, new PreviewSeekEntity { SeekTime = Math.Max(0, Math.Min(_seekFrame.Value, total - 1)), ForcRefresh = true });
+                _notifyTrackEvent.Notify(ProfessionalTrackEventType.UpdateSeekFrameEvent, new PreviewSeekEntity { SeekTime = Math.Max(0, Math.Min(_seekFrame.Value, new TrackLogic().GetMaxTime() - 1)), ForcRefresh = true });
         }
-
-        protected void Notify(ProfessionalTrackEventType type, object data) =>
-            _notifyTrackEvent?.Invoke(new ProfessionalTrackEventEntity { EventType = type, EventData = data });
 
         private static List<MaterialModel> Materials(ProTimeline timeline) =>
             timeline.Tracks.SelectMany(t => t.Clips).Select(c => c.RawModel).Where(m => m != null).ToList();
@@ -84,7 +79,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project
 
         public override CommandModel UnExecute() => Set(_oldRatio);
 
-        protected override void NotifyView() => Notify(ProfessionalTrackEventType.AspectRatioChanged, new AspectRatioLogic().CurrentAspectRatio());
+        protected override void NotifyView() => _notifyTrackEvent.Notify(ProfessionalTrackEventType.AspectRatioChanged, new AspectRatioLogic().CurrentAspectRatio());
 
         private static CommandModel Set(AspectRatioModel ratio)
         {

@@ -4,8 +4,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using SelneTro.AdvertService;
 using SelneTro.AutoTaskService.Interfaces;
+using SelneTro.Bridge.FlowController.Common;
 using SelneTro.Bridge.Models;
-using SelneTro.Bridge.Models.ProfessionalEntity.CopyAndPaste;
 using SelneTro.Bridge.Models.ProfessionalEntity.Track;
 using SelneTro.Communication;
 using SelneTro.Communication.ITF;
@@ -17,9 +17,7 @@ using SelneTro.Models;
 using SelneTro.Models.Interfaces;
 using SelneTro.Models.Model.ProfessionalTrack.Templates;
 using SelneTro.Models.Model.ProjectManagementModel;
-using SelneTro.Models.Model.ResourceUpdateModels;
 using SelneTro.ProjectService.ProfessionalTrack.Logic;
-using SelneTro.ProjectService.ProfessionalTrack.Logic.Track;
 using SelneTro.ProjectService.ProfessionalTrack.Models;
 
 namespace SelneTro.OperationFlow.ProfessionalTrack.Template
@@ -58,7 +56,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Template
             CommandModel command = TimelineEdit.Sync(new ProTimeline(), _template.Timeline);
             command.Commands.Insert(0, new CommandItem { Command = "PT_SetAspectRatio", Content = new { _template.AspectRatio?.Width, _template.AspectRatio?.Height } });
             Send(command);
-            Notify(ProfessionalTrackEventType.AspectRatioChanged, _template.AspectRatio);
+            _notifyTrackEvent.Notify(ProfessionalTrackEventType.AspectRatioChanged, _template.AspectRatio);
             NotifyTimeline();
             return true;
         }
@@ -77,7 +75,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Template
 
         /// <summary>The categories of the catalogue's materials of the type, for the template's material panel.</summary>
         public void LoadTemplateMaterialCategory(MaterialCategoryType type) =>
-            Notify(ProfessionalTrackEventType.TemplateMaterialChanged, new MaterialEventEntity { Status = MaterialEventType.RefreshCategory, Type = type, Categories = Catalogue(type).Item1 });
+            _notifyTrackEvent.Notify(ProfessionalTrackEventType.TemplateMaterialChanged, new MaterialEventEntity { Status = MaterialEventType.RefreshCategory, Type = type, Categories = Catalogue(type).Item1 });
 
         /// <summary>The catalogue's materials of the type in the category (every one for "All" or none named).</summary>
         public void LoadTemplateMaterialCategoryItems(MaterialCategoryType type, string categoryName)
@@ -86,7 +84,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Template
             List<MaterialModel> items = catalogue.Item2
                 .Where(m => string.IsNullOrEmpty(categoryName) || ("/" + m.CategoryPathName + "/").Contains("/" + categoryName + "/"))
                 .GroupBy(m => m.ID).Select(g => g.First()).ToList();
-            Notify(ProfessionalTrackEventType.TemplateMaterialChanged, new MaterialEventEntity
+            _notifyTrackEvent.Notify(ProfessionalTrackEventType.TemplateMaterialChanged, new MaterialEventEntity
             {
                 Status = MaterialEventType.RefreshCategoryItems, Type = type, CategoryName = categoryName, Categories = catalogue.Item1, Materials = items
             });
@@ -100,27 +98,13 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Template
         public IExecuteCommand TrimTemplateMedia(string clipId, string trackId, int inVal, int duration) =>
             _template == null ? null : new TemplateCommand(this, t => _service.Trim(t, clipId, trackId, inVal, duration)).OrNull();
 
-        /// <summary>The catalogue's resource type of a category type is the material panel's: texts are fonts, voice-overs PCM.</summary>
-        private static Tuple<List<ICategory>, List<MaterialModel>> Catalogue(MaterialCategoryType type)
-        {
-            ResourceTypes resource = type == MaterialCategoryType.Text ? ResourceTypes.Font
-                : type == MaterialCategoryType.Microphone ? ResourceTypes.PCM
-                : type == MaterialCategoryType.Effect ? ResourceTypes.clip
-                : Enum.TryParse(type.ToString(), out ResourceTypes named) ? named : ResourceTypes.Unknown;
-            return Host.Current.GetService<IElementsService>().LoadMaterials(resource);
-        }
+        /// <summary>The catalogue's resource type of a category type is the material panel's.</summary>
+        private static Tuple<List<ICategory>, List<MaterialModel>> Catalogue(MaterialCategoryType type) =>
+            Host.Current.GetService<IElementsService>().LoadMaterials(MaterialMergeController.ConvertCategoryToResourceType(type));
 
         private static void Send(CommandModel command) => Host.Current?.GetService<IPCContainer>()?.Send(EPort.Preview, command, 60000);
 
-        private void NotifyTimeline()
-        {
-            ProTimeline timeline = _template?.Timeline ?? new ProTimeline();
-            Notify(ProfessionalTrackEventType.TimelineChanged, timeline);
-            Notify(ProfessionalTrackEventType.UpdateTotalAndSeekFrameEvent, new PreviewSeekEntity { SeekTime = new TrackLogic(timeline).GetMaxTime() });
-        }
-
-        private void Notify(ProfessionalTrackEventType type, object data) =>
-            _notifyTrackEvent?.Invoke(new ProfessionalTrackEventEntity { EventType = type, EventData = data });
+        private void NotifyTimeline() => _notifyTrackEvent.NotifyTimeline(_template?.Timeline ?? new ProTimeline());
 
         /// <summary>A change of the open template's timeline, on the template history (whose port is the Preview player's); the template view is then told. A template closed since is left alone.</summary>
         private class TemplateCommand : TimelineEdit

@@ -136,8 +136,12 @@ namespace SelneTro.ProjectService.ProfessionalTrack.Logic.Clip
         public void SetResize(string id, ResizeEditPropertiesModel resize)
         {
             foreach (AddClipContent clip in Targets(id, false))
-                clip.Resize = resize == null ? null : new ResizeEditPropertiesModel { Transform_X = resize.Transform_X, Transform_Y = resize.Transform_Y, Scale_X = resize.Scale_X, Scale_Y = resize.Scale_Y };
+                clip.Resize = Copy(resize);
         }
+
+        /// <summary>A copy of the position and size (none of none).</summary>
+        protected static ResizeEditPropertiesModel Copy(ResizeEditPropertiesModel r) =>
+            r == null ? null : new ResizeEditPropertiesModel { Transform_X = r.Transform_X, Transform_Y = r.Transform_Y, Scale_X = r.Scale_X, Scale_Y = r.Scale_Y };
 
         /// <summary>Flip and rotation of the clip (IsApplyAll: of every clip of its category on its track); a picture also takes the length Frames.</summary>
         public void SetBasic(string id, MedisBasicEditPropertiesModel basic)
@@ -194,7 +198,7 @@ namespace SelneTro.ProjectService.ProfessionalTrack.Logic.Clip
         }
 
         /// <summary>The unlocked track of the clip (which must be the one named, if one is); null when the clip isn't on the timeline.</summary>
-        private ProTrack Editable(string id, string trackId)
+        protected ProTrack Editable(string id, string trackId)
         {
             ProTrack track = FindTrackOfClip(id);
             return track == null || track.IsLocked || !string.IsNullOrEmpty(trackId) && trackId != track.ID ? null : track;

@@ -17,9 +17,6 @@ namespace SelneTro.ProjectService.ProfessionalTrack.Logic.Clip
     /// </summary>
     public partial class ClipLogic : TrackLogic
     {
-        /// <summary>A picture or text has no length of its own: 5 s.</summary>
-        private const int StillFrames = 5 * 25;
-
         public ClipLogic()
         {
         }
@@ -46,7 +43,7 @@ namespace SelneTro.ProjectService.ProfessionalTrack.Logic.Clip
         /// <summary>A clip of the whole material at normal speed, not on a track yet.</summary>
         public static AddClipContent NewClip(MaterialModel material)
         {
-            int length = material.FpsLength > 0 ? material.FpsLength : StillFrames;
+            int length = material.FpsLength > 0 ? material.FpsLength : MediaLogic.PictureFrames;
             return new AddClipContent
             {
                 ID = Guid.NewGuid().ToString("N"), Type = material.Category, RawModel = material, Resource = material.SourceFileAddress ?? material.FileName,

@@ -40,7 +40,7 @@ namespace SelneTro.ProjectService.ProfessionalTrack.Logic.Effects
             if (value == null)
                 frames.Remove(key);
             else
-                frames[key] = new ResizeEditPropertiesModel { Transform_X = value.Transform_X, Transform_Y = value.Transform_Y, Scale_X = value.Scale_X, Scale_Y = value.Scale_Y };
+                frames[key] = Copy(value);
             clip.KeyFrames = frames.Count > 0 ? frames : null;
         }
 
@@ -74,11 +74,7 @@ namespace SelneTro.ProjectService.ProfessionalTrack.Logic.Effects
                     SetFilter(id, null, material);
         }
 
-        private AddClipContent Editable(string id)
-        {
-            ProTrack track = FindTrackOfClip(id);
-            return track == null || track.IsLocked ? null : track.Clips.Find(c => c.ID == id);
-        }
+        private AddClipContent Editable(string id) => Editable(id, null)?.Clips.Find(c => c.ID == id);
     }
 
     /// <summary>

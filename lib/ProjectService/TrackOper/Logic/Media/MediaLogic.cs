@@ -40,7 +40,7 @@ namespace SelneTro.ProjectService.TrackOper.Logic.Media
     /// In/Out are inclusive frames of the clip's (speed-warped) source, so a clip lasts Out - In + 1 frames and EndTime is inclusive.</summary>
     public class MediaLogic : IDisposable
     {
-        private const int PictureFrames = 5 * 25;
+        internal const int PictureFrames = 5 * 25;
         private static List<AddClipContent> Videos => TrackUtil.Timeline._videos;
 
         public Tuple<AddClipContent, CommandModel> AddByMaterial(AddMediaEntity media)

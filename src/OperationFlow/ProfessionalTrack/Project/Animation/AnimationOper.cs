@@ -5,6 +5,7 @@ using SelneTro.OperationFlow.ProfessionalTrack.Project.Effect;
 using System.Collections.Generic;
 using System.Linq;
 using System;
+using ProEdit = SelneTro.OperationFlow.ProfessionalTrack.Project.MainTrack.MainTrackOper;
 using ProNotify = System.Func<SelneTro.Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task>;
 
 namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Animation
@@ -15,7 +16,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Animation
     internal static class AnimationOper
     {
         public static IExecuteCommand SetAnimationLocationScale(AddClipContent clipContent, ResizeEditPropertiesModel srcPropertiesModel, ResizeEditPropertiesModel changePropertiesModel, ProNotify notifyTrackEvent, int currentFrameIndex) =>
-            EffectOper.Property(clipContent?.ID, l => l.SetLocationScale(clipContent.ID, currentFrameIndex, changePropertiesModel), notifyTrackEvent, currentFrameIndex);
+            ProEdit.LocationScale(clipContent, changePropertiesModel, notifyTrackEvent, currentFrameIndex);
 
         public static IExecuteCommand AnimationTrim(string id, string trackId, int trimLeft, int trimRight, ProNotify notifyTrackEvent) => EffectOper.TrimTrackEffect(id, trackId, trimLeft, trimRight, notifyTrackEvent);
 

@@ -1,6 +1,8 @@
 using SelneTro.DependencyInjection;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model.PropertyEditModel;
+using SelneTro.OperationFlow.ProfessionalTrack.Project.Effect;
+using SelneTro.OperationFlow.ProfessionalTrack.Project.Media;
 using System.Collections.Generic;
 using System.Linq;
 using System;
@@ -15,11 +17,11 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Audio
     internal static class AudioOper
     {
         public static IExecuteCommand AudioEdit(AddClipContent clipContent, AudioEditPropertiesModel srcPropertiesModel, AudioEditPropertiesModel changePropertiesModel, ProNotify notifyTrackEvent) =>
-            ProEdit.Property(clipContent?.ID, l => l.SetAudio(clipContent.ID, changePropertiesModel), notifyTrackEvent);
+            MedisOper.SetClipAudioProperties(clipContent, srcPropertiesModel, changePropertiesModel, notifyTrackEvent);
 
-        public static IExecuteCommand AudioTrim(string id, string trackId, int trimLeft, int trimRight, ProNotify notifyTrackEvent) => ProEdit.Edit(l => l.Trim(id, trackId, trimLeft, trimRight), notifyTrackEvent);
+        public static IExecuteCommand AudioTrim(string id, string trackId, int trimLeft, int trimRight, ProNotify notifyTrackEvent) => EffectOper.TrimTrackEffect(id, trackId, trimLeft, trimRight, notifyTrackEvent);
 
-        public static IExecuteCommand AudioMove(string id, string trackId, int time, string desTrackId, ProNotify notifyTrackEvent) => ProEdit.Edit(l => l.Move(id, trackId, time, desTrackId), notifyTrackEvent);
+        public static IExecuteCommand AudioMove(string id, string trackId, int time, string desTrackId, ProNotify notifyTrackEvent) => EffectOper.MoveTrackEffect(id, trackId, time, desTrackId, notifyTrackEvent);
 
         public static IExecuteCommand SetAudioSpeedReverse(string id, string trackId, double speed, bool reverse, ProNotify notifyTrackEvent) => ProEdit.SetMediaSpeedReverse(id, trackId, speed, reverse, notifyTrackEvent);
 

@@ -47,12 +47,10 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.MainTrack
     internal class ClipPropertyCommand : TimelineCommand
     {
         private readonly string _id;
-        private readonly Func<ProfessionalTrackEventEntity, Task> _notifyTrackEvent;
 
         public ClipPropertyCommand(string id, Action<ProTimeline> change, Func<ProfessionalTrackEventEntity, Task> notifyTrackEvent, int? seekFrame) : base(change, notifyTrackEvent, seekFrame)
         {
             _id = id;
-            _notifyTrackEvent = notifyTrackEvent;
         }
 
         protected override void NotifyView()

@@ -1,6 +1,7 @@
 using SelneTro.DependencyInjection;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model.PropertyEditModel;
+using SelneTro.OperationFlow.ProfessionalTrack.Project.Effect;
 using System.Collections.Generic;
 using System.Linq;
 using System;
@@ -17,12 +18,12 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Media
         public static IExecuteCommand SetMedisLocationScale(AddClipContent clipContent, ResizeEditPropertiesModel srcPropertiesModel, ResizeEditPropertiesModel changePropertiesModel, ProNotify notifyTrackEvent, int currentFrameIndex) =>
             ProEdit.LocationScale(clipContent, changePropertiesModel, notifyTrackEvent, currentFrameIndex);
 
-        public static IExecuteCommand MediaTrim(string id, string trackId, int trimLeft, int trimRight, ProNotify notifyTrackEvent) => ProEdit.Edit(l => l.Trim(id, trackId, trimLeft, trimRight), notifyTrackEvent);
+        public static IExecuteCommand MediaTrim(string id, string trackId, int trimLeft, int trimRight, ProNotify notifyTrackEvent) => EffectOper.TrimTrackEffect(id, trackId, trimLeft, trimRight, notifyTrackEvent);
 
         public static IExecuteCommand MedisCropEdit(global::SelneTro.OperationFlow.ProfessionalTrack.PropertyEdit.PropertyEditCacheController.CropEditEntity cropEditEntity, int currentFrameIndex, ProNotify notifyTrackEvent) =>
             ProEdit.Property(cropEditEntity?.ClipContent?.ID, l => l.SetCrop(cropEditEntity.ClipContent.ID, cropEditEntity.DestProperties), notifyTrackEvent, currentFrameIndex);
 
-        public static IExecuteCommand MediaMove(string id, string trackId, int time, string desTrackId, ProNotify notifyTrackEvent) => ProEdit.Edit(l => l.Move(id, trackId, time, desTrackId), notifyTrackEvent);
+        public static IExecuteCommand MediaMove(string id, string trackId, int time, string desTrackId, ProNotify notifyTrackEvent) => EffectOper.MoveTrackEffect(id, trackId, time, desTrackId, notifyTrackEvent);
 
         public static IExecuteCommand SetMediaSpeedReverse(string id, string trackId, double speed, bool reverse, ProNotify notifyTrackEvent) => ProEdit.SetMediaSpeedReverse(id, trackId, speed, reverse, notifyTrackEvent);
 

@@ -1,6 +1,7 @@
 using SelneTro.DependencyInjection;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model.PropertyEditModel;
+using SelneTro.OperationFlow.ProfessionalTrack.Project.Effect;
 using System.Collections.Generic;
 using System.Linq;
 using System;
@@ -20,9 +21,9 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Text
         public static IExecuteCommand SetTextLocationScale(AddClipContent clipContent, ResizeEditPropertiesModel srcPropertiesModel, ResizeEditPropertiesModel changePropertiesModel, ProNotify notifyTrackEvent, int currentFrameIndex) =>
             ProEdit.LocationScale(clipContent, changePropertiesModel, notifyTrackEvent, currentFrameIndex);
 
-        public static IExecuteCommand TextTrim(string id, string trackId, int trimLeft, int trimRight, ProNotify notifyTrackEvent) => ProEdit.Edit(l => l.Trim(id, trackId, trimLeft, trimRight), notifyTrackEvent);
+        public static IExecuteCommand TextTrim(string id, string trackId, int trimLeft, int trimRight, ProNotify notifyTrackEvent) => EffectOper.TrimTrackEffect(id, trackId, trimLeft, trimRight, notifyTrackEvent);
 
-        public static IExecuteCommand TextMove(string id, string trackId, int time, string desTrackId, ProNotify notifyTrackEvent) => ProEdit.Edit(l => l.Move(id, trackId, time, desTrackId), notifyTrackEvent);
+        public static IExecuteCommand TextMove(string id, string trackId, int time, string desTrackId, ProNotify notifyTrackEvent) => EffectOper.MoveTrackEffect(id, trackId, time, desTrackId, notifyTrackEvent);
 
         public static IExecuteCommand MainTrackTextMove(string id, string trackId, int time, string desTrackId, ProNotify notifyTrackEvent) => ProEdit.MoveMedia(id, time, desTrackId, notifyTrackEvent);
 

@@ -56,14 +56,14 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.PropertyEdit.PropertyEditCach
         {
             var logic = new TrackLogic();
             List<AddClipContent> clips = (propertyEdits ?? new List<NotifyPropertyEditEntity>()).Select(p => logic.FindClip(p.ID)).Where(c => c != null).ToList();
-            _notifyTrackEvent?.Invoke(new ProfessionalTrackEventEntity { EventType = ProfessionalTrackEventType.UpdatePropertyEdit, EventData = clips });
+            _notifyTrackEvent.Notify(ProfessionalTrackEventType.UpdatePropertyEdit, clips);
         }
     }
 
     internal static class PreviewEditController
     {
         public static Task SwitchPreviewEditView(bool showEditView, Func<ProfessionalTrackEventEntity, Task> notifyTrackEvent) =>
-            notifyTrackEvent?.Invoke(new ProfessionalTrackEventEntity { EventType = ProfessionalTrackEventType.SwitchPreviewEditView, EventData = showEditView }) ?? Task.CompletedTask;
+            notifyTrackEvent.Notify(ProfessionalTrackEventType.SwitchPreviewEditView, showEditView);
 
         public static void UpdatePreviewEdit(int currentFrameIndex, Func<ProfessionalTrackEventEntity, Task> notifyTrackEvent, string singleSelectedId, string screenshot) =>
             UpdateSwitchPreviewEditView(currentFrameIndex, notifyTrackEvent, singleSelectedId, screenshot, false, false);

@@ -1,11 +1,6 @@
 using SelneTro.DependencyInjection;
-using SelneTro.Models.JsonModels;
-using SelneTro.Models.Model.PropertyEditModel;
 using SelneTro.Models.Model.RatioModel;
 using SelneTro.OperationFlow.ProfessionalTrack.Project;
-using System.Collections.Generic;
-using System.Linq;
-using System;
 using ProNotify = System.Func<SelneTro.Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task>;
 
 namespace SelneTro.OperationFlow.ProfessionalTrack.Project.AspectRatio

@@ -3,9 +3,6 @@ using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model.PropertyEditModel;
 using SelneTro.OperationFlow.ProfessionalTrack.Project.Effect;
 using SelneTro.OperationFlow.ProfessionalTrack.Project.Media;
-using System.Collections.Generic;
-using System.Linq;
-using System;
 using ProEdit = SelneTro.OperationFlow.ProfessionalTrack.Project.MainTrack.MainTrackOper;
 using ProNotify = System.Func<SelneTro.Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task>;
 

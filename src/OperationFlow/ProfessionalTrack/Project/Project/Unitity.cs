@@ -1,9 +1,6 @@
 using SelneTro.DependencyInjection;
-using SelneTro.Models.JsonModels;
-using SelneTro.Models.Model.PropertyEditModel;
 using System.Collections.Generic;
 using System.Linq;
-using System;
 using ProClipLogic = SelneTro.ProjectService.ProfessionalTrack.Logic.Clip.ClipLogic;
 using ProCommand = SelneTro.OperationFlow.ProfessionalTrack.Project.TimelineCommand;
 using ProNotify = System.Func<SelneTro.Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task>;

@@ -1,11 +1,7 @@
 using SelneTro.Bridge.Models.ProfessionalEntity.Track;
 using SelneTro.DependencyInjection;
-using SelneTro.Models.JsonModels;
-using SelneTro.Models.Model.PropertyEditModel;
 using SelneTro.OperationFlow.ProfessionalTrack.Project;
 using SelneTro.ProjectService.ProfessionalTrack.Models;
-using System.Collections.Generic;
-using System.Linq;
 using System.Threading.Tasks;
 using System;
 using ProTrackLogic = SelneTro.ProjectService.ProfessionalTrack.Logic.Track.TrackLogic;

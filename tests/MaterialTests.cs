@@ -8,6 +8,8 @@ using System.Net;
 using System.Reflection;
 using System.Runtime.Serialization;
 using System.Threading.Tasks;
+using SelneTro.Bridge;
+using SelneTro.Bridge.FlowController.Common;
 using SelneTro.Bridge.Models;
 using SelneTro.Bridge.SingleFlow.AppStart;
 using SelneTro.Bridge.SingleFlow.Material;
@@ -164,6 +166,37 @@ namespace SelneTro.Tests
         }
 
         [Fact]
+        public void A_lost_Animation_material_reaches_the_Animation_panel_through_MaterialMergeController()
+        {
+            string name = Guid.NewGuid().ToString("N") + ".zip";
+            var events = new BlockingCollection<MaterialEventEntity>();
+            var progress = new BlockingCollection<DownloadEventHandleModel>();
+            var panel = Panel<AnimationController>(ResourceTypes.Animation, MaterialCategoryType.Animation, events.Add);
+            panel.SetDownLoadProgressUpdate(progress.Add);
+            // MaterialMergeController as InitMaterialControllers fills it (the panels' constructors read Application.Current).
+            var merge = (MaterialMergeController)FormatterServices.GetUninitializedObject(typeof(MaterialMergeController));
+            typeof(MaterialMergeController).GetField("materialControllers", BindingFlags.Instance | BindingFlags.NonPublic)
+                .SetValue(merge, new Dictionary<ResourceTypes, MaterialController> { [ResourceTypes.Animation] = panel });
+            typeof(MaterialMergeController).GetField("_lostOnlineMaterialController", BindingFlags.Instance | BindingFlags.NonPublic)
+                .SetValue(merge, Panel<LostOnlineMaterialController>(ResourceTypes.None, MaterialCategoryType.None));
+            using (var store = Store("Animation/Fun/" + name, new byte[] { 4, 5 }))
+            {
+                panel.LoadCategoryItems("Fun");
+                var listed = Next(events).Materials.Single(m => m.ID == "Animation/" + name);
+                var lost = new MaterialModel { ID = listed.ID, FileName = name, _Type = listed._Type };
+                var done = new BlockingCollection<bool>();
+                typeof(MaterialMergeController).GetMethod("DownloadLostOnlineResources", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(merge, new object[]
+                {
+                    new RequestEntity { Data = new LostOnlineMaterialDownloadEntity { LostOnlineMaterials = new List<MaterialModel> { lost },
+                        DownloadEventHandle = (id, ok, total, percent) => { }, ConfigDownloadCompletionHandle = () => { }, DownloadQueueCompletionHandle = () => done.Add(true) } }
+                });
+                Assert.True(done.TryTake(out _, 60000));
+                Assert.Contains(progress, p => p.MaterialModel == lost && p.MaterialModel.IsDownload);
+                Assert.True(listed.IsDownload);
+            }
+        }
+
+        [Fact]
         public void Search_and_Sort_order_the_local_media()
         {
             var events = new BlockingCollection<MaterialEventEntity>();
@@ -229,7 +262,7 @@ namespace SelneTro.Tests
         {
             var services = new DataServiceController();
             var types = (List<ResourceTypes>)new OnlineMaterialTypeController().LoadOnlineMaterialType();
-            Assert.Equal("Animation Filter clip Font Motion Transition Music BubbleText", string.Join(" ", types));
+            Assert.Equal(new[] { ResourceTypes.Animation, ResourceTypes.Filter, ResourceTypes.clip, ResourceTypes.Font, ResourceTypes.Motion, ResourceTypes.Transition, ResourceTypes.Music, ResourceTypes.BubbleText }, types.ToArray());
 
             var unknown = services.GetService<IElementsService>().LoadMaterials(ResourceTypes.Unknown);
             Assert.Empty(unknown.Item1);

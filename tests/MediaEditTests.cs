@@ -2,9 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
 using SelneTro.Bll.Services;
+using SelneTro.Bll.UndoRedo;
 using SelneTro.Bridge.SingleFlow.Project;
 using SelneTro.Bridge.SingleFlow.Project.Media;
+using SelneTro.Bridge.SingleFlow.Project.Media.Filters;
 using SelneTro.Communication;
 using SelneTro.Communication.Impl;
 using SelneTro.LogFactory.Impl.Log4Net;
@@ -281,15 +285,43 @@ namespace SelneTro.Tests
             Assert.Null(_transitions.FindTransition(first.ClipAID, ""));
         }
 
-        [Fact]
-        public void MediaEffectApplyAll_puts_the_effect_on_every_clip()
+        /// <summary>A command as its constructor makes it (the constructor's base takes its services from WPF): its fields,
+        /// the kind its field initializer names, and the constructor's own lookup of what the clip holds.</summary>
+        private static T Command<T>(AddClipContent clip, MaterialType kind, MaterialModel material = null)
         {
-            Add(100); Add(100);
-            Assert.True(Unitity.MediaEffectCanApplyAll(null));
-            var effect = new MaterialModel { ID = "sepia", _Type = MaterialType.Effect };
-            foreach (AddClipContent clip in _media.GetAllNotTextClip())
-                Send(new FilterLogic().AddByMaterial(clip, effect).Item2);
-            Assert.All(_media.GetAllClip(), c => Assert.Same(effect, c.EffectIds.Single().RawModel));
+            object command = FormatterServices.GetUninitializedObject(typeof(T));
+            foreach (var (name, value) in new (string, object)[] { ("_stClipContent", clip), ("_stMaterial", material), ("_materialType", kind) })
+                typeof(T).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(command, value);
+            typeof(T).GetMethod("FindEffecMaterial", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(command, null);
+            return (T)command;
+        }
+
+        [Fact]
+        public void Effects_and_motions_as_the_adds_make_them_come_off_through_the_delete_commands_and_undo()
+        {
+            AddClipContent a = Add(100), b = Add(100);
+            var history = new URControl(_engine.Cpp);
+            // BatchMaterialAddCommand adds an effect as Filter and a motion as Move.
+            var sepia = new MaterialModel { ID = "sepia", _Type = MaterialType.Filter };
+            var zoom = new MaterialModel { ID = "zoom", _Type = MaterialType.Move };
+            // MediaEffectApplyAll: a FilterAddCommand (Effect) on each clip; a second one replaces the first, undo takes it off.
+            foreach (AddClipContent clip in new[] { a, b })
+                history.Push(Command<FilterAddCommand>(clip, MaterialType.Effect, sepia));
+            history.Push(Command<FilterAddCommand>(a, MaterialType.Effect, sepia));
+            Assert.Single(a.EffectIds);
+            history.Undo(); history.Undo(); history.Undo();
+            Assert.All(new[] { a, b }, c => Assert.Empty(c.EffectIds));
+            // MedisEffectDelete (FilterDeleteCommand, Effect) and MedisMotionDelete (MotionDeleteCommand, Motion).
+            Send(new FilterLogic().AddByMaterial(a, sepia));
+            Send(new FilterLogic().AddByMaterial(a, zoom));
+            history.Push(Command<FilterDeleteCommand>(a, MaterialType.Effect));
+            Assert.Equal(new[] { zoom }, a.EffectIds.Select(f => f.RawModel));
+            history.Push(Command<MotionDeleteCommand>(a, MaterialType.Motion));
+            Assert.Empty(a.EffectIds);
+            // A clip that is gone: MedisOper gives no command, and the history records nothing.
+            history.Push(MedisOper.SwitchClipReverse(null));
+            history.Undo();
+            Assert.Equal(new[] { zoom }, a.EffectIds.Select(f => f.RawModel));
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Linq;
 using System.Drawing;
 using System.IO;
 using System.Reflection;
@@ -83,7 +84,7 @@ namespace SelneTro.Tests
             Assert.Equal(PlayStatus.Stop, _player.Status);
 
             _player.Play();
-            Assert.Equal(PlayStatus.Play, _player.Status);
+            Assert.Equal(PlayStatus.Playing, _player.Status);
             WaitFor(() => _player.GetCurrentFrame() > 0);
             Assert.True(_player.Pause(true, null));
             int paused = _player.GetCurrentFrame();
@@ -94,7 +95,7 @@ namespace SelneTro.Tests
             Assert.True(_player.Stop(null));
             Assert.Equal(0, _player.GetCppCurrentFrame());
             Assert.Equal(0, _player.GetCurrentFrame());
-            Assert.Equal(new[] { "status Stop", "status Play", "status Stop", "status Play", "status Stop" }, Events("status"));
+            Assert.Equal(new[] { PlayStatus.Stop, PlayStatus.Play, PlayStatus.Stop, PlayStatus.Play, PlayStatus.Stop }.Select(s => "status " + s), Events("status"));
         }
 
         [Fact]

@@ -49,19 +49,19 @@ namespace SelneTro.Models
         public static int ConvertToFrame(this TimeSpan duration, double fps) => (int)Math.Round(duration.TotalSeconds * fps, MidpointRounding.AwayFromZero);
     }
 
-    // Several spellings are used by callers; each is its own value.
     // The code names one kind in several spellings (older versions' names): those are one value.
     public enum MaterialType
     {
         Video, Media, Current, Pictures, Music, PCM,
         Text, subtitle, Title, VideoTitle, Text_Attachment, Font, BubbleText,
-        Animation, StickerAnimation, Expression, element, document,
-        Motion, Move,
-        Effect, EffectVideo, VisualEffect, VisualFilter, Filter,
+        Animation, Expression, element, document,
+        Motion,
+        Effect, EffectVideo, VisualEffect, VisualFilter,
         Transition,
         video = Video, MT_Video = Video,
         TEXT = Text, text = Text, MT_Text = Text, TEXTANIMATE = Text,
-        Image = Animation, STICKER = Animation, ScrawlPicture = Animation, STAMPANIMATE = Animation, MT_Animation = Animation,
+        Image = Animation, STICKER = Animation, ScrawlPicture = Animation, STAMPANIMATE = Animation, MT_Animation = Animation, StickerAnimation = Animation,
+        Move = Motion, Filter = Effect,
         filter = Filter, transition = Transition, Trasition = Transition
     }
 

@@ -38,9 +38,11 @@ namespace SelneTro.Bll.UndoRedo
             _port = port;
         }
 
-        /// <summary>Runs the command and records it; what was undone can then no longer be redone.</summary>
+        /// <summary>Runs the command and records it; what was undone can then no longer be redone. A null command (a clip that is gone) is nothing to run.</summary>
         public void Push(IExecuteCommand command)
         {
+            if (command == null)
+                return;
             lock (_undo)
             {
                 Run(command, command.Execute());

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
@@ -49,13 +50,13 @@ namespace SelneTro.ElementsManager.Impl
         /// <summary>The categories ("All" first, the default) and materials of a type; none for a type with no materials.</summary>
         public Tuple<List<ICategory>, List<MaterialModel>> LoadMaterials(ResourceTypes resourceType)
         {
-            Enum.TryParse(resourceType.ToString(), out MaterialType kind);
+            Enum.TryParse(Name(resourceType), out MaterialType kind);
             var materials = new List<MaterialModel>();
             foreach (var material in Catalogue(resourceType).Concat(OnlineItems(StoreUrl, resourceType, null)))
             {
                 if (materials.Any(m => m.ID == material.ID && m.Category == material.Category))
                     continue;
-                material._Type = resourceType == ResourceTypes.clip ? MaterialType.Effect : kind;
+                material._Type = resourceType == ResourceTypes.clip ? MaterialType.VisualEffect : kind;
                 material.CategoryPathName = AllCategory + "/" + material.Category;
                 material.IsSystem = true;
                 ResolveMaterialResource(material, resourceType);
@@ -102,17 +103,17 @@ namespace SelneTro.ElementsManager.Impl
             => JsonCache.Read<Dictionary<string, List<MaterialModel>>>(Path.Combine(_configAppPath, "Materials.json")) ?? new Dictionary<string, List<MaterialModel>>();
 
         private List<MaterialModel> Catalogue(ResourceTypes type)
-            => Catalogues().TryGetValue(type.ToString(), out var materials) ? materials : new List<MaterialModel>();
+            => Catalogues().TryGetValue(Name(type), out var materials) ? materials : new List<MaterialModel>();
 
         /// <summary>The store's list of a type, kept in the local configs so that it is there when the store is not.</summary>
         private List<MaterialModel> OnlineItems(string storeUrl, ResourceTypes type, string version)
         {
-            string cache = Path.Combine(_localConfigsPath, "Online" + type + ".json");
+            string cache = Path.Combine(_localConfigsPath, "Online" + Name(type) + ".json");
             if (!string.IsNullOrEmpty(storeUrl))
             {
                 try
                 {
-                    string list = _web.GetString(storeUrl + "/items/" + type + (version == null ? "" : "?version=" + Uri.EscapeDataString(version)));
+                    string list = _web.GetString(storeUrl + "/items/" + Name(type) + (version == null ? "" : "?version=" + Uri.EscapeDataString(version)));
                     File.WriteAllText(cache, list);
                 }
                 catch (Exception ex) when (ex is WebException || ex is IOException)
@@ -122,6 +123,10 @@ namespace SelneTro.ElementsManager.Impl
             }
             return JsonCache.Read<List<MaterialModel>>(cache) ?? new List<MaterialModel>();
         }
+
+        /// <summary>A type's first declared name (ToString may give an alias such as StickerAnimation).</summary>
+        private static string Name(ResourceTypes type)
+            => typeof(ResourceTypes).GetFields(BindingFlags.Public | BindingFlags.Static).First(f => (ResourceTypes)f.GetValue(null) == type).Name;
 
         private static string LocalFile(MaterialModel material) => Path.Combine(PathUtils.ResCachePath, material.ID ?? "");
     }

@@ -4,8 +4,8 @@ namespace SelneTro.Models.Model.EnumType
     {
         None,
         Play,
-        Playing,
-        Stop
+        Stop,
+        Playing = Play // the simple track reads Playing, the professional track Play: one state
     }
 
     public enum TimeLineItemType

@@ -1,5 +1,6 @@
 namespace SelneTro.Models.Model.ResourceUpdateModels
 {
+    // The store's spelling StickerAnimation is the Animation panel's type: one value (its name is Animation's, see ElementsServiceImpl.Name).
     public enum ResourceTypes
     {
         None,
@@ -19,8 +20,8 @@ namespace SelneTro.Models.Model.ResourceUpdateModels
         Element,
         Expression,
         Document,
-        StickerAnimation,
         ResourceTypeInformationTextTitle,
-        ResourceTypeInformationMovingTitle
+        ResourceTypeInformationMovingTitle,
+        StickerAnimation = Animation
     }
 }

@@ -32,10 +32,10 @@ namespace SelneTro.ProjectService.ProfessionalTrack.Logic.Clip
                 case MaterialType.Music: case MaterialType.PCM: return ProTrackType.Audio;
                 case MaterialType.Text: case MaterialType.subtitle:
                 case MaterialType.VideoTitle: case MaterialType.Text_Attachment: case MaterialType.BubbleText: return ProTrackType.Text;
-                case MaterialType.Animation: case MaterialType.StickerAnimation: case MaterialType.Expression: case MaterialType.element: return ProTrackType.Animation;
-                case MaterialType.Motion: case MaterialType.Move: return ProTrackType.Motion;
+                case MaterialType.Animation: case MaterialType.Expression: case MaterialType.element: return ProTrackType.Animation;
+                case MaterialType.Motion: return ProTrackType.Motion;
                 case MaterialType.Filter: case MaterialType.VisualFilter: return ProTrackType.Filter;
-                case MaterialType.Effect: case MaterialType.EffectVideo: case MaterialType.VisualEffect: return ProTrackType.Effect;
+                case MaterialType.EffectVideo: case MaterialType.VisualEffect: return ProTrackType.Effect;
                 default: return ProTrackType.Media;
             }
         }

@@ -11,6 +11,7 @@ using SelneTro.Models;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model.Export;
 using SelneTro.Models.Model.RatioModel;
+using SelneTro.ProjectService.ProfessionalTrack.Models;
 using SelneTro.ProjectService.TrackOper;
 using Xunit;
 
@@ -40,6 +41,7 @@ namespace SelneTro.Tests
         {
             _cpp.StopAll();
             TrackUtil.Timeline = TrackUtil.NewTimeline();
+            ProjectService.ProfessionalTrack.Logic.Track.TrackLogic.Timeline = new ProTimeline();
         }
 
         private System.Threading.Tasks.Task Export(string savePath)
@@ -157,6 +159,18 @@ namespace SelneTro.Tests
             Assert.Equal(".png", Path.GetExtension(image));
 
             Assert.Equal(string.Empty, _export.ConverImage(new MaterialModel { SourceFileAddress = Path.Combine(_folder, "gone.mp4") }));
+        }
+
+        [Fact]
+        public void CanTrimAudio_on_the_professional_port_judges_the_professional_timeline()
+        {
+            TrackUtil.Timeline = TrackUtil.NewTimeline();
+            ProjectService.ProfessionalTrack.Logic.Track.TrackLogic.Timeline = new ProTimeline { Tracks = {
+                new ProTrack { ID = "Track1", Type = ProTrackType.Media, Clips = { new AddClipContent { BeginTime = 0, EndTime = 250 } } },
+                new ProTrack { ID = "Track2", Type = ProTrackType.Audio, Clips = { new AddClipContent { BeginTime = 0, EndTime = 300 } } } } };
+            Assert.True(_export.CanTrimAudio(EPort.ProfessionalBatchProcessor, out int maxTime));
+            Assert.Equal(10, maxTime);
+            Assert.False(_export.CanTrimAudio(EPort.CutMain, out _));
         }
     }
 }

@@ -272,5 +272,21 @@ namespace SelneTro.Tests
             new PropertyEditController(Notify).UpdatePropertyEdit(new List<NotifyPropertyEditEntity> { new NotifyPropertyEditEntity { ID = clip.ID }, new NotifyPropertyEditEntity { ID = "gone" } });
             Assert.Equal(clip.ID, ((List<AddClipContent>)_events.Last().EventData).Single().ID);
         }
+
+        [Fact]
+        public void SaveAsProject_with_an_id_saves_the_project_as_that_id_in_the_projects_folder_and_it_reopens()
+        {
+            Add(null, 0, Material("a", 100));
+            Host.Current.GetService<IPCContainer>().Start(EPort.MainServerPort);
+            string id = Guid.NewGuid().ToString("N"), path = Path.Combine(Common.Utls.PathUtils.ProjectsCachePath, id + ".mmm");
+            Assert.True(ProjectTests.Made<ProjectFileController>().SaveAsProject(id, new List<MaterialModel>()));
+
+            var manager = Host.Current.GetService<IProjectManager>();
+            Assert.Equal(new[] { id, path }, new[] { manager.CurrentProject.Id, manager.CurrentProject.SavePath });
+            ProjectManagementModel opened = manager.OpenProject(path, null);
+            File.Delete(path);
+            Assert.Equal(id, opened.Id);
+            Assert.Equal("a", opened.ProfessionalTimeline.Tracks[0].Clips.Single().RawModel.ID);
+        }
     }
 }

@@ -28,6 +28,7 @@ namespace SelneTro.Common.Utls
         public static string RptFullPath => Folder(CachePath, "Rpt");
         public static string ThumbCachePath => Folder(CachePath, "Thumb");
         public static string RecentProjectsCachePath => Folder(CachePath, "RecentProjects");
+        public static string ProjectsCachePath => Folder(CachePath, "Projects");
         public static string LocalConfigsPath => Folder(CachePath, "Configs");
         public static string ConfigAppPath => Folder(AppPath, "Configs");
         public static string TplMaterialAppPath => Folder(AppPath, "TplMaterial");

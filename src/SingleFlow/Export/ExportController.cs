@@ -6,8 +6,11 @@ using SelneTro.FFmpeg.ITF;
 using SelneTro.LogFactory;
 using SelneTro.LogFactory.ITF;
 using SelneTro.Models;
+using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model.Export;
 using SelneTro.Models.Model.RatioModel;
+using SelneTro.ProjectService.ProfessionalTrack.Logic.Track;
+using SelneTro.ProjectService.ProfessionalTrack.Models;
 using SelneTro.ProjectService.TrackOper;
 using System;
 using System.Collections.Generic;
@@ -90,7 +93,7 @@ namespace SelneTro.Bridge.SingleFlow.Export
                 VideoBitrate = platFormTypeItem?.VideoBitrate ?? 0, VideoCodec = videoDecoderItem?.Codec,
                 AudioBitrate = platFormTypeItem?.AudioBitrate > 0 ? platFormTypeItem.AudioBitrate : audioDecoder?.Bitrate ?? 0,
                 AudioCodec = audioDecoder?.Codec, SampleRate = audioDecoder?.SampleRate ?? 0, Channels = audioDecoder?.Channels ?? 0,
-                Length = isTrimAudio ? ExportConfig.VideoEnd(TrackUtil.Timeline._videos) : 0
+                Length = isTrimAudio ? ExportConfig.VideoEnd(Videos(port)) : 0
             };
             var cancel = _Cancel = new CancellationTokenSource();
             return Task.Run(() =>
@@ -137,10 +140,19 @@ namespace SelneTro.Bridge.SingleFlow.Export
             return _FFmpeg.FrameToImage(source, material.In, outPath, 0, 0) ? outPath : string.Empty;
         }
 
-        /// <summary>Whether the simple track's audio runs past its video; maxTime is the video's length in seconds.</summary>
+        /// <summary>Whether the port's timeline's audio runs past its video; maxTime is the video's length in seconds.</summary>
         public bool CanTrimAudio(EPort port, out int maxTime)
         {
-            return ExportConfig.CanTrimAudio(TrackUtil.Timeline._videos, TrackUtil.Timeline._Audios.Select(a => a.ClipData).Where(c => c != null), GetDefauleFrameRate(), out maxTime);
+            return ExportConfig.CanTrimAudio(Videos(port), Audios(port), GetDefauleFrameRate(), out maxTime);
         }
+
+        /// <summary>The video and the audio clips of the port's timeline: the professional one for ProfessionalBatchProcessor, else the simple track's.</summary>
+        private static IEnumerable<AddClipContent> Videos(EPort port) =>
+            port == EPort.ProfessionalBatchProcessor ? ProClips(ProTrackType.Media) : TrackUtil.Timeline._videos;
+
+        private static IEnumerable<AddClipContent> Audios(EPort port) =>
+            port == EPort.ProfessionalBatchProcessor ? ProClips(ProTrackType.Audio) : TrackUtil.Timeline._Audios.Select(a => a.ClipData).Where(c => c != null);
+
+        private static IEnumerable<AddClipContent> ProClips(ProTrackType type) => TrackLogic.Timeline.Tracks.Where(t => t.Type == type).SelectMany(t => t.Clips);
     }
 }

@@ -24,7 +24,7 @@ namespace SelneTro.Bridge.SingleFlow.Project
         /// the application's services are registered.
         /// </summary>
         Action<Bridge.Models.ProjectOperEntity> _afterExecCmd;
-        IProjectManager _projectManager;
+        protected IProjectManager _projectManager;
         IUserOperateData _userOperate;
         Communication.ITF.IPCContainer _ipcContainer;
         GAService.ITF.IGAService _gAService;

@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Threading.Tasks;
 using System.Windows;
 using SelneTro.Bridge.Models.ProfessionalEntity.Track;
+using SelneTro.Common.Utls;
 using SelneTro.DependencyInjection;
 using SelneTro.Infrastructure.Interfaces;
 using SelneTro.Models.JsonModels;
@@ -16,6 +19,19 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Project
     {
         public ProjectFileController(Func<ProfessionalTrackEventEntity, Task> notifyTrackEvent) : base(null)
         {
+        }
+
+        /// <summary>
+        /// 另存为新工程：当前工程改用newProjectId，存为工程文件夹中的&lt;id&gt;.mmm；保存失败则保留原ID
+        /// </summary>
+        public new bool SaveAsProject(string newProjectId, List<SelneTro.Models.MaterialModel> materials)
+        {
+            string oldId = _projectManager.CurrentProject.Id;
+            _projectManager.CurrentProject.Id = newProjectId;
+            bool success = base.SaveAsProject(Path.Combine(PathUtils.ProjectsCachePath, newProjectId + ".mmm"), materials);
+            if (!success)
+                _projectManager.CurrentProject.Id = oldId;
+            return success;
         }
 
         /// <summary>

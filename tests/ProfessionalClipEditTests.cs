@@ -232,5 +232,17 @@ namespace SelneTro.Tests
             Assert.Null(TextOper.TextEdit(gone, null, new TextEditPropertiesModel(), Notify, 0));
             Assert.Null(TextOper.ResetText(0, null, null, null, Notify));
         }
+
+        [Fact]
+        public void A_main_clip_moved_to_a_free_spot_of_an_attached_track_lands_there_with_slice_relation()
+        {
+            string a = Add(null, 0, Material("a", 100));
+            Add(null, 100, Material("b", 100));
+            Add("Track3", 250, Material("c", 100));
+            Assert.True(Unitity.CheckMainTrackCanMoveToAttachTrack(a, 150, "Track3"));
+            Push(MainTrackOper.MoveMedia(a, 150, "Track3", Notify));
+            Assert.Equal("b:0-99:0-99", Layout("Track1"));
+            Assert.Equal("a:150-249:0-99 c:250-349:0-99", Layout("Track3"));
+        }
     }
 }

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using SelneTro.Bll.UndoRedo;
 using SelneTro.Bridge.Models.ProfessionalEntity.ClipAnimation;
 using SelneTro.Bridge.Models.ProfessionalEntity.CopyAndPaste;
@@ -271,6 +272,39 @@ namespace SelneTro.Tests
 
             new PropertyEditController(Notify).UpdatePropertyEdit(new List<NotifyPropertyEditEntity> { new NotifyPropertyEditEntity { ID = clip.ID }, new NotifyPropertyEditEntity { ID = "gone" } });
             Assert.Equal(clip.ID, ((List<AddClipContent>)_events.Last().EventData).Single().ID);
+        }
+
+        [Fact]
+        public void A_new_projects_two_tracks_reach_the_engine()
+        {
+            var engine = new SentToEngine(Host.Current.GetService<IPCContainer>());
+            Host.Current.AddSingleton<IPCContainer>(engine);
+            CreateProject();
+            Assert.Equal(new[] { "ProfessionalBatchProcessor PT_SetTrack Track1 true", "ProfessionalBatchProcessor PT_SetTrack Track2 true" }, engine.Sent);
+        }
+
+        /// <summary>The engine's container, keeping each command sent: port, command, track and the engine's answer.</summary>
+        private class SentToEngine : IPCContainer
+        {
+            private readonly IPCContainer _engine;
+            public readonly List<string> Sent = new List<string>();
+
+            public SentToEngine(IPCContainer engine) => _engine = engine;
+
+            public void Start(EPort port) => _engine.Start(port);
+            public void Stop(EPort port) => _engine.Stop(port);
+            public void StopAll() => _engine.StopAll();
+            public bool ExistServer(EPort port) => _engine.ExistServer(port);
+            public void LoadHardwareInfo() => _engine.LoadHardwareInfo();
+            public CommandModel BuildCommand(MovieCommand command, object content, bool needResult) => _engine.BuildCommand(command, content, needResult);
+            public void SendAsync(EPort port, CommandModel command, Action<string> callback) => _engine.SendAsync(port, command, callback);
+
+            public string Send(EPort port, CommandModel command, int timeout)
+            {
+                string answer = _engine.Send(port, command, timeout);
+                Sent.AddRange(command.Commands.Select(c => $"{port} {c.Command} {JToken.FromObject(c.Content)["Track"]?["ID"]} {answer}"));
+                return answer;
+            }
         }
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using Newtonsoft.Json;
 using SelneTro.Bll.UndoRedo;
 using SelneTro.Bridge.Models;
 using SelneTro.Bridge.Models.ProfessionalEntity.CopyAndPaste;
@@ -14,8 +15,10 @@ using SelneTro.DependencyInjection;
 using SelneTro.GAService.Models;
 using SelneTro.Infrastructure.Interfaces;
 using SelneTro.Models;
+using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model.ProfessionalTrack.Templates;
 using SelneTro.Models.Model.ProjectManagementModel;
+using SelneTro.Models.Model.PropertyEditModel;
 using SelneTro.Models.Model.RatioModel;
 using SelneTro.OperationFlow.ProfessionalTrack;
 using SelneTro.OperationFlow.ProfessionalTrack.Template;
@@ -158,6 +161,17 @@ namespace SelneTro.Tests
             Assert.DoesNotContain("Lower Third", items.Materials.Select(m => m.DisplayName));
             _templates.LoadTemplateMaterialCategoryItems(MaterialCategoryType.Text, "All");
             Assert.Contains("Lower Third", ((MaterialEventEntity)_events.Last().EventData).Materials.Select(m => m.DisplayName));
+        }
+
+        [Fact]
+        public void ResetText_in_template_mode_resets_the_templates_text_and_leaves_the_projects_clip()
+        {
+            _templates.OpenTemplate(_file);
+            string id = Segment("Title").ClipId, project = JsonConvert.SerializeObject(new TrackLogic().FindClip(id));
+            _history.Push(_templates.ResetText(new AddClipContent { ID = id }, new TextEditPropertiesModel { HtmlContent = "<p>Ours</p>" }));
+            var shown = (ProTimeline)_events.Last(e => e.EventType == ProfessionalTrackEventType.TimelineChanged).EventData;
+            Assert.Equal("<p>Ours</p>", shown.Tracks.SelectMany(t => t.Clips).Single(c => c.ID == id).EffectIds.Single().Property["HtmlContent"]);
+            Assert.Equal(project, JsonConvert.SerializeObject(new TrackLogic().FindClip(id)));
         }
     }
 }

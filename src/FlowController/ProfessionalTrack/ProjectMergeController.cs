@@ -1384,8 +1384,11 @@ namespace SelneTro.Bridge.FlowController.ProfessionalTrack
             var textEdit = requestEntity.Data as TextEditEntity;
             if (textEdit != null)
             {
-                // The current frame is passed so that reset values are applied at the playhead.
-                var cmd = TextOper.ResetText(GetCurrentFrameIndex(), textEdit.ClipContent, textEdit.SrcEditProperties, textEdit.DesEditProperties, NotifyTrackEvent);
+                // The current frame is passed so that reset values are applied at the playhead. In
+                // template mode the open template's text is reset.
+                var cmd = _unreControl == _templateUnreControl
+                    ? _templateController.ResetText(textEdit.ClipContent, textEdit.DesEditProperties)
+                    : TextOper.ResetText(GetCurrentFrameIndex(), textEdit.ClipContent, textEdit.SrcEditProperties, textEdit.DesEditProperties, NotifyTrackEvent);
                 if (cmd != null)
                 {
                     _unreControl.Push(cmd);

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Newtonsoft.Json;
 using SelneTro.Communication;
+using SelneTro.Communication.ITF;
 using SelneTro.DependencyInjection;
 using SelneTro.Infrastructure.Interfaces;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Track;
@@ -19,6 +20,7 @@ namespace SelneTro.ProjectService.ProfessionalTrack.Logic
     {
         private readonly Action<ProTimeline> _change;
         private string _before, _after;
+        private CommandModel _unsent;
 
         public TimelineEdit(Action<ProTimeline> change)
         {
@@ -60,13 +62,18 @@ namespace SelneTro.ProjectService.ProfessionalTrack.Logic
 
         public virtual CommandModel UnExecute() => Put(_after, _before);
 
+        /// <summary>The history has sent the engine commands.</summary>
         public virtual void AfterCPPCmd(string msg)
         {
+            _unsent = null;
         }
 
-        /// <summary>Marks the project changed.</summary>
+        /// <summary>Marks the project changed; a step run outside the history sends its engine commands to ProfessionalBatchProcessor here.</summary>
         public virtual void AfterExecuteCmd()
         {
+            if (_unsent != null)
+                Host.Current?.GetService<IPCContainer>()?.Send(EPort.ProfessionalBatchProcessor, _unsent, 60000);
+            _unsent = null;
             IProjectManager manager = Host.Current?.GetService<IProjectManager>();
             if (manager != null)
                 manager.Changed = true;
@@ -104,7 +111,7 @@ namespace SelneTro.ProjectService.ProfessionalTrack.Logic
             From = Parse(from);
             To = Parse(to);
             Timeline = Parse(to);
-            return Sync(From, To);
+            return _unsent = Sync(From, To);
         }
 
         private static string Json(object value) => JsonConvert.SerializeObject(value);

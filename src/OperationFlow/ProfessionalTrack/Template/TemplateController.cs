@@ -15,9 +15,12 @@ using SelneTro.Infrastructure.Interfaces;
 using SelneTro.LogFactory.ITF;
 using SelneTro.Models;
 using SelneTro.Models.Interfaces;
+using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model.ProfessionalTrack.Templates;
 using SelneTro.Models.Model.ProjectManagementModel;
+using SelneTro.Models.Model.PropertyEditModel;
 using SelneTro.ProjectService.ProfessionalTrack.Logic;
+using SelneTro.ProjectService.ProfessionalTrack.Logic.Clip;
 using SelneTro.ProjectService.ProfessionalTrack.Models;
 
 namespace SelneTro.OperationFlow.ProfessionalTrack.Template
@@ -97,6 +100,10 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Template
 
         public IExecuteCommand TrimTemplateMedia(string clipId, string trackId, int inVal, int duration) =>
             _template == null ? null : new TemplateCommand(this, t => _service.Trim(t, clipId, trackId, inVal, duration)).OrNull();
+
+        /// <summary>Resets a text segment of the open template (ClipLogic.SetText).</summary>
+        public IExecuteCommand ResetText(AddClipContent clip, TextEditPropertiesModel text) =>
+            _template == null || clip == null ? null : new TemplateCommand(this, t => new ClipLogic(t).SetText(clip.ID, text, true)).OrNull();
 
         /// <summary>The catalogue's resource type of a category type is the material panel's.</summary>
         private static Tuple<List<ICategory>, List<MaterialModel>> Catalogue(MaterialCategoryType type) =>

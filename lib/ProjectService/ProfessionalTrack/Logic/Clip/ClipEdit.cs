@@ -74,8 +74,11 @@ namespace SelneTro.ProjectService.ProfessionalTrack.Logic.Clip
                 });
                 return true;
             }
+            // A clip leaving the main track is placed before the main track closes up, on the layout CanMoveMainClipToTrack judged.
+            if (from.IsMain && !Place(to, clip, time))
+                return false;
             Change(from, () => from.Clips.Remove(clip));
-            return Place(to, clip, time);
+            return from.IsMain || Place(to, clip, time);
         });
 
         /// <summary>

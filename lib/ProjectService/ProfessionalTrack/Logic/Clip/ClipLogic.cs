@@ -199,7 +199,7 @@ namespace SelneTro.ProjectService.ProfessionalTrack.Logic.Clip
         /// <summary>
         /// Changes the main track and lays it out again. With SliceRelational the unlocked attached tracks' clips from the first
         /// frame that changed shift as the main track's length did (not before that frame, and pushed right past a clip they would
-        /// overlap).
+        /// overlap); a clip just moved off the main track stays where it was put.
         /// </summary>
         private void Ripple(ProTrack main, Action change)
         {
@@ -219,8 +219,11 @@ namespace SelneTro.ProjectService.ProfessionalTrack.Logic.Clip
                 int end = -1;
                 foreach (AddClipContent clip in track.Clips.OrderBy(c => c.BeginTime))
                 {
-                    clip.BeginTime = Math.Max(end + 1, clip.BeginTime >= from ? Math.Max(from, clip.BeginTime + delta) : clip.BeginTime);
-                    clip.EndTime = clip.BeginTime + Length(clip) - 1;
+                    if (old.All(o => o.ID != clip.ID))
+                    {
+                        clip.BeginTime = Math.Max(end + 1, clip.BeginTime >= from ? Math.Max(from, clip.BeginTime + delta) : clip.BeginTime);
+                        clip.EndTime = clip.BeginTime + Length(clip) - 1;
+                    }
                     end = clip.EndTime;
                 }
                 Layout(track);

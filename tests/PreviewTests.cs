@@ -16,9 +16,12 @@ using SelneTro.DependencyInjection;
 using SelneTro.LogFactory.Impl.Log4Net;
 using SelneTro.Models;
 using SelneTro.Models.Model;
+using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model.EnumType;
 using SelneTro.PreviewService;
 using SelneTro.PreviewService.Models;
+using SelneTro.ProjectService.TrackOper;
+using SelneTro.ProjectService.TrackOper.Logic.Media;
 using Xunit;
 
 namespace SelneTro.Tests
@@ -61,13 +64,20 @@ namespace SelneTro.Tests
                 return _events.FindAll(e => e.StartsWith(prefix));
         }
 
-        /// <summary>An edit of the engine's timeline, as the project commands make it.</summary>
-        private JObject Engine(string command, object content = null)
+        private JObject Engine(string command)
         {
             var batch = new CommandModel();
-            batch.Commands.Add(new CommandItem { Command = command, Content = content, NeedResult = true });
-            string answer = _cpp.Send(Port, batch, 10000);
-            return answer.StartsWith("{") ? JObject.Parse(answer) : null;
+            batch.Commands.Add(new CommandItem { Command = command, NeedResult = true });
+            return JObject.Parse(_cpp.Send(Port, batch, 10000));
+        }
+
+        /// <summary>A timeline of one clip of the given length, sent to the engine as the simple track's MediaLogic makes it.</summary>
+        private AddClipContent Clip(int length)
+        {
+            TrackUtil.Timeline = TrackUtil.NewTimeline();
+            var added = new MediaLogic().AddByMaterial(new AddMediaEntity { Material = new MaterialModel { FileName = "clip.mp4", FpsLength = length }, Speed = 1 });
+            _cpp.Send(Port, added.Item2, 10000);
+            return added.Item1;
         }
 
         private static void WaitFor(Func<bool> condition)
@@ -78,7 +88,7 @@ namespace SelneTro.Tests
         [Fact]
         public void Open_play_pause_play_stop_change_the_status_in_order()
         {
-            Engine("CM_TIMELINE_UPDATE", new { Length = 1000 });
+            Clip(1000);
             _player.UpdateTotalFrame(-1);
             Assert.Equal(PlayStatus.Stop, _player.Status);
 
@@ -110,7 +120,7 @@ namespace SelneTro.Tests
         [Fact]
         public void Seek_next_and_previous_frame_stay_within_0_and_total()
         {
-            Engine("CM_TIMELINE_UPDATE", new { Length = 100 });
+            Clip(100);
             _player.UpdateTotalFrame(-1);
             Assert.True(_player.PrePlay(640, 360, 30, false));
             Assert.Equal(30, _player.GetCurrentFrame());
@@ -135,7 +145,7 @@ namespace SelneTro.Tests
         [Fact]
         public void UpdateTotalFrame_takes_the_engine_length_which_clamps_later_seeks()
         {
-            Engine("CM_TIMELINE_UPDATE", new { Length = 100 });
+            AddClipContent clip = Clip(100);
             _player.Seek(null, 50, false);
             Assert.Equal(0, _player.GetCurrentFrame());
 
@@ -145,7 +155,7 @@ namespace SelneTro.Tests
             _player.Seek(null, 500, false);
             Assert.Equal(100, _player.GetCurrentFrame());
 
-            Engine("CM_TIMELINE_UPDATE", new { Length = 40 });
+            _cpp.Send(Port, new MediaLogic().TrimClip(clip, 0, -60, out _, out _), 10000);
             _player.UpdateTotalFrame(30);
             Assert.Equal(30, _player.GetCppCurrentFrame());
             _player.Seek(null, 90, false);
@@ -156,7 +166,7 @@ namespace SelneTro.Tests
         public void Volume_is_kept_by_the_engine_and_out_of_range_is_refused()
         {
             Assert.True(_player.SetVolume(40));
-            Engine("CM_TIMELINE_UPDATE", new { Length = 100 });
+            Clip(100);
             _player.Play();
             _player.Stop(null);
             Assert.False(_player.SetVolume(150));
@@ -180,7 +190,7 @@ namespace SelneTro.Tests
         {
             var slider = new ConcurrentQueue<int>();
             _player.AddPreviewEvent("slider", null, p => slider.Enqueue(p.CurrentFrame), null);
-            Engine("CM_TIMELINE_UPDATE", new { Length = 100 });
+            Clip(100);
             _player.UpdateTotalFrame(-1);
             _player.Seek("slider", 20, false);
             Assert.Contains("frame 20/100", Events("frame"));
@@ -200,7 +210,7 @@ namespace SelneTro.Tests
         public void Saved_project_loads_into_another_player_and_clear_empties_it()
         {
             string file = Path.Combine(_folder, "preview.cpp");
-            Engine("CM_TIMELINE_UPDATE", new { Length = 75 });
+            Clip(75);
             Assert.True(_player.SaveProject(file));
 
             var other = new PreviewManager(EPort.Preview, false);

@@ -30,6 +30,7 @@ using SelneTro.OperationFlow.ProfessionalTrack.Project.ClipAnimation;
 using SelneTro.OperationFlow.ProfessionalTrack.Project.CommandFactory;
 using SelneTro.OperationFlow.ProfessionalTrack.Project.Filter;
 using SelneTro.OperationFlow.ProfessionalTrack.Project.Transition;
+using SelneTro.PreviewService;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Track;
 using SelneTro.ProjectService.ProfessionalTrack.Models;
 using Xunit;
@@ -84,6 +85,23 @@ namespace SelneTro.Tests
             Assert.Equal(before, Newtonsoft.Json.JsonConvert.SerializeObject(TrackLogic.Timeline));
             Push(CommonCommandFactory.CreateEditClipCustomAnimationKeyFrameCommand(60, sticker, null, null, Notify));
             Assert.Equal(new[] { 30 }, Clip(sticker.ID).KeyFrames.Keys);
+        }
+
+        [Fact]
+        public void The_professional_player_is_as_long_as_the_last_clip_and_a_keyframe_set_after_a_seek_lies_at_that_frame()
+        {
+            AddClipContent video = Add(null, 0, Material("v", 100));
+            Push(TrackOper.AddMediaTrack(Notify));
+            Add(TrackLogic.Timeline.Tracks.Last().ID, 150, Material("w", 40));
+            // The PTProject player, on the port the edits go to: UpdateTotalFrame, then Seek.
+            var player = new PreviewManager(EPort.ProfessionalBatchProcessor, false);
+            player.UpdateTotalFrame(-1);
+            Assert.Equal((190, 190), (new TrackLogic().GetMaxTime(), player.GetTotalFrame()));
+            player.Seek(null, 60, false);
+
+            // SetCustomAnimationKeyFrame stamps the keyframe at GetCurrentFrameIndex, the player's frame.
+            Push(CommonCommandFactory.CreateEditClipCustomAnimationKeyFrameCommand(player.GetCurrentFrame(), video, null, At(0.3), Notify));
+            Assert.Equal(new[] { 60 }, Clip(video.ID).KeyFrames.Keys);
         }
 
         [Fact]

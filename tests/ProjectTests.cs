@@ -9,6 +9,7 @@ using SelneTro.Bridge.Models;
 using SelneTro.Bridge.SingleFlow.AppStart;
 using SelneTro.Bridge.SingleFlow.Project;
 using SelneTro.Bridge.SingleFlow.Project.AspectRatio;
+using SelneTro.Bridge.SingleFlow.Project.Media;
 using SelneTro.Bridge.SingleFlow.Project.Track;
 using SelneTro.Communication;
 using SelneTro.Communication.ITF;
@@ -19,8 +20,10 @@ using SelneTro.Models;
 using SelneTro.Models.JsonModels;
 using SelneTro.Models.Model.ProjectManagementModel;
 using SelneTro.Models.Model.RatioModel;
+using SelneTro.PreviewService;
 using SelneTro.ProjectService.TrackOper;
 using SelneTro.ProjectService.TrackOper.Logic.AspectRatio;
+using SelneTro.ProjectService.TrackOper.Logic.Media;
 using SelneTro.ProjectService.TrackOper.Logic.Track;
 using SelneTro.ProjectService.TrackOper.Logic.Transition;
 using Xunit;
@@ -78,6 +81,10 @@ namespace SelneTro.Tests
                 ("_LogicAspectRatio", new AspectRatioLogic()), ("_afterExecCmd", (Action<ProjectOperEntity>)_told.Add) };
             return Made<AspectRatioCommand>(fields.Concat(new (string, object)[] { ("_transitionAspect", Made<TransitionAspectRatioCommand>(fields)) }).ToArray());
         }
+
+        // MedisOper's add of a material at the end of the main track (Project.MaterialAddFromMaterial).
+        private MedisAddCommand AddMedia(int frames) => Made<MedisAddCommand>(("_afterExecCmd", (Action<ProjectOperEntity>)_told.Add),
+            ("_stAddMedia", new AddMediaEntity { Material = new MaterialModel { FileName = "v" + frames, _Type = MaterialType.Video, FpsLength = frames }, Index = int.MaxValue, Speed = 1 }));
 
         private static void StartEngine() => Host.Current.GetService<IPCContainer>().Start(EPort.MainServerPort);
 
@@ -215,6 +222,19 @@ namespace SelneTro.Tests
             new TrackLogic().Add().Segments.Add(Clip("Track1", 50, 249));
             TrackUtil.Timeline._Audios.Add(new AudioClipContent { ClipData = Clip("Audio", 10, 149) });
             Assert.Equal(250, _files.GetProjectTotalTime());
+        }
+
+        [Fact]
+        public void The_main_player_plays_the_simple_timeline_the_history_sends_to_the_engine()
+        {
+            _files.CreateProject(new AspectRatioModel());
+            _history.Push(AddMedia(100));
+            _history.Push(AddMedia(50));
+            var player = new PreviewManager(EPort.GetPlayerMainPreview, false);
+            player.UpdateTotalFrame(-1);
+            Assert.Equal((150, 150), (_files.GetProjectTotalTime(), player.GetTotalFrame()));
+            player.Seek(null, 120, false);
+            Assert.Equal(120, player.GetCppCurrentFrame());
         }
 
         [Fact]

@@ -3,7 +3,7 @@ using Newtonsoft.Json;
 
 namespace SelneTro.Communication
 {
-    /// <summary>The engine endpoints; Unknown and MainServerPort are served by the CutMain engine.</summary>
+    /// <summary>The engine endpoints; Unknown, MainServerPort and GetPlayerMainPreview (the main player of the simple timeline) are served by the CutMain engine.</summary>
     public enum EPort
     {
         Unknown = 0,

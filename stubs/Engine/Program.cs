@@ -1,9 +1,10 @@
 // Stand-in for the native render engine (SolreVioSelneTroServer). It renders nothing: it listens on
 // 127.0.0.1:<port>, reads one JSON line per batch ([{Command, Content, NeedResult}, ...]) and answers
-// each batch with one line. It keeps the values the program reads back (timeline length, play state,
-// position, volume) and writes a blank placeholder where a frame, thumbnail, screenshot or export path
-// is asked for. Usage: SolreVioSelneTroServer <port> [name] [cacheFolder] [reportFolder] [debug]
+// each batch with one line. It keeps the timeline it is sent (see Edit) and answers its length from it, keeps the
+// play state, position and volume, and writes a blank placeholder where a frame, thumbnail, screenshot or export
+// path is asked for. Usage: SolreVioSelneTroServer <port> [name] [cacheFolder] [reportFolder] [debug]
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -31,7 +32,8 @@ namespace SelneTro.Stubs.Engine
         private static readonly object Lock = new object();
         private static bool _debug;
 
-        public static long TotalFrame { get; private set; }
+        /// <summary>The timeline's length: the end of the main track or of the latest other clip or track.</summary>
+        public static long TotalFrame => Math.Max(MainTrack.Sum(c => c.Value), Ends.Values.DefaultIfEmpty(0).Max());
         public static long Position { get; private set; }
         public static bool Playing { get; private set; }
         public static int Volume { get; private set; } = 100;
@@ -96,7 +98,10 @@ namespace SelneTro.Stubs.Engine
             if (command.StartsWith("CM_EXPORT_"))
                 return Export(command, content);
             if (content != null)
+            {
                 Keep(command, content);
+                Edit(command, content);
+            }
             if (command.Contains("Play"))
                 Playing = true;
             else if (command.Contains("Pause"))
@@ -135,9 +140,72 @@ namespace SelneTro.Stubs.Engine
                     Volume = volume;
                 else if ((name == "Position" || name == "Frame") && command.Contains("Seek") && long.TryParse(property.Value.ToString(), out long position))
                     Position = position;
-                else if ((name == "TotalFrame" || name == "Length" || name == "Duration") && long.TryParse(property.Value.ToString(), out long total))
-                    TotalFrame = total;
             }
+        }
+
+        // ---- Timeline. The simple track's main track (CM_CLIP_*) is a playlist of clips laid end to end, each
+        // Out - In + 1 frames long; its text, animation and audio clips (CM_TEXT_*, CM_ANIMATION_*, CM_AUDIO_*) end at
+        // their last frame + 1; a professional track (PT_SetTrack, PT_RemoveTrack) ends with its last clip. ----
+        private static List<KeyValuePair<string, long>> MainTrack = new List<KeyValuePair<string, long>>();
+        private static Dictionary<string, long> Ends = new Dictionary<string, long>();
+
+        private static void Edit(string command, JObject content)
+        {
+            string id = (string)content["ID"];
+            int at = MainTrack.FindIndex(c => c.Key == id);
+            if (at < 0 && command.StartsWith("CM_CLIP_") && command != "CM_CLIP_ADD")
+                return; // a clip the engine does not hold
+            switch (command)
+            {
+                case "CM_CLIP_ADD":
+                    MainTrack.Insert(Math.Min((int)content["Index"], MainTrack.Count), Clip(content));
+                    break;
+                case "CM_CLIP_DELETE":
+                    MainTrack.RemoveAt(at);
+                    break;
+                case "CM_CLIP_MOVE":
+                    KeyValuePair<string, long> moved = MainTrack[at];
+                    MainTrack.RemoveAt(at);
+                    MainTrack.Insert((int)content["To"], moved);
+                    break;
+                case "CM_CLIP_TRIM":
+                case "CM_CLIP_SPEED":
+                case "CM_CLIP_REVERSE":
+                    MainTrack[at] = Clip(content);
+                    break;
+                case "CM_TEXT_ADD":
+                case "CM_TEXT_ALTER":
+                case "CM_ANIMATION_ADD":
+                case "CM_ANIMATION_ALTER":
+                    Ends[id] = (long)content["End"] + 1;
+                    break;
+                case "CM_AUDIO_ADD":
+                case "CM_AUDIO_ALTER":
+                    Ends[(string)content["Clip"]["ID"]] = (long)content["Clip"]["EndTime"] + 1;
+                    break;
+                case "CM_TEXT_DELETE":
+                case "CM_ANIMATION_DELETE":
+                    Ends.Remove(id);
+                    break;
+                case "CM_AUDIO_DELETE":
+                    Ends.Remove((string)content["Clip"]["ID"]);
+                    break;
+                case "PT_SetTrack":
+                    Ends[(string)content["Track"]["ID"]] = content["Track"]["Clips"].Select(c => (long)c["EndTime"] + 1).DefaultIfEmpty(0).Max();
+                    break;
+                case "PT_RemoveTrack":
+                    Ends.Remove((string)content["TrackID"]);
+                    break;
+            }
+        }
+
+        private static KeyValuePair<string, long> Clip(JObject content) =>
+            new KeyValuePair<string, long>((string)content["ID"], (long)content["Out"] - (long)content["In"] + 1);
+
+        private static void ClearTimeline()
+        {
+            MainTrack = new List<KeyValuePair<string, long>>();
+            Ends = new Dictionary<string, long>();
         }
 
         private static void WritePlaceholder(string path)
@@ -171,7 +239,8 @@ namespace SelneTro.Stubs.Engine
                     case "Reset":
                         Playing = false;
                         Position = 0;
-                        TotalFrame = command == "Clear" ? 0 : TotalFrame;
+                        if (command == "Clear")
+                            ClearTimeline();
                         break;
                     case "PrePlay":
                     case "Seek":
@@ -193,17 +262,20 @@ namespace SelneTro.Stubs.Engine
                         Volume = (int)content["Volume"];
                         break;
                     case "Material":
-                        TotalFrame = (long)content["Length"];
+                        ClearTimeline();
+                        MainTrack.Add(new KeyValuePair<string, long>((string)content["Source"], (long)content["Length"]));
                         Position = 0;
                         Playing = false;
                         break;
                     case "Load":
-                        TotalFrame = (long?)JObject.Parse(File.ReadAllText((string)content["ProjectFile"]))["TotalFrame"] ?? 0;
+                        JObject saved = JObject.Parse(File.ReadAllText((string)content["ProjectFile"]));
+                        MainTrack = saved["MainTrack"].ToObject<List<KeyValuePair<string, long>>>();
+                        Ends = saved["Ends"].ToObject<Dictionary<string, long>>();
                         Position = 0;
                         Playing = false;
                         break;
                     case "Save":
-                        File.WriteAllText((string)content["ProjectFile"], new JObject { ["TotalFrame"] = TotalFrame, ["Volume"] = Volume }.ToString());
+                        File.WriteAllText((string)content["ProjectFile"], JObject.FromObject(new { MainTrack, Ends, Volume }).ToString());
                         break;
                     case "Screenshot":
                     case "ViewImage":

@@ -51,7 +51,7 @@ namespace SelneTro.Communication.Impl
             return (basePort > 0 ? basePort : 27200) + (int)Resolve(port);
         }
 
-        private static EPort Resolve(EPort port) => port == EPort.Unknown || port == EPort.MainServerPort ? EPort.CutMain : port;
+        private static EPort Resolve(EPort port) => port == EPort.Unknown || port == EPort.MainServerPort || port == EPort.GetPlayerMainPreview ? EPort.CutMain : port;
 
         private Endpoint Get(EPort port)
         {

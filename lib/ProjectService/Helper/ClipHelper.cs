@@ -50,7 +50,7 @@ namespace SelneTro.ProjectService.Helper
             return model;
         }
 
-        /// <summary>What the engine is told of a clip (no "Duration": the engine reads that name as the timeline length).</summary>
+        /// <summary>What the engine is told of a clip.</summary>
         public static object Describe(AddClipContent c) => new { c.ID, c.TrackID, c.Index, c.BeginTime, c.EndTime, c.In, c.Out, c.Resource, c.MltService, c.PlaceholderMedia };
 
         /// <summary>Volume ("volume": Gain) and fades ("volumefadein"/"volumefadeout": Frames) kept in a clip's filters.</summary>

@@ -454,7 +454,9 @@ namespace SelneTro.Bridge.FlowController.Common
             _playerMainPreviewController?.Seek(new SeekModel
             {
                 SourceId = model.Source,
-                Frame = model.Frame
+                Frame = model.Frame,
+                ForcRefresh = model.ForcRefresh,
+                Complete = model.Complete
             });
             res.Code = 1;
             return res;

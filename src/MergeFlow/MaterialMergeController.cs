@@ -212,6 +212,8 @@ namespace SelneTro.Bridge.MergeFlow
                 // downloads begin.
                 Task.Run(async () =>
                 {
+                    try
+                    {
                     // Categories of the affected types are loaded first, so each controller is
                     // ready before its lost items are downloaded and reloaded.
                     await DoLoadCategory(entity.LostOnlineMaterials);
@@ -228,10 +230,16 @@ namespace SelneTro.Bridge.MergeFlow
                          DownloadLostOnlineResourcesHandle,
                          entity.Token);
                     }
-
-                    // Runs whether or not the download was skipped because of cancellation, so the
+                    }
+                    catch (OperationCanceledException)
+                    {
+                    }
+                    finally
+                    {
+                    // Runs whether or not the download was skipped, cancelled or failed, so the
                     // caller always hears that the queue has ended.
                     entity.DownloadQueueCompletionHandle?.Invoke();
+                    }
                 });
             }
 

@@ -232,9 +232,8 @@ namespace SelneTro.Bridge.MergeFlow
                 return response;
             }
 
-            // The file must already exist, so this call can only overwrite a project, not create a
-            // new file.
-            if (string.IsNullOrEmpty(saveCppProjectEntity.FileName) || !File.Exists(saveCppProjectEntity.FileName))
+            // An empty file name returns Code 0 with no Msg; the file may be new or already exist.
+            if (string.IsNullOrEmpty(saveCppProjectEntity.FileName))
             {
                 return response;
             }

@@ -437,10 +437,11 @@ namespace SelneTro.Bridge.MergeFlow
         private ResponseEntity SwitchMedisReverse(RequestEntity requestEntity)
         {
             var result = new ResponseEntity();
-            // The response stays Fail even after the command is pushed.
+            // The response becomes Success once the command is pushed.
             result.Code = CodeDef.Fail;
             var cmd = Media.MedisOper.SwitchClipReverse(requestEntity.Data as AddClipContent, OnProjectOperChangeEvent);
             _unreControl.Push(cmd);
+            result.Code = CodeDef.Success;
             return result;
         }
         #endregion

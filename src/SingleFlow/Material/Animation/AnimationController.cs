@@ -19,6 +19,7 @@ namespace SelneTro.Bridge.SingleFlow.Material.Animation
         private readonly Action<MaterialEventEntity> _materialEvent;
         private readonly List<MaterialModel> _lstQueryBaseMaterial = new List<MaterialModel>();
         private string _searchContent;
+        private Task _sysLoadTask;
         public AnimationController(Action<MaterialEventEntity> materialEvent)
         {
             _materialEvent = materialEvent;
@@ -28,11 +29,14 @@ namespace SelneTro.Bridge.SingleFlow.Material.Animation
 
         private async Task LoadSysMaterial()
         {
-            // A non-null category list means loading has begun, so later calls return at once; a
-            // call arriving while the first load is still running sees empty lists and notifies
-            // with them.
+            // A non-null category list means loading has begun, so later calls wait for that load
+            // to finish and then return.
             if (LstSysCategory != null)
             {
+                if (_sysLoadTask != null)
+                {
+                    await _sysLoadTask;
+                }
                 return;
             }
             // Assigned before the background load so a failed load leaves empty lists instead of
@@ -40,7 +44,7 @@ namespace SelneTro.Bridge.SingleFlow.Material.Animation
             LstSysCategory = new List<ICategory>();
             LstSysMaterial = new List<MaterialModel>();
             _logger?.Log(LogType.DEBUG, "start execute animation load data.");
-            await Task.Run(
+            _sysLoadTask = Task.Run(
                 () =>
                 {
                     try
@@ -60,6 +64,7 @@ namespace SelneTro.Bridge.SingleFlow.Material.Animation
                         _logger.Log(LogType.DEBUG, $"execute animation load data :{exception.Message}.");
                     }
                 });
+            await _sysLoadTask;
         }
 
         public override async Task LoadCategory()

@@ -21,6 +21,8 @@ namespace SelneTro.Bridge.SingleFlow.Material.Filter
 
         private string _searchContent;
 
+        private Task _loadTask;
+
         public FilterController(Action<MaterialEventEntity> materialEvent)
         {
             _materialEvent = materialEvent;
@@ -30,11 +32,14 @@ namespace SelneTro.Bridge.SingleFlow.Material.Filter
 
         private async Task LoadSysMaterial()
         {
-            // A non-null category list means loading has begun, so later calls return at once; a
-            // call arriving while the first load is still running sees empty lists and notifies
-            // with them.
+            // A non-null category list means loading has begun, so later calls wait for that load
+            // to finish and then return without loading again.
             if (LstSysCategory != null)
             {
+                if (_loadTask != null)
+                {
+                    await _loadTask;
+                }
                 return;
             }
             // Assigned before the background load so a failed load leaves empty lists instead of
@@ -42,7 +47,7 @@ namespace SelneTro.Bridge.SingleFlow.Material.Filter
             LstSysCategory = new List<ICategory>();
             LstSysMaterial = new List<MaterialModel>();
             _logger?.Log(LogType.DEBUG, "start execute filter load data.");
-            await Task.Run(
+            _loadTask = Task.Run(
                 () =>
                 {
                     try
@@ -62,6 +67,7 @@ namespace SelneTro.Bridge.SingleFlow.Material.Filter
                         _logger?.Log(LogType.DEBUG, $"execute filter load data :{exception.Message}.");
                     }
                 });
+            await _loadTask;
         }
 
         public override async Task LoadCategory()

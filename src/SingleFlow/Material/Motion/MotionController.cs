@@ -21,6 +21,7 @@ namespace SelneTro.Bridge.SingleFlow.Material.Motion
     {
         private Action<MaterialEventEntity> _materialEvent;
         private List<MaterialModel> _lstQueryBaseMaterial = new List<MaterialModel>();
+        private Task _loadTask;
 
         /// <summary>
         /// 相应的搜索关键词
@@ -42,19 +43,23 @@ namespace SelneTro.Bridge.SingleFlow.Material.Motion
 
         /// <summary>
         /// Loads only once, because a non-null LstSysCategory counts as "loaded". It is set before
-        /// the background work starts, so a second call returns at once, even while the first load
-        /// is still running. If the load throws, the lists stay empty and it is never retried.
+        /// the background work starts, so a second call waits for the first load to finish instead
+        /// of starting another. If the load throws, the lists stay empty and it is never retried.
         /// </summary>
         private async Task LoadSysMaterial()
         {
             if (LstSysCategory != null)
             {
+                if (_loadTask != null)
+                {
+                    await _loadTask;
+                }
                 return;
             }
             LstSysCategory = new List<ICategory>();
             LstSysMaterial = new List<MaterialModel>();
             _logger?.Log(LogFactory.LogType.Step, "start execute motion load data.");
-            await Task.Run(() =>
+            _loadTask = Task.Run(() =>
             {
                 try
                 {
@@ -71,6 +76,7 @@ namespace SelneTro.Bridge.SingleFlow.Material.Motion
                     _logger?.Log(LogFactory.LogType.Step, $"execute motion load data :{e.Message}.");
                 }
             });
+            await _loadTask;
         }
 
         #endregion

@@ -27,6 +27,11 @@ namespace SelneTro.Bridge.SingleFlow.Material.Text
         /// </summary>
         private string _searchContent;
 
+        /// <summary>
+        /// The background load started by the first call to LoadSysMaterial.
+        /// </summary>
+        private Task _loadSysTask;
+
         public TextController(Action<MaterialEventEntity> materialEvent)
         {
             _materialEvent = materialEvent;
@@ -42,19 +47,23 @@ namespace SelneTro.Bridge.SingleFlow.Material.Text
 
         /// <summary>
         /// Loads only once, because a non-null LstSysCategory counts as "loaded". It is set before
-        /// the background work starts, so a second call returns at once, even while the first load
-        /// is still running. If the load throws, the lists stay empty and it is never retried.
+        /// the background work starts, so a second call waits for that first load instead of
+        /// starting another. If the load throws, the lists stay empty and it is never retried.
         /// </summary>
         private async Task LoadSysMaterial()
         {
             if (LstSysCategory != null)
             {
+                if (_loadSysTask != null)
+                {
+                    await _loadSysTask;
+                }
                 return;
             }
             LstSysCategory = new List<ICategory>();
             LstSysMaterial = new List<MaterialModel>();
             _logger?.Log(LogFactory.LogType.Step, "start execute text load data.");
-            await Task.Run(() =>
+            _loadSysTask = Task.Run(() =>
             {
                 try
                 {
@@ -72,6 +81,7 @@ namespace SelneTro.Bridge.SingleFlow.Material.Text
                     _logger?.Log(LogFactory.LogType.Step, $"execute text load data :{e.Message}.");
                 }
             });
+            await _loadSysTask;
         }
 
         #endregion

@@ -16,6 +16,7 @@ namespace SelneTro.Bridge.SingleFlow.Material.Transition
         private Action<MaterialEventEntity> _materialEvent;
         private List<MaterialModel> _lstQueryBaseMaterial;
         private string _searchContent;
+        private Task _loadTask;
 
         public TransitionController(Action<MaterialEventEntity> materialEvent)
         {
@@ -32,9 +33,13 @@ namespace SelneTro.Bridge.SingleFlow.Material.Transition
         private async Task LoadSysMaterial()
         {
             if (LstSysCategory != null)
+            {
+                if (_loadTask != null)
+                    await _loadTask;
                 return;
+            }
 
-            // The lists are assigned before the await, so any later call returns straight away and
+            // The lists are assigned before the await, so any later call waits for the same load and
             // the load runs only once. If loading throws, the lists stay empty and no retry
             // happens.
             LstSysCategory = new List<ICategory>();
@@ -42,7 +47,7 @@ namespace SelneTro.Bridge.SingleFlow.Material.Transition
 
             _logger?.Log(LogType.INFO, "start execute transition load data.");
             //  异步
-            await Task.Run(() =>
+            _loadTask = Task.Run(() =>
             {
                 try
                 {
@@ -62,6 +67,7 @@ namespace SelneTro.Bridge.SingleFlow.Material.Transition
                     _logger?.Log(LogType.INFO, "execute transition load data :" + ex.Message + ".");
                 }
             });
+            await _loadTask;
         }
 
         /// <summary>

@@ -157,7 +157,7 @@ namespace SelneTro.Bridge.SingleFlow.Project.Audio
             return calculateContent;
         }
         /// <summary>
-        /// Undo restores the placeholder first, then neighbours, then the main clip, then texts and
+        /// Undo restores the placeholder first, then the main clip, then neighbours, then texts and
         /// animations.
         /// </summary>
         public override CommandModel UnExecute()
@@ -171,15 +171,15 @@ namespace SelneTro.Bridge.SingleFlow.Project.Audio
                 calculateContent.Combine(calculateContent2);
             }
 
-            foreach (var cmd in _TrimAndDeleteCommand)
-            {
-                var calculateContent2 = cmd.UnExecute();
-                calculateContent.Combine(calculateContent2);
-            }
-
             if (_trimAudioAndEffectCommand != null)
             {
                 var calculateContent2 = _trimAudioAndEffectCommand.UnExecute();
+                calculateContent.Combine(calculateContent2);
+            }
+
+            foreach (var cmd in _TrimAndDeleteCommand)
+            {
+                var calculateContent2 = cmd.UnExecute();
                 calculateContent.Combine(calculateContent2);
             }
             foreach (var cmd in _TextAnimationCommandList)

@@ -143,9 +143,9 @@ namespace SelneTro.Bridge.SingleFlow.Project.Audio
 
                 // The first clip has gapDur 0, so it lands exactly at startTime.
                 int curEndTime = gapDur + curStartTime;
-                // The next cursor ignores the gap. Example: start 0, a duration of 100 frames
-                // converted by GetOut, and the gap is not added to it.
-                int endTime = curStartTime + TimeConverter.GetOut(duration);
+                // The next cursor includes the gap. Example: start 0, a duration of 100 frames
+                // converted by GetOut, and the gap is added to it.
+                int endTime = curEndTime + TimeConverter.GetOut(duration);
 
                 curEndTime.ToString();
                 int curIn = int.Parse(entity.ClipData.In);
@@ -156,7 +156,7 @@ namespace SelneTro.Bridge.SingleFlow.Project.Audio
 
                 //计算选中的
                 //先调用判断，然后再删除
-                this.InitDelAudioCommands(curStartTime);
+                this.InitDelAudioCommands(curEndTime);
                 //然后再添加
                 var addCommand = CreateAddAudioCommand(t, curEndTime, curIn, curOut);
                 this._commands.Add(addCommand);

@@ -339,9 +339,9 @@ namespace SelneTro.Bridge.SingleFlow.Project.Media
                     this._index = logicMedia.ValidMediaIndex(this._indexTitleCerdits);
                 }
 
-                // Whatever _index held, it ends up as the raw credits index, so the later
+                // Whatever _index held, it ends up as the validated credits index, so the later
                 // transition lookup and begin time use this index when credits exist.
-                this._index = this._indexTitleCerdits;
+                this._indexTitleCerdits = this._index;
                 indexTitleCerdits = this._index;
                 _titleCerditsAddCommand = new TitleCerditsAddCommand(material, indexTitleCerdits, _afterExecCmd);
 

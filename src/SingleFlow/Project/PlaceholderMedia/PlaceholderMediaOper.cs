@@ -19,7 +19,7 @@ namespace SelneTro.Bridge.SingleFlow.Project.PlaceholderMedia
             // 计算占位素材时间
             int duration = 0;
             // Mirrors UpdatePlaceholderMedia's decision and reports true when that method would
-            // return a command, except for the length comparison.
+            // return a command.
             SelneTro.Models.JsonModels.AddClipContent placeholder = null;
             using (MediaLogic mediaLogic = new MediaLogic())
             {
@@ -45,9 +45,9 @@ namespace SelneTro.Bridge.SingleFlow.Project.PlaceholderMedia
                 }
                 else
                 {
-                    // A placeholder counts as in step only when it is one unit longer than the
-                    // computed duration, e.g. 5000 computed matches a stored 5001.
-                    if (placeholder.Duration != (duration + 1))
+                    // A placeholder counts as in step only when its length equals the
+                    // computed duration, e.g. 5000 computed matches a stored 5000.
+                    if (placeholder.Duration != duration)
                     {
                         return true;
                     }

@@ -381,9 +381,12 @@ namespace SelneTro.Bridge.SingleFlow.Project
                 if (!curVideos.ContainsKey(key))
                 {
                     curVideos[key] = key;
-                    // Find returns null when no saved video has ID equal to ClipAID, and reading
-                    // Index then throws; the transition is placed by the index of its first clip.
-                    var firstVideoIndex = ((List<AddClipContent>)in_stProjectFile._videos).Find(t => t.ID == item.ClipAID).Index;
+                    // Find returns null when no saved video has ID equal to ClipAID, and that
+                    // transition is skipped; the transition is placed by the index of its first clip.
+                    var firstVideo = ((List<AddClipContent>)in_stProjectFile._videos).Find(t => t.ID == item.ClipAID);
+                    if (firstVideo == null)
+                        continue;
+                    var firstVideoIndex = firstVideo.Index;
                     var transitionCmd = new AddTransitionCommand(item.RawModel, item.TransitionType, item.Duration, firstVideoIndex, _afterExecCmd, true, true);
                     transitionCmd.IsBatchUpdate = true;
                     ret.Add(transitionCmd);

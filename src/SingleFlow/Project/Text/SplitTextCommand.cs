@@ -37,27 +37,29 @@ namespace SelneTro.Bridge.SingleFlow.Project.Text
             // execute, add then trim on undo.
             if (_executeType == "Execute")
             {
-                _trimTextCommand.AfterExecuteCmd();
-                _addTextCommand.AfterExecuteCmd();
+                _trimTextCommand?.AfterExecuteCmd();
+                _addTextCommand?.AfterExecuteCmd();
             }
             else
             {
-                _addTextCommand.AfterExecuteCmd();
-                _trimTextCommand.AfterExecuteCmd();
+                _addTextCommand?.AfterExecuteCmd();
+                _trimTextCommand?.AfterExecuteCmd();
             }
             this._afterExecCmd?.Invoke(new ProjectOperEntity { Status = ProjectOperStatus.SplitTextAnimation, SeekTime = _splitTime });
         }
 
         public override void AfterCPPCmd(string msg)
         {
-            _trimTextCommand.AfterCPPCmd(msg);
-            _addTextCommand.AfterCPPCmd(msg);
+            _trimTextCommand?.AfterCPPCmd(msg);
+            _addTextCommand?.AfterCPPCmd(msg);
         }
 
         public override CommandModel Execute()
         {
             _executeType = "Execute";
             CommandModel stCmd = new CommandModel();
+            if (_trimTextCommand == null || _addTextCommand == null)
+                return stCmd;
 
             CommandModel trimModel = _trimTextCommand.Execute();
             stCmd.Combine(trimModel);
@@ -72,6 +74,8 @@ namespace SelneTro.Bridge.SingleFlow.Project.Text
         {
             _executeType = "UnExecute";
             CommandModel stCmd = new CommandModel();
+            if (_trimTextCommand == null || _addTextCommand == null)
+                return stCmd;
 
             // Undo runs in reverse: the added right part is removed before the trim is reverted.
             CommandModel addModel = _addTextCommand.UnExecute();
@@ -96,7 +100,7 @@ namespace SelneTro.Bridge.SingleFlow.Project.Text
             // right part of 150 frames.
             int rightTrim = out1 - newTrimOutFrame;
             // Either part shorter than the minimum frame count leaves both sub-commands null, and
-            // then Execute, UnExecute and the follow-ups throw.
+            // then Execute, UnExecute and the follow-ups do nothing.
             if (newTrimOutFrame < TimeConverter.GetMinFPS() || rightTrim < TimeConverter.GetMinFPS())
             {
                 return;

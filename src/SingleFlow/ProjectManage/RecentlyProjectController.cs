@@ -39,7 +39,7 @@ namespace SelneTro.Bridge.SingleFlow.ProjectManage
                 // A missing preview image falls back to the bundled default picture. When the
                 // stored path is absolute, Path.Combine returns it unchanged rather than placing
                 // it under the cache folder.
-                displayImgPath = File.Exists(displayImgPath) ? Path.Combine(PathUtils.CachePath, displayImgPath) : defultImagePath;
+                displayImgPath = !string.IsNullOrEmpty(displayImgPath) && File.Exists(Path.Combine(PathUtils.CachePath, displayImgPath)) ? Path.Combine(PathUtils.CachePath, displayImgPath) : defultImagePath;
                 item.DisplayImg = displayImgPath;
             }
             return topRecent;

@@ -231,9 +231,8 @@ namespace SelneTro.Bridge.FlowController.Common
                 res.Msg = $"PlayerId:{playId} Error.";
                 return res;
             }
-            // The file must already exist before saving, so this route cannot create a new project
-            // file. A missing path returns Code 0 with no Msg.
-            if (string.IsNullOrEmpty(model.FileName) || !File.Exists(model.FileName))
+            // An empty file name returns Code 0 with no Msg; the file may be new or already exist.
+            if (string.IsNullOrEmpty(model.FileName))
                 return res;
             var r = playerPreview.SaveProject(model.FileName);
             res.Data = r;

@@ -297,12 +297,13 @@ namespace SelneTro.Bridge.FlowController.SimpleTrack
         [Route(Name = "SwitchMedisReverse")]
         ResponseEntity SwitchMedisReverse(RequestEntity requestEntity)
         {
-            // Code stays 0 even after a successful push; the front end gets no success flag from
-            // this route.
+            // Code becomes 1 once a command is pushed; a clip that is gone gives none and Code 0.
             var response = new ResponseEntity() { Code = 0 };
 
             var express = MedisOper.SwitchClipReverse(requestEntity.Data as AddClipContent, OnProjectOperChangeEvent);
             _unreControl.Push(express);
+            if (express != null)
+                response.Code = 1;
             return response;
         }
 

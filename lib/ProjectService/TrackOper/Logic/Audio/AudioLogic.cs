@@ -11,14 +11,15 @@ using SelneTro.ProjectService.TrackOper.Logic.Track;
 
 namespace SelneTro.ProjectService.TrackOper.Logic.Audio
 {
-    /// <summary>What a change to one audio clip does to another one it overlaps.</summary>
+    /// <summary>What a change to one audio clip does to another one it overlaps: In and Out are the commands'
+    /// other names for the start (TrimLeft) and end (TrimRight) cut.</summary>
     public enum AudioOperAction
     {
         Delete,
         TrimLeft,
         TrimRight,
-        In,
-        Out
+        In = TrimLeft,
+        Out = TrimRight
     }
 
     public class AudioOperEntity

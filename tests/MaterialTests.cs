@@ -89,14 +89,15 @@ namespace SelneTro.Tests
             var events = new BlockingCollection<MaterialEventEntity>();
             var panel = Panel<AnimationController>(ResourceTypes.Animation, MaterialCategoryType.Animation, events.Add);
 
-            await panel.LoadCategory();
-            var categories = Next(events);
-            Assert.Equal(MaterialEventType.RefreshCategory, categories.Status);
+            Task loading = panel.LoadCategory();
+            panel.LoadCategoryItems("Fun"); // picked while the catalogue still loads
+            await loading;
+            var first = new[] { Next(events), Next(events) };
+            var categories = first.Single(e => e.Status == MaterialEventType.RefreshCategory);
             Assert.Equal(new[] { "All", "Basic", "Fun" }, categories.Categories.Select(c => c.CategoryName));
             Assert.True(categories.Categories[0].Default);
 
-            panel.LoadCategoryItems("Fun");
-            var items = Next(events);
+            var items = first.Single(e => e.Status == MaterialEventType.RefreshCategoryItems);
             Assert.Equal(new[] { "Bounce", "Spin" }, Names(items));
             Assert.All(items.Materials, m => Assert.Equal(MaterialType.Animation, m._Type));
             panel.LoadCategoryItems("All");

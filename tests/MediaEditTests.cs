@@ -9,6 +9,7 @@ using SelneTro.Bll.UndoRedo;
 using SelneTro.Bridge.SingleFlow.Project;
 using SelneTro.Bridge.SingleFlow.Project.Media;
 using SelneTro.Bridge.SingleFlow.Project.Media.Filters;
+using SelneTro.Bridge.SingleFlow.Project.Text;
 using SelneTro.Communication;
 using SelneTro.Communication.Impl;
 using SelneTro.LogFactory.Impl.Log4Net;
@@ -233,6 +234,14 @@ namespace SelneTro.Tests
 
             Assert.Null(MedisOper.SplitMedia(clip, clip.BeginTime, null));
             Assert.Null(MedisOper.SplitMedia(clip, clip.EndTime + 1, null));
+
+            // A caption split at its start (BatchSplitCommand's SplitTextCommand) is left whole, and undo does nothing.
+            var caption = (SplitTextCommand)FormatterServices.GetUninitializedObject(typeof(SplitTextCommand));
+            foreach (var (name, value) in new (string, object)[] { ("_stClipContent", new AddClipContent { BlankLength = "100", Out = "199" }), ("_splitTime", 100) })
+                typeof(SplitTextCommand).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(caption, value);
+            typeof(SplitTextCommand).GetMethod("InitCommand", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(caption, null);
+            Assert.Empty(caption.Execute().Commands);
+            Assert.Empty(caption.UnExecute().Commands);
         }
 
         [Fact]

@@ -10,6 +10,7 @@ using Newtonsoft.Json.Linq;
 using SelneTro.Bridge;
 using SelneTro.Bridge.FlowController.Common;
 using SelneTro.Bridge.Models;
+using SelneTro.Bridge.Preview;
 using SelneTro.Communication;
 using SelneTro.Communication.Impl;
 using SelneTro.Communication.ITF;
@@ -236,6 +237,29 @@ namespace SelneTro.Tests
                 Assert.Equal(0, res.Code);
                 Assert.Equal("PlayerId:Nope Error.", res.Msg);
             }
+        }
+
+        [Fact]
+        public void The_main_player_routes_call_back_after_a_seek_and_save_a_project_to_a_new_file()
+        {
+            var routes = new PreviewMergeController();
+            var main = ProjectTests.Made<PreviewController>(("_previewManager", _player));
+            typeof(PreviewMergeController).GetField("_playerMainPreviewController", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(routes, main);
+            ((Dictionary<string, PreviewController>)typeof(PreviewMergeController).GetField("_dicPreviewController", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(routes))["main"] = main;
+            Clip(75);
+            _player.UpdateTotalFrame(-1);
+            bool seeked = false;
+            string file = Path.Combine(_folder, "new.cpp");
+            var results = new List<ResponseEntity>();
+            foreach (var call in new (string, object)[] { ("SeekMainPreview", new PreviewSeekRequestEntity { Frame = 30, Complete = () => seeked = true }), ("SaveProject", new SaveCppProjectEntity { PlayerId = "main", FileName = file }) })
+            {
+                var method = typeof(PreviewMergeController).GetMethod(call.Item1, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(RequestEntity) }, null);
+                results.Add((ResponseEntity)method.Invoke(routes, new object[] { new RequestEntity { Data = call.Item2 } }));
+            }
+            Assert.All(results, r => Assert.Equal(1, r.Code));
+            Assert.True(seeked);
+            Assert.Equal(30, _player.GetCurrentFrame());
+            Assert.True(new PreviewManager(EPort.Preview, false).LoadProject(file));
         }
     }
 }

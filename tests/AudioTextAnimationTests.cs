@@ -19,7 +19,7 @@ using Xunit;
 
 namespace SelneTro.Tests
 {
-    /// <summary>Audio, text and animation clips of the simple track (issue 4), through the logic calls their commands make.</summary>
+    /// <summary>Audio, text and animation clips of the simple track, through the logic calls their commands make.</summary>
     [Collection("Host")]
     public class AudioTextAnimationTests
     {

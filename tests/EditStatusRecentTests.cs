@@ -34,7 +34,7 @@ using Xunit;
 namespace SelneTro.Tests
 {
     /// <summary>
-    /// Issue 5 beneath Application: the edit view's data and background (EditController, ImageFilter), the frame asked of
+    /// Beneath Application: the edit view's data and background (EditController, ImageFilter), the frame asked of
     /// the engine (ThumbImageController), the module status events, the template check and the recent projects.
     /// Controllers whose constructor fetches services from Application are made without it and given the services.
     /// </summary>

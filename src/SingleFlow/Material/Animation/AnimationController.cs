@@ -19,7 +19,7 @@ namespace SelneTro.Bridge.SingleFlow.Material.Animation
         private readonly Action<MaterialEventEntity> _materialEvent;
         private readonly List<MaterialModel> _lstQueryBaseMaterial = new List<MaterialModel>();
         private string _searchContent;
-        private Task _sysLoadTask;
+        private Task _loadTask;
         public AnimationController(Action<MaterialEventEntity> materialEvent)
         {
             _materialEvent = materialEvent;
@@ -33,9 +33,9 @@ namespace SelneTro.Bridge.SingleFlow.Material.Animation
             // to finish and then return.
             if (LstSysCategory != null)
             {
-                if (_sysLoadTask != null)
+                if (_loadTask != null)
                 {
-                    await _sysLoadTask;
+                    await _loadTask;
                 }
                 return;
             }
@@ -44,7 +44,7 @@ namespace SelneTro.Bridge.SingleFlow.Material.Animation
             LstSysCategory = new List<ICategory>();
             LstSysMaterial = new List<MaterialModel>();
             _logger?.Log(LogType.DEBUG, "start execute animation load data.");
-            _sysLoadTask = Task.Run(
+            _loadTask = Task.Run(
                 () =>
                 {
                     try
@@ -64,7 +64,7 @@ namespace SelneTro.Bridge.SingleFlow.Material.Animation
                         _logger.Log(LogType.DEBUG, $"execute animation load data :{exception.Message}.");
                     }
                 });
-            await _sysLoadTask;
+            await _loadTask;
         }
 
         public override async Task LoadCategory()

@@ -30,7 +30,7 @@ namespace SelneTro.Bridge.SingleFlow.Material.Text
         /// <summary>
         /// The background load started by the first call to LoadSysMaterial.
         /// </summary>
-        private Task _loadSysTask;
+        private Task _loadTask;
 
         public TextController(Action<MaterialEventEntity> materialEvent)
         {
@@ -54,16 +54,16 @@ namespace SelneTro.Bridge.SingleFlow.Material.Text
         {
             if (LstSysCategory != null)
             {
-                if (_loadSysTask != null)
+                if (_loadTask != null)
                 {
-                    await _loadSysTask;
+                    await _loadTask;
                 }
                 return;
             }
             LstSysCategory = new List<ICategory>();
             LstSysMaterial = new List<MaterialModel>();
             _logger?.Log(LogFactory.LogType.Step, "start execute text load data.");
-            _loadSysTask = Task.Run(() =>
+            _loadTask = Task.Run(() =>
             {
                 try
                 {
@@ -81,7 +81,7 @@ namespace SelneTro.Bridge.SingleFlow.Material.Text
                     _logger?.Log(LogFactory.LogType.Step, $"execute text load data :{e.Message}.");
                 }
             });
-            await _loadSysTask;
+            await _loadTask;
         }
 
         #endregion

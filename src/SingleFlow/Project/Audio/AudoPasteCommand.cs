@@ -142,12 +142,11 @@ namespace SelneTro.Bridge.SingleFlow.Project.Audio
                 }
 
                 // The first clip has gapDur 0, so it lands exactly at startTime.
-                int curEndTime = gapDur + curStartTime;
+                int clipStartTime = gapDur + curStartTime;
                 // The next cursor includes the gap. Example: start 0, a duration of 100 frames
                 // converted by GetOut, and the gap is added to it.
-                int endTime = curEndTime + TimeConverter.GetOut(duration);
+                int endTime = clipStartTime + TimeConverter.GetOut(duration);
 
-                curEndTime.ToString();
                 int curIn = int.Parse(entity.ClipData.In);
                 int curOut = int.Parse(entity.ClipData.Out);
                 // Out is recomputed as inclusive, so In 10 with duration 5 gives Out 14.
@@ -156,9 +155,9 @@ namespace SelneTro.Bridge.SingleFlow.Project.Audio
 
                 //计算选中的
                 //先调用判断，然后再删除
-                this.InitDelAudioCommands(curEndTime);
+                this.InitDelAudioCommands(clipStartTime);
                 //然后再添加
-                var addCommand = CreateAddAudioCommand(t, curEndTime, curIn, curOut);
+                var addCommand = CreateAddAudioCommand(t, clipStartTime, curIn, curOut);
                 this._commands.Add(addCommand);
 
 
@@ -169,7 +168,7 @@ namespace SelneTro.Bridge.SingleFlow.Project.Audio
                 _selectClipContent = entity;
 
                 ///结束时间与音频素材的播放时间的头值要保持一致
-                _seekFrame = curEndTime;
+                _seekFrame = clipStartTime;
 
                 last++;
             }

@@ -149,15 +149,7 @@ namespace SelneTro.AdvertService
             return editable ? track.Clips.Find(c => c.ID == clipId) : null;
         }
 
-        private static void SetRange(AddClipContent clip, int inFrame)
-        {
-            int length = ClipLogic.Length(clip);
-            double speed = clip.Resource.GetSpeed();
-            clip.In = inFrame.ToString();
-            clip.Out = (inFrame + length - 1).ToString();
-            clip.SourceStart = (int)Math.Round(inFrame * speed);
-            clip.SourceDuration = (int)Math.Round(length * speed);
-        }
+        private static void SetRange(AddClipContent clip, int inFrame) => ClipLogic.SetRange(clip, inFrame, inFrame + ClipLogic.Length(clip) - 1);
     }
 
     public class UserConfig : IUserConfig

@@ -248,13 +248,11 @@ namespace SelneTro.ProjectService.ProfessionalTrack.Logic.Clip
             }
         }
 
-        private static void SetRange(AddClipContent clip, int inFrame, int outFrame)
+        internal static void SetRange(AddClipContent clip, int inFrame, int outFrame)
         {
-            double speed = clip.Resource.GetSpeed();
             clip.In = inFrame.ToString();
             clip.Out = outFrame.ToString();
-            clip.SourceStart = (int)Math.Round(inFrame * speed);
-            clip.SourceDuration = (int)Math.Round((outFrame - inFrame + 1) * speed);
+            MediaLogic.SetSource(clip, clip.Resource.GetSpeed());
         }
 
         private static AddClipContent Clone(AddClipContent clip) => JsonConvert.DeserializeObject<AddClipContent>(JsonConvert.SerializeObject(clip));

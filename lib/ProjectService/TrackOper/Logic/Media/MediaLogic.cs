@@ -357,7 +357,8 @@ namespace SelneTro.ProjectService.TrackOper.Logic.Media
             }
         }
 
-        private static void SetSource(AddClipContent clip, double speed)
+        /// <summary>The stretch of the source that In..Out plays at the speed.</summary>
+        internal static void SetSource(AddClipContent clip, double speed)
         {
             clip.SourceStart = (int)Math.Round(int.Parse(clip.In) * speed);
             clip.SourceDuration = (int)Math.Round((int.Parse(clip.Out) - int.Parse(clip.In) + 1) * speed);

@@ -49,6 +49,9 @@ namespace SelneTro.ProjectService.ProfessionalTrack.Logic
             return Json(copy) != now;
         }
 
+        /// <summary>This step when its change alters the timeline, otherwise null (nothing to do or undo).</summary>
+        public TimelineEdit OrNull() => Changes() ? this : null;
+
         public virtual CommandModel Execute()
         {
             if (_after == null)

@@ -32,9 +32,6 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project
             _seekFrame = seekFrame;
         }
 
-        /// <summary>This command when its change alters the timeline, otherwise null (nothing to do or undo).</summary>
-        public TimelineCommand OrNull() => Changes() ? this : null;
-
         public override void AfterExecuteCmd()
         {
             base.AfterExecuteCmd();

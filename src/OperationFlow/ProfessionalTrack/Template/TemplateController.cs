@@ -129,8 +129,6 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Template
 
             private bool IsOpen => _owner._template == _template;
 
-            public TemplateCommand OrNull() => Changes() ? this : null;
-
             public override CommandModel Execute() => IsOpen ? base.Execute() : new CommandModel();
 
             public override CommandModel UnExecute() => IsOpen ? base.UnExecute() : new CommandModel();

@@ -2,7 +2,7 @@ using SelneTro.DependencyInjection;
 using System.Collections.Generic;
 using System.Linq;
 using ProClipLogic = SelneTro.ProjectService.ProfessionalTrack.Logic.Clip.ClipLogic;
-using ProCommand = SelneTro.OperationFlow.ProfessionalTrack.Project.TimelineCommand;
+using ProEdit = SelneTro.OperationFlow.ProfessionalTrack.Project.MainTrack.MainTrackOper;
 using ProNotify = System.Func<SelneTro.Bridge.Models.ProfessionalEntity.Track.ProfessionalTrackEventEntity, System.Threading.Tasks.Task>;
 
 namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Project
@@ -26,7 +26,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Project
             {
                 return null;
             }
-            return new ProCommand(t => new ProClipLogic(t).Add(materialsAddEntity.Materials, materialsAddEntity.TrackId, materialsAddEntity.Time), notifyTrackEvent).OrNull();
+            return ProEdit.Edit(l => l.Add(materialsAddEntity.Materials, materialsAddEntity.TrackId, materialsAddEntity.Time), notifyTrackEvent);
         }
 
         /// <summary>
@@ -38,7 +38,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Project
             {
                 return null;
             }
-            return new ProCommand(t => new ProClipLogic(t).Split(batchSplitEntity.Ids, batchSplitEntity.Time), notifyTrackEvent, batchSplitEntity.Time).OrNull();
+            return ProEdit.Edit(l => l.Split(batchSplitEntity.Ids, batchSplitEntity.Time), notifyTrackEvent, batchSplitEntity.Time);
         }
 
         public static bool CanShowSplit(int trackId)
@@ -55,7 +55,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Project
             {
                 return null;
             }
-            return new ProCommand(t => new ProClipLogic(t).Delete(deleteClips.Select(c => c.ID)), notifyTrackEvent, currentFrameIndex).OrNull();
+            return ProEdit.Edit(l => l.Delete(deleteClips.Select(c => c.ID)), notifyTrackEvent, currentFrameIndex);
         }
 
         public static bool CanSpeed(string id, string trackId, double speed)

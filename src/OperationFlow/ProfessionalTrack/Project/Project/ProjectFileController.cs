@@ -2,11 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
-using System.Windows;
 using SelneTro.Bridge.Models.ProfessionalEntity.Track;
 using SelneTro.Common.Utls;
-using SelneTro.DependencyInjection;
-using SelneTro.Infrastructure.Interfaces;
 using SelneTro.Models.JsonModels;
 using SelneTro.ProjectService.ProfessionalTrack.Logic.Track;
 
@@ -39,7 +36,7 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.Project.Project
         /// </summary>
         public object GetProjectInfo()
         {
-            return Application.Current.GetService<IProjectManager>().CurrentProject;
+            return _projectManager.CurrentProject;
         }
 
         /// <summary>

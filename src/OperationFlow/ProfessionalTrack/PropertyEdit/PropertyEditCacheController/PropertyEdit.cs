@@ -73,13 +73,13 @@ namespace SelneTro.OperationFlow.ProfessionalTrack.PropertyEdit.PropertyEditCach
         {
             if (notifyTrackEvent == null)
                 return;
-            await notifyTrackEvent(new ProfessionalTrackEventEntity { EventType = ProfessionalTrackEventType.UpdateSeekFrameEvent, EventData = new PreviewSeekEntity { SeekTime = currentFrameIndex, ForcRefresh = true } });
+            await notifyTrackEvent.Notify(ProfessionalTrackEventType.UpdateSeekFrameEvent, new PreviewSeekEntity { SeekTime = currentFrameIndex, ForcRefresh = true });
             var edit = new PreviewEditEntity
             {
                 CurrentFrameIndex = currentFrameIndex, Clip = singleSelectedId == null ? null : new TrackLogic().FindClip(singleSelectedId),
                 Screenshot = screenshot, SwitchView = update, ShowEditView = showEditView
             };
-            await notifyTrackEvent(new ProfessionalTrackEventEntity { EventType = ProfessionalTrackEventType.UpdatePreviewEdit, EventData = edit });
+            await notifyTrackEvent.Notify(ProfessionalTrackEventType.UpdatePreviewEdit, edit);
         }
     }
 }

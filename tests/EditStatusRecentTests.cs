@@ -51,7 +51,7 @@ namespace SelneTro.Tests
 
         public void Dispose() => Host.Current.GetService<IPCContainer>().StopAll();
 
-        private static T Without<T>(params (string, object)[] fields)
+        internal static T Without<T>(params (string, object)[] fields)
         {
             var controller = (T)FormatterServices.GetUninitializedObject(typeof(T));
             foreach (var field in fields)
@@ -59,7 +59,7 @@ namespace SelneTro.Tests
             return controller;
         }
 
-        private static ResponseEntity Route(object controller, string name, object data) =>
+        internal static ResponseEntity Route(object controller, string name, object data) =>
             (ResponseEntity)controller.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(RequestEntity) }, null)
                 .Invoke(controller, new object[] { new RequestEntity { Data = data } });
 

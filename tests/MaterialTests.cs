@@ -175,22 +175,16 @@ namespace SelneTro.Tests
             var panel = Panel<AnimationController>(ResourceTypes.Animation, MaterialCategoryType.Animation, events.Add);
             panel.SetDownLoadProgressUpdate(progress.Add);
             // MaterialMergeController as InitMaterialControllers fills it (the panels' constructors read Application.Current).
-            var merge = (MaterialMergeController)FormatterServices.GetUninitializedObject(typeof(MaterialMergeController));
-            typeof(MaterialMergeController).GetField("materialControllers", BindingFlags.Instance | BindingFlags.NonPublic)
-                .SetValue(merge, new Dictionary<ResourceTypes, MaterialController> { [ResourceTypes.Animation] = panel });
-            typeof(MaterialMergeController).GetField("_lostOnlineMaterialController", BindingFlags.Instance | BindingFlags.NonPublic)
-                .SetValue(merge, Panel<LostOnlineMaterialController>(ResourceTypes.None, MaterialCategoryType.None));
+            var merge = EditStatusRecentTests.Without<MaterialMergeController>(("materialControllers", new Dictionary<ResourceTypes, MaterialController> { [ResourceTypes.Animation] = panel }),
+                ("_lostOnlineMaterialController", Panel<LostOnlineMaterialController>(ResourceTypes.None, MaterialCategoryType.None)));
             using (var store = Store("Animation/Fun/" + name, new byte[] { 4, 5 }))
             {
                 panel.LoadCategoryItems("Fun");
                 var listed = Next(events).Materials.Single(m => m.ID == "Animation/" + name);
                 var lost = new MaterialModel { ID = listed.ID, FileName = name, _Type = listed._Type };
                 var done = new BlockingCollection<bool>();
-                typeof(MaterialMergeController).GetMethod("DownloadLostOnlineResources", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(merge, new object[]
-                {
-                    new RequestEntity { Data = new LostOnlineMaterialDownloadEntity { LostOnlineMaterials = new List<MaterialModel> { lost },
-                        DownloadEventHandle = (id, ok, total, percent) => { }, ConfigDownloadCompletionHandle = () => { }, DownloadQueueCompletionHandle = () => done.Add(true) } }
-                });
+                EditStatusRecentTests.Route(merge, "DownloadLostOnlineResources", new LostOnlineMaterialDownloadEntity { LostOnlineMaterials = new List<MaterialModel> { lost },
+                    DownloadEventHandle = (id, ok, total, percent) => { }, ConfigDownloadCompletionHandle = () => { }, DownloadQueueCompletionHandle = () => done.Add(true) });
                 Assert.True(done.TryTake(out _, 60000));
                 Assert.Contains(progress, p => p.MaterialModel == lost && p.MaterialModel.IsDownload);
                 Assert.True(listed.IsDownload);

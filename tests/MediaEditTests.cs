@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.Serialization;
 using SelneTro.Bll.Services;
 using SelneTro.Bll.UndoRedo;
 using SelneTro.Bridge.SingleFlow.Project;
@@ -236,9 +235,7 @@ namespace SelneTro.Tests
             Assert.Null(MedisOper.SplitMedia(clip, clip.EndTime + 1, null));
 
             // A caption split at its start (BatchSplitCommand's SplitTextCommand) is left whole, and undo does nothing.
-            var caption = (SplitTextCommand)FormatterServices.GetUninitializedObject(typeof(SplitTextCommand));
-            foreach (var (name, value) in new (string, object)[] { ("_stClipContent", new AddClipContent { BlankLength = "100", Out = "199" }), ("_splitTime", 100) })
-                typeof(SplitTextCommand).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(caption, value);
+            var caption = EditStatusRecentTests.Without<SplitTextCommand>(("_stClipContent", new AddClipContent { BlankLength = "100", Out = "199" }), ("_splitTime", 100));
             typeof(SplitTextCommand).GetMethod("InitCommand", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(caption, null);
             Assert.Empty(caption.Execute().Commands);
             Assert.Empty(caption.UnExecute().Commands);
@@ -298,11 +295,9 @@ namespace SelneTro.Tests
         /// the kind its field initializer names, and the constructor's own lookup of what the clip holds.</summary>
         private static T Command<T>(AddClipContent clip, MaterialType kind, MaterialModel material = null)
         {
-            object command = FormatterServices.GetUninitializedObject(typeof(T));
-            foreach (var (name, value) in new (string, object)[] { ("_stClipContent", clip), ("_stMaterial", material), ("_materialType", kind) })
-                typeof(T).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(command, value);
+            T command = EditStatusRecentTests.Without<T>(("_stClipContent", clip), ("_stMaterial", material), ("_materialType", kind));
             typeof(T).GetMethod("FindEffecMaterial", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(command, null);
-            return (T)command;
+            return command;
         }
 
         [Fact]

@@ -232,8 +232,7 @@ namespace SelneTro.Tests
             var routes = new PreviewMergeController();
             foreach (var call in new (string, object)[] { ("OpenMovie", new PreviewOpenMovieRequestEntity { PlayerId = "Nope" }), ("Seek", new PreviewSeekRequestEntity { PlayerId = "Nope", Frame = 3 }) })
             {
-                var method = typeof(PreviewMergeController).GetMethod(call.Item1, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(RequestEntity) }, null);
-                var res = (ResponseEntity)method.Invoke(routes, new object[] { new RequestEntity { Data = call.Item2 } });
+                var res = EditStatusRecentTests.Route(routes, call.Item1, call.Item2);
                 Assert.Equal(0, res.Code);
                 Assert.Equal("PlayerId:Nope Error.", res.Msg);
             }
@@ -250,13 +249,8 @@ namespace SelneTro.Tests
             _player.UpdateTotalFrame(-1);
             bool seeked = false;
             string file = Path.Combine(_folder, "new.cpp");
-            var results = new List<ResponseEntity>();
-            foreach (var call in new (string, object)[] { ("SeekMainPreview", new PreviewSeekRequestEntity { Frame = 30, Complete = () => seeked = true }), ("SaveProject", new SaveCppProjectEntity { PlayerId = "main", FileName = file }) })
-            {
-                var method = typeof(PreviewMergeController).GetMethod(call.Item1, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(RequestEntity) }, null);
-                results.Add((ResponseEntity)method.Invoke(routes, new object[] { new RequestEntity { Data = call.Item2 } }));
-            }
-            Assert.All(results, r => Assert.Equal(1, r.Code));
+            Assert.Equal(1, EditStatusRecentTests.Route(routes, "SeekMainPreview", new PreviewSeekRequestEntity { Frame = 30, Complete = () => seeked = true }).Code);
+            Assert.Equal(1, EditStatusRecentTests.Route(routes, "SaveProject", new SaveCppProjectEntity { PlayerId = "main", FileName = file }).Code);
             Assert.True(seeked);
             Assert.Equal(30, _player.GetCurrentFrame());
             Assert.True(new PreviewManager(EPort.Preview, false).LoadProject(file));

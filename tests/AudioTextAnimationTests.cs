@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using SelneTro.Bridge.Models;
 using SelneTro.Bridge.SingleFlow.Project;
 using SelneTro.Communication;
 using SelneTro.Communication.Impl;
@@ -139,6 +140,8 @@ namespace SelneTro.Tests
             Assert.Equal((TextAnimationAction.Trim, t3, 0, 39), (cut.Action, cut.ClipContent, cut.BeginTime, cut.EndTime));
             TextAnimationEntity covered = Assert.Single(TextAnimationLogic.FindTrimAndDeleteByMove(animation, 100, "Track2"));
             Assert.Equal((TextAnimationAction.Delete, small), (covered.Action, covered.ClipContent));
+            // The commands that delete them tell texts as Text_Attachment or VideoTitle, animations as subtitle.
+            Assert.Equal((MaterialType.Text_Attachment, MaterialType.VideoTitle, MaterialType.subtitle), (small.RawModel._Type, t3.RawModel._Type, animation.RawModel._Type));
 
             _text.MoveClip(t1, 40, "Track2");
             Assert.Equal(("Track2", 40, 89), (t1.TrackID, t1.BeginTime, t1.EndTime));
@@ -150,6 +153,22 @@ namespace SelneTro.Tests
             _text.AlterClip(t1, "Track1"); // as MoveTextCommand's undo puts it back
             Assert.Contains(t1, TrackUtil.Timeline.Tracks[0].Segments);
             Assert.DoesNotContain(t1, TrackUtil.Timeline.Tracks[1].Segments);
+        }
+
+        [Fact]
+        public void DeleteEmptyTrack_moves_a_caption_down_and_its_undo_reports_the_track_it_is_back_on()
+        {
+            AddClipContent caption = Clip(_text, MaterialType.Text, 2, 0, 49);
+            var tracks = new List<object>();
+            // AlterTextAnimationTrackCommand with the fields its constructor sets (its base takes its services from WPF).
+            var command = EditStatusRecentTests.Without<AlterTextAnimationTrackCommand>(("_clipContent", caption), ("_trackLevel", 1), ("_srcTrackLevel", caption.GetTrackLevel()),
+                ("_srcTrackID", caption.TrackID), ("_afterExecCmd", (Action<ProjectOperEntity>)(e => tracks.Add(e.Tag))));
+            command.Execute();
+            command.AfterExecuteCmd();
+            command.UnExecute();
+            command.AfterExecuteCmd();
+            Assert.Equal(new object[] { "Track1", "Track2" }, tracks);
+            Assert.Contains(caption, TrackUtil.Timeline.Tracks[1].Segments);
         }
 
         [Fact]

@@ -5,12 +5,14 @@ using System.Linq;
 using System.Reflection;
 using SelneTro.Bll.Services;
 using SelneTro.Bll.UndoRedo;
+using SelneTro.Bridge.Models;
 using SelneTro.Bridge.SingleFlow.Project;
 using SelneTro.Bridge.SingleFlow.Project.Media;
 using SelneTro.Bridge.SingleFlow.Project.Media.Filters;
 using SelneTro.Bridge.SingleFlow.Project.Text;
 using SelneTro.Communication;
 using SelneTro.Communication.Impl;
+using SelneTro.ElementsManager.Impl;
 using SelneTro.LogFactory.Impl.Log4Net;
 using SelneTro.Models;
 using SelneTro.Models.JsonModels;
@@ -180,6 +182,15 @@ namespace SelneTro.Tests
             Assert.Equal((0.0, 30, 40), (gain, fadeIn, fadeOut));
             Send(_media.ChangeAudioProperties(clip, 1, 30, 40)); // full volume needs no volume filter
             Assert.Equal(new[] { "volumefadein", "volumefadeout" }, clip.EffectIds.Select(f => f.Title));
+            // MedisAudioEditCommand leaves the edit panel alone on the first run and refreshes it on redo and undo.
+            var inner = EditStatusRecentTests.Without<AudioEditCommand>(("_stClipContent", clip));
+            typeof(BaseCommand).GetField("_projectManager", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(inner, EditStatusRecentTests.Without<ProjectManagerImpl>());
+            var updates = new List<bool>();
+            var edit = EditStatusRecentTests.Without<MedisAudioEditCommand>(("_stClipContent", clip), ("_audioEditCommand", inner), ("_selectionEneity", new SelectionEneity()), ("_firstExecute", true),
+                ("_afterExecCmd", (Action<ProjectOperEntity>)(e => { if (e.Status == ProjectOperStatus.SetSelection) updates.Add(e.Selection.UpdateSelectionEdit); })));
+            edit.AfterExecuteCmd();
+            edit.AfterExecuteCmd();
+            Assert.Equal(new[] { false, true }, updates);
 
             var fades = _media.CalcAudioFadeInOutBySetTrim(clip, 0, 49, true);
             Assert.Equal((30, 40, 25, 25), (fades.Item1.FadeIn, fades.Item1.FadeOut, fades.Item2.FadeIn, fades.Item2.FadeOut));
@@ -195,8 +206,14 @@ namespace SelneTro.Tests
             Send(_media.TrimClip(clip, left, right, out int inFrame, out int outFrame));
             Assert.Equal((20, 249), (inFrame, outFrame));
             Assert.Equal(new[] { "0:0-229:20-249", "1:230-329:0-99" }, Layout());
+            // MediaFullTrim (FullTrimMediaCommand) is given the new in and out points themselves.
+            var full = EditStatusRecentTests.Without<FullTrimMediaCommand>(("_clipContent", clip));
+            typeof(FullTrimMediaCommand).GetMethod("CalNewInOut", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(full, new object[] { 10, 259 });
+            int Trim(string name) => (int)typeof(FullTrimMediaCommand).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(full);
+            Send(_media.TrimClip(clip, Trim("_trimLeft"), Trim("_trimRight"), out inFrame, out outFrame));
+            Assert.Equal((10, 259), (inFrame, outFrame));
             Assert.True(Unitity.MediaCanTrim(clip, -50, 100, out left, out right));
-            Assert.Equal((-20, 50), (left, right)); // no further than the source's first and last frames
+            Assert.Equal((-10, 40), (left, right)); // no further than the source's first and last frames
             Send(_media.TrimClip(clip, left, right, out _, out _));
             Assert.Equal(new[] { "0:0-299:0-299", "1:300-399:0-99" }, Layout());
             Assert.False(Unitity.MediaCanTrim(clip, -1, 1, out _, out _));
@@ -313,6 +330,7 @@ namespace SelneTro.Tests
                 history.Push(Command<FilterAddCommand>(clip, MaterialType.Effect, sepia));
             history.Push(Command<FilterAddCommand>(a, MaterialType.Effect, sepia));
             Assert.Single(a.EffectIds);
+            Assert.Same(sepia, a.EffectIds.Single(e => e.RawModel._Type == MaterialType.EffectVideo).RawModel); // PicEffectApplyAllCommand's lookup
             history.Undo(); history.Undo(); history.Undo();
             Assert.All(new[] { a, b }, c => Assert.Empty(c.EffectIds));
             // MedisEffectDelete (FilterDeleteCommand, Effect) and MedisMotionDelete (MotionDeleteCommand, Motion).

@@ -53,15 +53,15 @@ namespace SelneTro.Models
     public enum MaterialType
     {
         Video, Media, Current, Pictures, Music, PCM,
-        Text, subtitle, Title, VideoTitle, Text_Attachment, Font, BubbleText,
+        Text, Title, Font, BubbleText,
         Animation, Expression, element, document,
         Motion,
-        Effect, EffectVideo, VisualEffect, VisualFilter,
+        Effect, VisualEffect, VisualFilter,
         Transition,
         video = Video, MT_Video = Video,
-        TEXT = Text, text = Text, MT_Text = Text, TEXTANIMATE = Text,
-        Image = Animation, STICKER = Animation, ScrawlPicture = Animation, STAMPANIMATE = Animation, MT_Animation = Animation, StickerAnimation = Animation,
-        Move = Motion, Filter = Effect,
+        TEXT = Text, text = Text, MT_Text = Text, TEXTANIMATE = Text, VideoTitle = Text, Text_Attachment = Text,
+        Image = Animation, STICKER = Animation, ScrawlPicture = Animation, STAMPANIMATE = Animation, MT_Animation = Animation, StickerAnimation = Animation, subtitle = Animation,
+        Move = Motion, Filter = Effect, EffectVideo = Effect,
         filter = Filter, transition = Transition, Trasition = Transition
     }
 

@@ -25,15 +25,16 @@ namespace SelneTro.Bridge.SingleFlow.Project
             _clipContent = clipContent;
             _trackLevel = trackLevel;
             _afterExecCmd = afterExecCmd;
-            // The original level is captured at construction so UnExecute can return the clip
-            // there.
+            // The original level and track are captured at construction so UnExecute can return
+            // the clip there and report it.
             _srcTrackLevel = _clipContent.GetTrackLevel();
+            _srcTrackID = _clipContent.TrackID;
         }
 
         public override void AfterExecuteCmd()
         {
             string tragetTrackID = _clipContent.TrackID;
-            // After an undo, the reported track is the one the clip was on before the undo ran.
+            // After an undo, the reported track is the clip's original one, where it is back.
             if (_executeType == "UnExecute")
             {
                 tragetTrackID = _srcTrackID;
@@ -72,8 +73,6 @@ namespace SelneTro.Bridge.SingleFlow.Project
         /// </summary>
         private void AlterTextAnimationTrack(int trackLevel, CommandModel stCmd)
         {
-            // Recorded before the move, so it holds the track the clip is leaving.
-            _srcTrackID = _clipContent.TrackID;
             // For any other material type the command stays empty.
             if (_clipContent.RawModel._Type == MaterialType.Text)
             {

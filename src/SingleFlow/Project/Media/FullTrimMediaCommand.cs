@@ -227,14 +227,13 @@ namespace SelneTro.Bridge.SingleFlow.Project.Media
             // In and Out are stored as strings; a non-numeric value throws FormatException here.
             int iSrcIn = int.Parse(_clipContent.In);
             int iSrcOut = int.Parse(_clipContent.Out);
-            // newIn and newOut are offsets into the clip's current source range, not absolute
-            // positions.
+            // newIn and newOut are the new absolute in and out points.
             int imedisSrcLength = newOut - newIn;
-            // Example: with In 100, Out 400, newIn 10, newOut 200, the clip becomes 110..300, so
+            // Example: with In 100, Out 400, newIn 110, newOut 300, the clip becomes 110..300, so
             // trimLeft 10 and trimRight -100.
             if (imedisSrcLength + 1 >= TimeConverter.GetMinFPS())
             {
-                _newIn = iSrcIn + newIn;
+                _newIn = newIn;
                 _newOut = _newIn + imedisSrcLength;
                 _trimLeft = _newIn - iSrcIn;
                 _trimRight = _newOut - iSrcOut;

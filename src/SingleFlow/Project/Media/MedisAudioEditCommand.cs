@@ -62,10 +62,10 @@ namespace SelneTro.Bridge.SingleFlow.Project.Media
                 });
             }
 
-            // This flag is cleared after the first notice, so every later redo and undo counts as
-            // a replay.
-            _firstExecute = false;
+            // This flag is cleared after the first notice and its selection, so every later redo and
+            // undo counts as a replay.
             SetSelection();
+            _firstExecute = false;
         }
 
 

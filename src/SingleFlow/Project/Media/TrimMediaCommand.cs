@@ -232,7 +232,7 @@ namespace SelneTro.Bridge.SingleFlow.Project.Media
                 }
                 else if (t.Action == TextAnimationAction.Delete)
                 {
-                    // Deleted items other than Text_Attachment or Animation are skipped without a
+                    // Deleted items other than text (Text_Attachment) or Animation are skipped without a
                     // command.
                     if (t.ClipContent.RawModel._Type == MaterialType.Text_Attachment)
                     {

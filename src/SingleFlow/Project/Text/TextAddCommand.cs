@@ -189,8 +189,8 @@ namespace SelneTro.Bridge.SingleFlow.Project.Text
                 _lstCommand.Add(new UpdateTextAnimationBeginEndTimeCommand(entity.ClipContent, entity.BeginTime, entity.EndTime, _afterExecCmd));
             });
 
-            // Text clips to delete are grouped into one command; subtitles get a separate delete
-            // each.
+            // Text clips to delete are grouped into one command; animations (subtitle) get a
+            // separate delete each.
             List<AddClipContent> lstTextDel = lstResult.Where(item => item.ClipContent.RawModel._Type == MaterialType.text && item.Action == TextAnimationAction.delete).Select(item => item.ClipContent).ToList();
             if (lstTextDel.Count > 0)
                 _lstCommand.Add(new TextDeleteCommand(lstTextDel, _afterExecCmd));

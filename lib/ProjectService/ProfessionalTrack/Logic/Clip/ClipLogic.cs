@@ -30,12 +30,11 @@ namespace SelneTro.ProjectService.ProfessionalTrack.Logic.Clip
             switch (material._Type)
             {
                 case MaterialType.Music: case MaterialType.PCM: return ProTrackType.Audio;
-                case MaterialType.Text: case MaterialType.subtitle:
-                case MaterialType.VideoTitle: case MaterialType.Text_Attachment: case MaterialType.BubbleText: return ProTrackType.Text;
+                case MaterialType.Text: case MaterialType.BubbleText: return ProTrackType.Text;
                 case MaterialType.Animation: case MaterialType.Expression: case MaterialType.element: return ProTrackType.Animation;
                 case MaterialType.Motion: return ProTrackType.Motion;
                 case MaterialType.Filter: case MaterialType.VisualFilter: return ProTrackType.Filter;
-                case MaterialType.EffectVideo: case MaterialType.VisualEffect: return ProTrackType.Effect;
+                case MaterialType.VisualEffect: return ProTrackType.Effect;
                 default: return ProTrackType.Media;
             }
         }

@@ -272,7 +272,7 @@ namespace SelneTro.Bridge.SingleFlow.Project.Media.Apply
                 }
                 else if (t.Action == TextAnimationAction.ToDelete)
                 {
-                    // Only titles and animations can be deleted; other material types marked for
+                    // Only texts (VideoTitle) and animations can be deleted; other material types marked for
                     // deletion are left alone.
                     if (t.ClipContent.RawModel._Type == SelneTro.Models.MaterialType.VideoTitle)
                     {

@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using SelneTro.Bll.UndoRedo;
+using SelneTro.Bridge.FlowController.ProfessionalTrack;
 using SelneTro.Bridge.Models.ProfessionalEntity.ClipAnimation;
 using SelneTro.Bridge.Models.ProfessionalEntity.CopyAndPaste;
 using SelneTro.Bridge.Models.ProfessionalEntity.Project;
@@ -264,7 +265,10 @@ namespace SelneTro.Tests
         {
             AddClipContent clip = Add(null, 0, Material("a", 100))[0];
             _events.Clear();
-            PreviewEditController.UpdateSwitchPreviewEditView(30, Notify, clip.ID, "shot.png", true, true).Wait();
+            // The route answers at once (Entry takes only a ResponseEntity), its events still come in order.
+            var routes = EditStatusRecentTests.Without<ProjectMergeController>(("_currentTrackEvent", (Func<ProfessionalTrackEventEntity, Task>)Notify));
+            var request = new PtUpdatePreviewEditEntity { CurrentFrameIndex = 30, SingleSelectedId = clip.ID, Screenshot = "shot.png", ShowEditView = true };
+            Assert.Equal(1, EditStatusRecentTests.Route(routes, "UpdateSwitchPreviewEditView", request).Code);
             Assert.Equal(30, ((PreviewSeekEntity)_events[0].EventData).SeekTime);
             var edit = (PreviewEditEntity)_events[1].EventData;
             Assert.Equal(clip.ID, edit.Clip.ID);

@@ -209,7 +209,7 @@ namespace SelneTro.Tests
             request.TotalTime = OverLimit - 1;
             limits.CheckingExport(request);
 
-            Assert.Equal(Enumerable.Repeat(false, FreeRuleImpl.FreeExportNum).Concat(new[] { true, false }), results);
+            Assert.Equal(Enumerable.Repeat(true, FreeRuleImpl.FreeExportNum).Concat(new[] { false, true }), results);
             Assert.Equal(1, shown);
         }
 

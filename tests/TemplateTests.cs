@@ -2,9 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using SelneTro.Bll.UndoRedo;
+using SelneTro.Bridge.FlowController.ProfessionalTrack;
 using SelneTro.Bridge.Models;
 using SelneTro.Bridge.Models.ProfessionalEntity.CopyAndPaste;
 using SelneTro.Bridge.Models.ProfessionalEntity.Track;
@@ -65,6 +67,20 @@ namespace SelneTro.Tests
             Assert.Equal("Track1", Segment("middle").TrackId);
             Assert.Equal(9, ((AspectRatioModel)_events.Single(e => e.EventType == ProfessionalTrackEventType.AspectRatioChanged).EventData).Width);
             Assert.Equal(-1, ((PreviewSeekEntity)_events.Last(e => e.EventType == ProfessionalTrackEventType.UpdateTotalAndSeekFrameEvent).EventData).SeekTime);
+        }
+
+        [Fact]
+        public void In_template_mode_the_template_player_takes_the_seeks_and_the_template_view_every_other_event()
+        {
+            var told = new List<ProfessionalTrackEventType>();
+            var routes = EditStatusRecentTests.Without<ProjectMergeController>(("_templateTrackEvent", (Func<ProfessionalTrackEventEntity, Task>)(e => { told.Add(e.EventType); return Task.CompletedTask; })));
+            Func<ProfessionalTrackEventEntity, Task> Handler(string name) =>
+                (Func<ProfessionalTrackEventEntity, Task>)typeof(ProjectMergeController).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).CreateDelegate(typeof(Func<ProfessionalTrackEventEntity, Task>), routes);
+            typeof(ProjectMergeController).GetField("_currentTrackEvent", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(routes, Handler("OnTemplateEvent")); // as EnterTemplateModel sets it
+            foreach (var type in new[] { ProfessionalTrackEventType.UpdateTotalAndSeekFrameEvent, ProfessionalTrackEventType.UpdateSeekFrameEvent, ProfessionalTrackEventType.AspectRatioChanged })
+                Handler("NotifyTrackEvent")(new ProfessionalTrackEventEntity { EventType = type }).Wait();
+            Assert.Equal(1, EditStatusRecentTests.Route(routes, "TakePlayViewScreenshot", 5).Code);
+            Assert.Equal(new[] { ProfessionalTrackEventType.AspectRatioChanged, ProfessionalTrackEventType.TakePlayerVeiwScreenshotProfessional }, told.ToArray());
         }
 
         [Fact]

@@ -731,14 +731,15 @@ namespace SelneTro.Bridge.FlowController.ProfessionalTrack
         /// <param name="requestEntity"></param>
         /// <returns></returns>
         [Route(Name = "UpdateSwitchPreviewEditView")]
-        private async Task<ResponseEntity> UpdateSwitchPreviewEditView(RequestEntity requestEntity)
+        private ResponseEntity UpdateSwitchPreviewEditView(RequestEntity requestEntity)
         {
             var model = requestEntity.Data as PtUpdatePreviewEditEntity;
             if (model != null)
             {
                 // The literal true passed here is what separates this route from
-                // UpdatePreviewEdit: it also switches the edit tab to ShowEditView.
-                await PreviewEditController.UpdateSwitchPreviewEditView(model.CurrentFrameIndex, NotifyTrackEvent, model.SingleSelectedId, model.Screenshot, true, model.ShowEditView);
+                // UpdatePreviewEdit: it also switches the edit tab to ShowEditView. The returned
+                // task is not awaited, so the response goes back before the tab has switched.
+                PreviewEditController.UpdateSwitchPreviewEditView(model.CurrentFrameIndex, NotifyTrackEvent, model.SingleSelectedId, model.Screenshot, true, model.ShowEditView);
             }
             return new ResponseEntity() { Code = 1 };
         }
@@ -749,7 +750,7 @@ namespace SelneTro.Bridge.FlowController.ProfessionalTrack
         /// <param name="requestEntity"></param>
         /// <returns></returns>
         [Route(Name = nameof(TakePlayViewScreenshot))]
-        private async Task<ResponseEntity> TakePlayViewScreenshot(RequestEntity requestEntity)
+        private ResponseEntity TakePlayViewScreenshot(RequestEntity requestEntity)
         {
             // A null index is passed when no frame is given. Non-null Data must be a boxed int.
             int? index = null;
@@ -758,8 +759,8 @@ namespace SelneTro.Bridge.FlowController.ProfessionalTrack
                 index = (int)requestEntity.Data;
             }
             // The screenshot request is an event; this route just forwards it through the current
-            // mode's dispatcher.
-            await NotifyTrackEvent(new ProfessionalTrackEventEntity { EventType = ProfessionalTrackEventType.TakePlayerVeiwScreenshotProfessional, EventData = index });
+            // mode's dispatcher and answers without waiting for it.
+            NotifyTrackEvent(new ProfessionalTrackEventEntity { EventType = ProfessionalTrackEventType.TakePlayerVeiwScreenshotProfessional, EventData = index });
             return new ResponseEntity { Code = 1 };
         }
 
@@ -1322,15 +1323,13 @@ namespace SelneTro.Bridge.FlowController.ProfessionalTrack
         /// <returns></returns>
         private async Task OnTemplateEvent(ProfessionalTrackEventEntity entity)
         {
-            // Template mode handles events differently. Total-and-seek updates the template player
-            // and is then also passed on to the template callback, because the else branch belongs
-            // to the second check only. A plain seek is handled only here. Every other event goes
-            // to the template callback.
+            // Template mode handles events differently. Total-and-seek and a plain seek are handled
+            // only here, by the template player. Every other event goes to the template callback.
             if (entity.EventType == ProfessionalTrackEventType.UpdateTotalAndSeekFrameEvent)
             {
                 NotifyTemplatePreviewTotalAndSeek(entity);
             }
-            if (entity.EventType == ProfessionalTrackEventType.UpdateSeekFrameEvent)
+            else if (entity.EventType == ProfessionalTrackEventType.UpdateSeekFrameEvent)
             {
                 NotifyTemplatePreviewSeek(entity);
             }

@@ -52,8 +52,9 @@ namespace SelneTro.Bridge.SingleFlow.Register
                     _LimitEntity?.ShowExportAction?.Invoke();
                 }
             }
-            // The callback gets false whenever the user is within the free count or is registered.
-            entity?.CalBackAction?.Invoke(iscontinue);
+            // The callback gets true (the export may go on) when the user is registered, within the
+            // free count or under the time limit, and false after the limit prompt.
+            entity?.CalBackAction?.Invoke(!iscontinue);
         }
 
         public void CheckingOperate(long totalFrame)

@@ -4,6 +4,9 @@ using System.IO;
 using System.Linq;
 using SelneTro.Bridge.Models;
 using SelneTro.Bridge.SingleFlow.Project;
+using SelneTro.Bridge.SingleFlow.Project.Animation;
+using SelneTro.Bridge.SingleFlow.Project.Text;
+using SelneTro.Bridge.SingleFlow.Project.Track;
 using SelneTro.Communication;
 using SelneTro.Communication.Impl;
 using SelneTro.LogFactory.Impl.Log4Net;
@@ -169,6 +172,27 @@ namespace SelneTro.Tests
             command.AfterExecuteCmd();
             Assert.Equal(new object[] { "Track1", "Track2" }, tracks);
             Assert.Contains(caption, TrackUtil.Timeline.Tracks[1].Segments);
+        }
+
+        [Fact]
+        public void Undoing_a_paste_that_added_a_track_takes_the_pasted_clip_off_it_before_the_track_goes()
+        {
+            foreach (MaterialType kind in new[] { MaterialType.Text, MaterialType.Animation })
+            {
+                var pasted = new AddClipContent { ID = "pasted", TrackID = "Track3", BeginTime = 0, EndTime = 49, RawModel = new MaterialModel { _Type = kind } };
+                // The paste with the steps its InitCommand builds when both tracks are busy (their base takes its services from WPF).
+                var steps = new List<BaseCommand> { EditStatusRecentTests.Without<TrackAddCommand>(("_addTrackCommand", EditStatusRecentTests.Without<AddTrackCommand>())) };
+                BaseCommand paste = kind == MaterialType.Text
+                    ? EditStatusRecentTests.Without<PasteTextClipsCommand>(("_commands", steps), ("_textCommands", new List<AddTextCommand> { EditStatusRecentTests.Without<AddTextCommand>(("_clipContent", pasted)) }))
+                    : (BaseCommand)EditStatusRecentTests.Without<PasteAnimationClipsCommand>(("_commands", steps), ("_animationCommands", new List<AddAnimationCommand> { EditStatusRecentTests.Without<AddAnimationCommand>(("_clipContent", pasted)) }));
+                paste.Execute();
+                AddTrackContent added = TrackUtil.Timeline.Tracks[2];
+                Assert.Equal(new[] { pasted }, added.Segments);
+
+                paste.UnExecute();
+                Assert.Equal(2, TrackUtil.Timeline.Tracks.Count);
+                Assert.Empty(added.Segments);
+            }
         }
 
         [Fact]

@@ -92,6 +92,21 @@ namespace SelneTro.Tests
         }
 
         [Fact]
+        public void Titles_pasted_at_the_end_each_begin_after_the_one_pasted_before_them()
+        {
+            Add(100);
+            List<AddClipContent> titles = new[] { 1, 2 }.Select(i => { AddClipContent t = Add(50); Send(_media.DeleteClip(t)); t.Index = i; return t; }).ToList();
+            // TitleCerditsPasteCommand with the steps its constructor builds, each set up before any runs (their base takes its services from WPF).
+            List<TitleCerditsAddCommand> steps = titles.Select(t => EditStatusRecentTests.Without<TitleCerditsAddCommand>(("_index", t.Index),
+                ("_medisAddCommand", EditStatusRecentTests.Without<MedisAddCommand>(("_addClipContent", t), ("_stAddMedia", new AddMediaEntity { Index = t.Index }))))).ToList();
+            steps.ForEach(step => typeof(TitleCerditsAddCommand).GetMethod("InitCommand", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(step, null));
+            var paste = EditStatusRecentTests.Without<TitleCerditsPasteCommand>(("_commands", steps));
+            Send(paste.Execute());
+            Assert.Equal(new[] { "0:0-99:0-99", "1:100-149:0-49", "2:150-199:0-49" }, Layout());
+            Assert.Equal(150, paste.SeekFrame); // where the second title's text begins
+        }
+
+        [Fact]
         public void MaterialBatchDelete_closes_the_gap_drops_the_clips_transitions_and_inserting_it_again_puts_it_back()
         {
             Add(100);

@@ -133,14 +133,14 @@ namespace SelneTro.Bridge.SingleFlow.Project.Animation
 
         #region UnExecute
         /// <summary>
-        /// Track steps are undone before clip steps, which is the same order as Execute, not the
-        /// reverse.
+        /// Clip steps are undone before track steps, the reverse of Execute, so an added track is
+        /// empty when it is taken out.
         /// </summary>
         public override CommandModel UnExecute()
         {
             var commandModel = new CommandModel();
 
-            foreach (var command in _commands)
+            foreach (var command in _animationCommands)
             {
                 var cmdItem = command.UnExecute();
                 if (cmdItem != null)
@@ -149,7 +149,7 @@ namespace SelneTro.Bridge.SingleFlow.Project.Animation
                 }
             }
 
-            foreach (var command in _animationCommands)
+            foreach (var command in _commands)
             {
                 var cmdItem = command.UnExecute();
                 if (cmdItem != null)

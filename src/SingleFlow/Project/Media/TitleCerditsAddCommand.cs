@@ -96,6 +96,8 @@ namespace SelneTro.Bridge.SingleFlow.Project.Media
         {
             _executeType = "Execute";
             var rtnCmd = new CommandModel();
+            // Placed when it runs, after the clips of the same paste or batch that come before it.
+            SetTitleCerditsIndex();
             // 添加图片
             if (_medisAddCommand != null)
             {
@@ -139,8 +141,6 @@ namespace SelneTro.Bridge.SingleFlow.Project.Media
         #region 保护方法
         private void InitCommand()
         {
-            SetTitleCerditsIndex();
-
             if (_stMaterial != null)
             {
                 _medisAddCommand = new MedisAddCommand(_afterExecCmd, _stMaterial, _index);

@@ -94,7 +94,8 @@ namespace SelneTro.Bridge.SingleFlow.Project.Text
         public override CommandModel UnExecute()
         {
 	        CommandModel stCmd = new CommandModel();
-			foreach (var cmd in _commands)
+			// The caption is taken out before the track it was added on.
+			foreach (var cmd in _textCommands)
 			{
 				var cmdModel = cmd.UnExecute();
 				if (cmdModel != null)
@@ -102,7 +103,7 @@ namespace SelneTro.Bridge.SingleFlow.Project.Text
 					stCmd.Combine(cmdModel);
 				}
 			}
-			foreach (var cmd in _textCommands)
+			foreach (var cmd in _commands)
 			{
 				var cmdModel = cmd.UnExecute();
 				if (cmdModel != null)
